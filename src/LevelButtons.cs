@@ -1,0 +1,203 @@
+using UnityEngine;
+
+/// <summary>
+/// Grid of level buttons built once in Awake and reused for every chapter.
+/// </summary>
+public class LevelButtons : GUIListScreen
+{
+	public GameObject m_levelButtonPrefab;
+
+	public GameObject m_levelHighlightPrefab;
+
+	private GameObject[] m_levelButtonGOs;
+
+	private GameObject m_levelHighlightInstance;
+
+	private Transform m_levelHighlightT;
+
+	private LevelButton[] m_levelButtons;
+
+	private bool m_paused;
+
+	private bool m_showAd;
+
+	public float m_buttonSpacingX = 0.05f;
+
+	/// <summary>
+	/// Fixed pool size; chapters with more levels show only the first 30.
+	/// </summary>
+	private int m_maxLevels = 30;
+
+	private int m_currentChapter = -1;
+
+	protected override void Awake()
+	{
+		base.Awake();
+		if (null == m_levelButtonPrefab)
+		{
+			Debug.LogError("Missing Level Button Prefab!");
+		}
+		m_levelHighlightInstance = Object.Instantiate(m_levelHighlightPrefab) as GameObject;
+		if (null == m_levelHighlightInstance)
+		{
+			Debug.LogError("Failed to create " + m_levelHighlightPrefab.name);
+		}
+		m_levelHighlightT = m_levelHighlightInstance.transform;
+		// Parented to the list so it scrolls with it until SetChapter moves it onto a button.
+		m_levelHighlightT.parent = base.transform;
+		m_levelHighlightInstance.SetActive(false);
+		Vector3 position = m_buttonPosition.position;
+		m_levelButtonGOs = new GameObject[m_maxLevels];
+		m_levelButtons = new LevelButton[m_maxLevels];
+		m_buttons = new GUIButton[m_maxLevels];
+		for (int i = 0; i < m_maxLevels; i++)
+		{
+			GameObject gameObject = Object.Instantiate(m_levelButtonPrefab) as GameObject;
+			if (null == gameObject)
+			{
+				Debug.LogError("Failed to create " + m_levelButtonPrefab.name);
+			}
+			Transform transform = gameObject.transform;
+			transform.parent = m_transform;
+			transform.position = position;
+			transform.rotation = m_buttonPosition.rotation;
+			BoxCollider componentInChildren = gameObject.GetComponentInChildren<BoxCollider>();
+			// Six buttons per row: after every sixth, z returns to the row start and y drops one
+			// button height plus spacing.
+			if ((i + 1) % 6 == 0)
+			{
+				position.z = m_buttonPosition.position.z;
+				position.y -= componentInChildren.size.y + m_buttonSpacing;
+			}
+			else
+			{
+				position.z += componentInChildren.size.x + m_buttonSpacingX;
+			}
+			LevelButton component = gameObject.GetComponent<LevelButton>();
+			if (null == component)
+			{
+				Debug.LogError("Missing LevelButton component!");
+			}
+			m_levelButtons[i] = component;
+			m_buttons[i] = component;
+			m_levelButtonGOs[i] = gameObject;
+		}
+		// The range covers all 30 buttons here; SetChapter recalculates it after hiding unused
+		// ones.
+		CalcMaxY();
+	}
+
+	protected override void OnDestroy()
+	{
+		Object.Destroy(m_levelHighlightInstance);
+		m_levelHighlightInstance = null;
+		m_levelButtons = null;
+		m_buttons = null;
+		for (int i = 0; i < m_levelButtonGOs.Length; i++)
+		{
+			Object.Destroy(m_levelButtonGOs[i]);
+		}
+		m_levelButtonGOs = null;
+		base.OnDestroy();
+	}
+
+	protected override void Update()
+	{
+		if (!m_paused)
+		{
+			base.Update();
+		}
+	}
+
+	public void SetShowAd(bool showAd)
+	{
+		m_showAd = showAd;
+	}
+
+	public override bool Select(int index)
+	{
+		SoundSystem.m_singleton.StartEvent(global::SoundEvent.Common, "Confirm");
+		if (m_showAd)
+		{
+			// The ad call comes before the level load is started.
+			Chartboost.m_singleton.ShowAd();
+		}
+		LoadingScreen.m_singleton.LoadLevel(m_currentChapter, index, LevelTime.m_singleton.GetLevelTime());
+		return true;
+	}
+
+	public void SetChapter(int chapter, string levelToHighlight)
+	{
+		if (0 > chapter)
+		{
+			Debug.LogError("Error! LevelButtons.SetChapter " + chapter);
+		}
+		m_currentChapter = chapter;
+		LoadingScreen singleton = LoadingScreen.m_singleton;
+		int num = Mathf.Min(singleton.GetNumberLevels(chapter), m_maxLevels);
+		for (int i = 0; i < num; i++)
+		{
+			m_levelButtonGOs[i].SetActive(true);
+			m_levelButtons[i].Set(singleton.GetLevelCompletion(chapter, i), singleton.GetLevelDisplayName(chapter, i), singleton.GetLevelIcon(chapter, i));
+		}
+		// The index is used only when the highlighted level is in this chapter; it must be below
+		// the button count.
+		int levelIdx = singleton.GetLevelIdx(levelToHighlight);
+		bool flag = singleton.GetLevelChapterIdx(levelToHighlight) == chapter;
+		if (flag)
+		{
+			m_levelHighlightInstance.SetActive(true);
+			m_levelHighlightT.parent = m_levelButtonGOs[levelIdx].transform;
+			m_levelHighlightT.localPosition = Vector3.zero;
+			m_levelHighlightT.localRotation = Quaternion.identity;
+		}
+		else
+		{
+			m_levelHighlightInstance.SetActive(false);
+		}
+		if (num < m_maxLevels)
+		{
+			// Unused pooled buttons are hidden so they neither show nor take scroll range.
+			for (int j = num; j < m_maxLevels; j++)
+			{
+				m_levelButtonGOs[j].SetActive(false);
+			}
+		}
+		// Reset and range recalculation follow activation so the new layout counts before
+		// scrolling.
+		ResetList();
+		CalcMaxY();
+		// With six per row, level 12 starts row three and 18 row four. Up to 24 levels (four
+		// rows), 12 or more scrolls to the bottom; for more levels, 18 or more scrolls to the
+		// bottom and 12 to 17 to the midpoint.
+		if (flag)
+		{
+			if (24 >= num)
+			{
+				if (12 <= levelIdx)
+				{
+					Vector3 localPosition = m_transform.localPosition;
+					localPosition.y = GetMaxY();
+					m_transform.localPosition = localPosition;
+				}
+			}
+			else if (18 <= levelIdx)
+			{
+				Vector3 localPosition2 = m_transform.localPosition;
+				localPosition2.y = GetMaxY();
+				m_transform.localPosition = localPosition2;
+			}
+			else if (12 <= levelIdx)
+			{
+				Vector3 localPosition3 = m_transform.localPosition;
+				localPosition3.y = 0.5f * (GetMaxY() + GetMinY());
+				m_transform.localPosition = localPosition3;
+			}
+		}
+	}
+
+	public void SetPaused(bool paused)
+	{
+		m_paused = paused;
+	}
+}

@@ -1,0 +1,64 @@
+using UnityEngine;
+
+public class ObstacleBus : Obstacle
+{
+	public float m_brakeTorque;
+	public Vector3 m_centreOfMass;
+	public WheelDef[]  m_freeWheels;
+
+	private Rigidbody  m_rigidBody;
+
+	protected override void Awake()
+	{
+		base.Awake();
+
+		m_rigidBody = rigidbody;
+		m_rigidBody.centerOfMass = m_centreOfMass;
+
+		foreach( WheelDef wheel in m_freeWheels )
+		{
+			wheel.Spawn( 0.0f, 0.0f, 0.0f, 1.0f, 1.0f, 1.0f );
+			// Brake torque is applied here and again on reset, so the free wheels always start
+			// braked.
+			wheel.SetBrakeTorque( m_brakeTorque );
+		}
+	}
+
+	private void Update()
+	{
+		for (int wheelIndex = 0; wheelIndex < m_freeWheels.Length; ++wheelIndex)
+		{
+			m_freeWheels[wheelIndex].Update();
+		}
+	}
+
+	private void FixedUpdate()
+	{
+		for (int wheelIndex = 0; wheelIndex < m_freeWheels.Length; ++wheelIndex)
+		{
+			m_freeWheels[wheelIndex].FixedUpdate();
+		}
+	}
+
+	private void OnDestroy()
+	{
+		for (int wheelIndex = 0; wheelIndex < m_freeWheels.Length; ++wheelIndex)
+		{
+			m_freeWheels[wheelIndex].Destroy();
+		}
+	}
+
+	public override void ResetObstacle( Score score )
+	{
+		base.ResetObstacle( score );
+
+		// Clearing velocity stops momentum from the last run carrying over to the restored pose.
+		m_rigidBody.velocity = Vector3.zero;
+		m_rigidBody.angularVelocity = Vector3.zero;
+
+		for (int wheelIndex = 0; wheelIndex < m_freeWheels.Length; ++wheelIndex)
+		{
+			m_freeWheels[wheelIndex].SetBrakeTorque(m_brakeTorque);
+		}
+	}
+}
