@@ -162,6 +162,16 @@ public class Analytics : MonoBehaviour
             TestFlight.RegisterCheckpoint("View_TPIWebPage");
         }
     }
+
+    // view OBDELIA web page
+    public static void ViewOBDELIAWebPage(bool firstTime)
+    {
+        Flurry.ViewOBDELIAWebPage(firstTime, Application.loadedLevelName);
+        if (firstTime)
+        {
+            TestFlight.RegisterCheckpoint("View_OBDELIAWebPage");
+        }
+    }
     
     // view Twitter
     public static void ViewTwitter(bool firstTime)

@@ -114,7 +114,7 @@ public class CreditsController : MonoBehaviour
 			// Skip credits
 			if (Utils.IsSkipPressed())
 			{
-				LoadingScreen.m_singleton.LoadLevel(SaveGame.m_singleton.m_saveGameData.GetLastLoadedLevel());
+				LoadingScreen.m_singleton.LoadLevel(SaveGame.m_singleton.m_saveGameData.GetLastLoadedLevel(), LevelTime.m_singleton.GetLevelTime());
 			}
 			
 			// Update timer

@@ -490,18 +490,18 @@ public class Engine : MonoBehaviour
 		}
 	}
 	
-	public void SetAccelerator(bool on)
+	public void SetAccelerator(bool value)
 	{
 		// Nitro fires once per Reset, on the first press of the accelerator; m_accelerated is
 		// never cleared in this class.
-		if(m_vehicleUpgrades.m_nitro && !m_accelerated && on)
+		if(m_vehicleUpgrades.m_nitro && !m_accelerated && value)
 		{
 			m_accelerated = true;
 			ActivateNitro(m_vehicleUpgrades.GetNitroTorqueMultipler());
 			
 		}
 		
-		m_accelerating = on;
+		m_accelerating = value;
 	}
 	
 	public bool GetAccel()

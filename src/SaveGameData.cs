@@ -1377,7 +1377,7 @@ public class SaveGameData
         }
     }
     
-    public void UnlockVehicle(string vehicleName, int cost)
+    public void UnlockVehicle(string vehicleName, int cost = 0)
     {
         foreach (VehicleDef vehicleDef in m_vehicles)
         {
@@ -1416,7 +1416,7 @@ public class SaveGameData
         }
     }
 
-    public void BuyUpgrade(string upgradeName, int amount, int cost)
+    public void BuyUpgrade(string upgradeName, int amount = 1, int cost = 0)
     {
         foreach (UpgradeDef upgradeDef in m_upgrades)
         {

@@ -471,10 +471,11 @@ public class WinScreen : GUIScreen
 				m_scoreScreenParent.SetActive(false);
 				m_creditsParent.SetActive(false);
 			}
-			
+			{
 			AnimationState animState = m_animation["WinScreenOn"];
 			animState.normalizedTime = m_animationTime;
 			animState.enabled = true;
+			}
 		}
 	}
 	
