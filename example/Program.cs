@@ -10,15 +10,7 @@ public static class Program
 	public static void Main(string[] args)
 	{
 		string dataPath = Path.Combine(Path.GetTempPath(), "stunt-game-data");
-		Directory.CreateDirectory(dataPath);
-		EngineHost.DataPath = dataPath;
-		EngineHost.DeviceId = "example-device-0001";
-		EngineHost.SetScreen(960, 640);
-		Scenes.Register();
-		string level = args.Length > 0 ? args[0] : Scenes.FirstLevel;
-		Console.WriteLine("> loading " + level);
-		Application.LoadLevel(level);
-		EngineHost.Frame();
+		Start(dataPath, args.Length > 0 ? args[0] : null);
 		string line;
 		while ((line = Console.ReadLine()) != null)
 		{
@@ -30,7 +22,7 @@ public static class Program
 			Console.WriteLine("> " + line);
 			try
 			{
-				Run(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+				Run(line);
 			}
 			catch (Exception e)
 			{
@@ -39,8 +31,24 @@ public static class Program
 		}
 	}
 
-	static void Run(string[] w)
+	// Sets up the engine stand-in as the device would be, and loads the level (the first by default).
+	public static void Start(string dataPath, string level)
 	{
+		EngineHost.Reset();
+		Directory.CreateDirectory(dataPath);
+		EngineHost.DataPath = dataPath;
+		EngineHost.DeviceId = "example-device-0001";
+		EngineHost.SetScreen(960, 640);
+		Scenes.Register();
+		level = level ?? Scenes.FirstLevel;
+		Console.WriteLine("> loading " + level);
+		Application.LoadLevel(level);
+		EngineHost.Frame();
+	}
+
+	public static void Run(string line)
+	{
+		string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		switch (w[0])
 		{
 		case "frames":

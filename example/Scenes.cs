@@ -1,41 +1,43 @@
-// The scenes and prefabs, as Unity's editor would have set them: placeholder objects, no art.
+// Registers a scene builder for each level in the level data, and prints the game's state.
+using System.Linq;
 using System.Text;
 using UnityEngine;
 
 public static class Scenes
 {
-	public const string FirstLevel = "FarmLevel1";
-	static GameObject s_persistentPrefab, s_gameScriptsPrefab;
+	public static string FirstLevel;
 
 	public static void Register()
 	{
-		s_persistentPrefab = EngineHost.Prefab("Persistent", typeof(Persistent), typeof(RealTime), typeof(StoreManager));
-		s_gameScriptsPrefab = EngineHost.Prefab("GameScripts", typeof(GameScripts), typeof(LevelTime), typeof(UnitySoundSystem));
-		s_gameScriptsPrefab.GetComponent<UnitySoundSystem>().m_soundEvents = new UnitySoundSystem.SoundEvent[0];
-		EngineHost.RegisterScene(FirstLevel, Level);
-	}
-
-	static void Level()
-	{
-		if (null == GameObject.Find("Persistent(Clone)"))
+		Prefabs.Build();
+		foreach (string name in Prefabs.LevelNames)
 		{
-			Object.Instantiate(s_persistentPrefab);
+			EngineHost.RegisterScene(name, () => Level.Build(name));
 		}
-		if (null == GameObject.Find("GameScripts(Clone)"))
-		{
-			Object.Instantiate(s_gameScriptsPrefab);
-		}
+		FirstLevel = Prefabs.LevelNames[0];
 	}
 
 	public static string State()
 	{
-		StringBuilder sb = new StringBuilder("level " + Application.loadedLevelName + "; objects:");
-		foreach (GameObject go in (GameObject[])Object.FindObjectsOfType(typeof(GameObject)))
+		StringBuilder sb = new StringBuilder("level " + Application.loadedLevelName);
+		GameObject gc = GameObject.Find("Game Controller");
+		if (gc)
 		{
-			if (null == go.transform.parent)
+			sb.Append("; state " + gc.GetComponent<GameController>().GetState());
+		}
+		if (null != SaveGame.m_singleton && null != SaveGame.m_singleton.m_saveGameData)
+		{
+			SaveGameData save = SaveGame.m_singleton.m_saveGameData;
+			sb.Append("; credits " + save.GetCredits() + "; levels");
+			foreach (string name in Prefabs.LevelNames)
 			{
-				sb.Append(" " + go.name);
+				sb.Append(" " + name + "=" + save.GetLevelStatus(name));
 			}
+		}
+		sb.Append("; screens");
+		foreach (GUIScreen screen in (GUIScreen[])Object.FindObjectsOfType(typeof(GUIScreen)))
+		{
+			sb.Append(" " + screen.name);
 		}
 		return sb.ToString();
 	}

@@ -1,36 +1,45 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Job 1 rests on the Persistent and GameScripts singletons: created once, kept across level loads,
-// and a second copy (as each level holds one) destroys itself.
+// Job 1: the first level loads through the start, the singletons come up, the save is read and the
+// level goes through the director's speech and the intro cameras to ramp placement.
 public class StartTests
 {
-	[Fact]
-	public void PersistentAndGameScriptsSurviveALevelLoad()
+	public static GameController StartFirstLevel()
 	{
-		EngineHost.Reset();
-		Persistent.m_singleton = null;
-		GameScripts.m_singleton = null;
-		GameObject persistentPrefab = EngineHost.Prefab("Persistent", typeof(Persistent));
-		GameObject gameScriptsPrefab = EngineHost.Prefab("GameScripts", typeof(GameScripts));
-		EngineHost.RegisterScene("Level", () =>
-		{
-			Object.Instantiate(persistentPrefab);
-			Object.Instantiate(gameScriptsPrefab);
-		});
-		Application.LoadLevel("Level");
-		EngineHost.Frame();
+		string dataPath = Path.Combine(Path.GetTempPath(), "stunt-game-tests", Path.GetRandomFileName());
+		Program.Start(dataPath, null);
+		return GameObject.Find("Game Controller").GetComponent<GameController>();
+	}
+
+	[Fact]
+	public void FirstLevelGoesThroughTheDirectorAndIntroToRampPlacement()
+	{
+		GameController gc = StartFirstLevel();
+		Program.Run("frames 5");
+		Assert.Equal("DirectorsSpeech", gc.GetState());
+		Assert.True(SaveGame.m_singleton && LoadingScreen.m_singleton && StoreManager.m_singleton && SocialManager.m_singleton);
+		Assert.True(Scoreoid.m_singleton && AlertManager.m_singleton && SoundSystem.m_singleton);
+		Assert.Equal(SaveGameData.LevelStatus.Unlocked, SaveGame.m_singleton.m_saveGameData.GetLevelStatus(Scenes.FirstLevel));
+
+		Program.Run("tap Next");
+		Assert.Equal("IntroCams", gc.GetState());
+		Program.Run("frames 310");
+		Assert.Equal("WaitingForTouch", gc.GetState());
+	}
+
+	[Fact]
+	public void PersistentAndGameScriptsSurviveALevelLoadAndASecondCopyDestroysItself()
+	{
+		StartFirstLevel();
 		Persistent persistent = Persistent.m_singleton;
 		GameScripts gameScripts = GameScripts.m_singleton;
-		Assert.NotNull(persistent);
-		Assert.NotNull(gameScripts);
-
-		Application.LoadLevel("Level");
-		EngineHost.Frame();
-
+		Object.Instantiate(Prefabs.Persistent);
+		Application.LoadLevel(Scenes.FirstLevel);
+		EngineHost.Frames(2);
 		Assert.Same(persistent, Persistent.m_singleton);
 		Assert.Same(gameScripts, GameScripts.m_singleton);
-		Assert.True(persistent);
 		Assert.Single(Object.FindObjectsOfType(typeof(Persistent)));
 		Assert.Single(Object.FindObjectsOfType(typeof(GameScripts)));
 	}
