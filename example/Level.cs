@@ -50,6 +50,10 @@ public static class Level
 		landing.tag = "StuntManLandingZone";
 		landing.transform.localScale = new Vector3(4, 2, 10);
 		landing.GetComponent<BoxCollider>().isTrigger = true;
+		if (ramps)
+		{
+			BuildObstacles(root);
+		}
 		GameObject fail = Obj(root, "Fail Zone", new Vector3(0, 1, 200), typeof(BoxCollider), typeof(FailTrigger));
 		fail.transform.localScale = new Vector3(10, 10, 4);
 		fail.GetComponent<BoxCollider>().isTrigger = true;
@@ -63,7 +67,7 @@ public static class Level
 		gc.m_hintGOs = new GameObject[0];
 		gc.m_bailOutLocator = Obj(gcGO, "Bail Out Locator", new Vector3(0, 30, 40)).transform;
 		gc.m_bailoutAvailable = ramps;
-		gcGO.GetComponent<BonusObjectives>().m_upright = true;
+		gcGO.GetComponent<BonusObjectives>().m_upright = ramps;
 		gcGO.GetComponent<DirectorSpeech>().m_textKey = tutorial ? "DIRECTOR_TUTORIAL" : cutscene ? "DIRECTOR_CUTSCENE" : "DIRECTOR_RAMPS";
 		if (cutscene)
 		{
@@ -386,7 +390,8 @@ public static class Level
 	{
 		InGameObjectivesDisplay screen = MakeScreen<InGameObjectivesDisplay>(root, "InGameObjectives", Gui(0, 0.7f));
 		ObjectivesDisplay objectives = screen.gameObject.AddComponent<ObjectivesDisplay>();
-		screen.m_goButton = Button<FlashingButton>(screen.gameObject, "Go", 1.2f, -0.75f);
+		// Go sits beside the objectives, not under them: ObjectivesDisplay switches its object off when the level has none.
+		screen.m_goButton = Button<FlashingButton>(root, "Go", 1.2f, -0.75f);
 		objectives.m_iconLocator = Obj(screen.gameObject, "Icons", Gui(0, 0.7f)).transform;
 		objectives.m_starIconPrefab = Prefab("Star Icon", null, typeof(tk2dSprite));
 		objectives.m_noUpgradeIconPrefab = Prefab("No Upgrade Icon", null, typeof(tk2dSprite));
@@ -402,6 +407,51 @@ public static class Level
 		objectives.m_bonusTextLongPrefab = text;
 		objectives.m_bonusText = "CURRENCY_NAME";
 		objectives.m_bonusTextLong = "OBJECTIVES_BONUS";
+	}
+
+	// One obstacle of each kind, as boxes along the track between the ramp and the landing zone.
+	static void BuildObstacles(GameObject root)
+	{
+		GameObject barrel = Obj(root, "Exploding Barrel", new Vector3(0, 0.5f, 40), typeof(BoxCollider), typeof(ObstacleExplodeOnTouch));
+		barrel.GetComponent<BoxCollider>().isTrigger = true;
+		barrel.GetComponent<ObstacleExplodeOnTouch>().m_pushPosition = Obj(barrel, "Push Position", new Vector3(0, 0, 40)).transform;
+		Obj(root, "Gas Tank", new Vector3(0, 0.5f, 42), typeof(Rigidbody), typeof(BoxCollider), typeof(MeshRenderer), typeof(AudioSource), typeof(ObstacleExplosive));
+
+		ObstacleSwapOnTouch fence = Add<ObstacleSwapOnTouch>(root, "Fence Trigger", new Vector3(0, 0.5f, 44));
+		fence.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		fence.m_original = Obj(root, "Fence", new Vector3(0, 0.5f, 44), typeof(BoxCollider), typeof(tk2dAnimatedSprite));
+		fence.m_swapped = Obj(root, "Broken Fence", new Vector3(0, 0.5f, 44), typeof(Rigidbody), typeof(BoxCollider), typeof(tk2dAnimatedSprite));
+		fence.m_resetPhysics = true;
+		ObstacleSwapToucherOnTouch scarecrow = Add<ObstacleSwapToucherOnTouch>(root, "Scarecrow Trigger", new Vector3(0, 0.5f, 46));
+		scarecrow.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		scarecrow.m_original = Obj(root, "Scarecrow", new Vector3(0, 0.5f, 46), typeof(BoxCollider), typeof(ObstacleRigidbody), typeof(Rigidbody));
+		scarecrow.m_swapped = Obj(root, "Fallen Scarecrow", new Vector3(0, 0.5f, 46), typeof(BoxCollider), typeof(tk2dAnimatedSprite));
+		ObstacleSpawnOnTouch hay = Add<ObstacleSpawnOnTouch>(root, "Hay Trigger", new Vector3(0, 0.5f, 48));
+		hay.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		hay.m_prefab = Prefab("Hay Bale", p => p.AddComponent<ObstaclePiece>(), typeof(Rigidbody), typeof(BoxCollider));
+		hay.m_spawnLocator = Obj(hay.gameObject, "Spawn Locator", new Vector3(0, 3, 48)).transform;
+		Obj(root, "Crate", new Vector3(0, 0.5f, 50), typeof(Rigidbody), typeof(BoxCollider), typeof(ObstaclePiece), typeof(ObstacleRigidbody));
+
+		GameObject tractor = Obj(root, "Tractor", new Vector3(0, 1, 52), typeof(Animation), typeof(BoxCollider), typeof(tk2dAnimatedSprite), typeof(ObstacleRoadVehicle));
+		tractor.tag = "RoadVehicle";
+		tractor.GetComponent<Animation>().clip = Clip("Drive", 4.0f);
+		Obj(root, "Bus", new Vector3(0, 1.5f, 55), typeof(Rigidbody), typeof(BoxCollider), typeof(ObstacleBus)).GetComponent<ObstacleBus>().m_freeWheels = new WheelDef[0];
+		Obj(root, "Rolling Bus", new Vector3(0, 1.5f, 58), typeof(Rigidbody), typeof(BoxCollider), typeof(ObstacleBusRolling)).GetComponent<ObstacleBusRolling>().m_freeWheels = new WheelDef[0];
+
+		GameObject heli = Obj(root, "Helicopter", new Vector3(0, 6, 60), typeof(Rigidbody), typeof(Animation), typeof(PlaySoundOnCollision), typeof(HelicopterHovering));
+		heli.GetComponent<Animation>().clip = Clip("Hover", 2.0f);
+		Obj(heli, "Sprite", new Vector3(0, 6, 60), typeof(BoxCollider), typeof(tk2dSprite));
+		Obj(heli, "DamagedSprite", new Vector3(0, 6, 60), typeof(BoxCollider), typeof(tk2dSprite));
+		HelicopterBlades blades = Obj(heli, "Blades", new Vector3(0, 7, 60), typeof(BoxCollider), typeof(HelicopterBlades)).GetComponent<HelicopterBlades>();
+		blades.m_debrisPrefab = Prefab("Rotor Debris", p => Obj(p, "Blade", Vector3.zero, typeof(Rigidbody), typeof(BoxCollider), typeof(HelicopterRotarDebris)));
+
+		GameObject star = Obj(root, "Star", new Vector3(0, 3, 62), typeof(BoxCollider), typeof(SpawnFX), typeof(Pickup));
+		star.GetComponent<BoxCollider>().isTrigger = true;
+		star.GetComponent<SpawnFX>().m_prefab = Prefab("Star FX", null, typeof(ParticleSystem));
+		star.GetComponent<SpawnFX>().m_sound = "";
+		GameObject attract = Obj(star, "Attract", new Vector3(0, 3, 62), typeof(CapsuleCollider), typeof(AttractTrigger));
+		attract.GetComponent<CapsuleCollider>().isTrigger = true;
+		star.GetComponent<Pickup>().m_attractTrigger = attract.GetComponent<AttractTrigger>();
 	}
 
 	// The stunt man's four stages, each made from its own prefab.

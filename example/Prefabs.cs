@@ -64,6 +64,7 @@ public static class Prefabs
 		defs[0].m_askToRate = "Farm" == name;
 		defs[1].m_freeUpgrades = new[] { "Nitro" };
 		defs[1].m_vehicleUntilCompleted = "PickupTruck";
+		defs[2].m_freeUpgrades = new[] { "VehicleParachute", "StuntManParachute" };
 		defs[2].m_upgradeToUnlockOnCompletion = new[] { "JumpSuspension", "StickierTyres", "AntiMono" };
 		defs[2].m_upgradeUnlockMessage = "MSG_UPGRADES_UNLOCKED";
 		defs[3].m_vehicleToUnlockOnCompletion = "Farm" == name ? "4WD" : "DuneBuggy";
@@ -126,7 +127,9 @@ public static class Prefabs
 
 		// Alerts, popups, the busy spinner and the language list, drawn by the Persistent GUI camera
 		AlertScreen alert = Part<AlertScreen>(root, "AlertScreen");
-		Part<AlertManager>(root, "AlertManager").m_alertScreen = alert;
+		AlertManager alerts = Part<AlertManager>(root, "AlertManager", false);
+		alerts.m_alertScreen = alert;
+		Fill(alerts, alerts.gameObject);
 		Part<PopupDisplay>(root, "PopupDisplay");
 		Part<BusyScreen>(root, "BusyScreen");
 		LanguageSelect lang = Part<LanguageSelect>(root, "LanguageSelect");
@@ -147,8 +150,9 @@ public static class Prefabs
 		root.GetComponent<EnvironmentSounds>().m_soundListener = root.GetComponent<SoundListener>();
 		GameObject sounds = Child(root, "Sounds");
 		List<UnitySoundSystem.SoundEvent> events = new List<UnitySoundSystem.SoundEvent>();
-		Sounds(events, sounds, 3, false, "Confirm", "Cancel", "Select", "Back", "Swoosh", "Purchase", "Clapper", "Timer_click", "Star", "Upgrade_confirm", "power_chord", "Sponsor_Stamp", "counter_beep_single");
-		Sounds(events, sounds, 0, true, "Crowd", "Environment", "Hawk_Desert", "Moonscape", "Atmos");
+		Sounds(events, sounds, 3, false, "Confirm", "Cancel", "Select", "Back", "Swoosh", "Purchase", "Clapper", "Timer_click", "Star", "Upgrade_confirm", "power_chord", "Sponsor_Stamp", "counter_beep_single", "Firework_bang");
+		Sounds(events, sounds, 0, true, "Crowd", "Environment", "Atmos");
+		Ambience(events, sounds, "Hawk_Desert", "Moonscape");
 		Sounds(events, sounds, 0, false, "Crowd_Cheer", "Crowd_Cheer_Delay", "Crowd_aww");
 		Sounds(events, sounds, 1, true, "Truck", "Buggy", "Road_Noise", "Metal_track_crush", "Skid");
 		Sounds(events, sounds, 1, false, "Ground Impact", "Start_Skid");
@@ -158,26 +162,30 @@ public static class Prefabs
 		// The menu screens under GUI (GameController and CreditsController reactivate them on each load)
 		GameObject gui = Child(root, "GUI", 0, 2000);
 		GuiRoot(gui, 13, 2000);
+		GameObject offScreenCam = Child(gui, "OffScreenCamera", 0, -1000);
+		offScreenCam.layer = 0;
+		offScreenCam.AddComponent<Camera>().orthographic = true;
 		QuitScreen quit = Part<QuitScreen>(gui, "QuitScreen");
-		AppPausedScreen paused = Part<AppPausedScreen>(gui, "AppPausedScreen");
+		AppPausedScreen paused = Part<AppPausedScreen>(gui, "AppPausedScreen", false);
 		paused.m_quitScreen = quit;
 		Fill(paused, paused.gameObject);
 		LoadoutScreen loadout = Part<LoadoutScreen>(gui, "LoadOutScreen", false);
 		loadout.m_quitScreen = quit;
-		loadout.m_loadoutOffScreenCameraGO = s_cam;
+		loadout.m_loadoutOffScreenCameraGO = offScreenCam;
 		loadout.m_buyUpgradeScreen = Part<BuyUpgradeScreen>(loadout.gameObject, "BuyUpgradeScreen", false);
 		loadout.m_buyUpgradeScreen.m_buyButtons = new[] { Part<FlashingButton>(loadout.m_buyUpgradeScreen.gameObject, "Buy1"), Part<FlashingButton>(loadout.m_buyUpgradeScreen.gameObject, "Buy2"), Part<FlashingButton>(loadout.m_buyUpgradeScreen.gameObject, "Buy3") };
 		loadout.m_buyUpgradeScreen.m_costTexts = Array.ConvertAll(loadout.m_buyUpgradeScreen.m_buyButtons, b => Part<TextMesh>(b.gameObject, "Cost"));
 		Fill(loadout.m_buyUpgradeScreen, loadout.m_buyUpgradeScreen.gameObject);
 		loadout.m_buyCreditsScreen = Part<BuyCreditsScreen>(loadout.gameObject, "BuyCreditsScreen", false);
 		loadout.m_buyCreditsScreen.m_buyButtons = new GUIButton[4];
-		loadout.m_buyCreditsScreen.m_costs = new TextMesh[4];
+		loadout.m_buyCreditsScreen.m_costs = new TextMesh[5];
 		for (int i = 0; i < 4; i++)
 		{
 			loadout.m_buyCreditsScreen.m_buyButtons[i] = Part<GUIButton>(loadout.m_buyCreditsScreen.gameObject, "BuyPack" + (i + 1));
 			loadout.m_buyCreditsScreen.m_costs[i] = Part<TextMesh>(loadout.m_buyCreditsScreen.m_buyButtons[i].gameObject, "Cost");
 		}
 		Fill(loadout.m_buyCreditsScreen, loadout.m_buyCreditsScreen.gameObject);
+		loadout.m_buyCreditsScreen.m_costs[4] = Part<TextMesh>(loadout.m_buyCreditsScreen.m_sponsorButton.gameObject, "Cost");
 		Fill(loadout, loadout.gameObject);
 		ObjectivesDisplay objectives = loadout.m_objectivesDisplay;
 		objectives.m_maxUpgradesTextPrefab = new[] { Item<TextMesh>("ObjectiveText"), Item<TextMesh>("ObjectiveText") };
@@ -186,11 +194,13 @@ public static class Prefabs
 		objectives.m_maxUpgradesTextWidth = new[] { 0.5f, 0.55f };
 		objectives.m_bonusText = "CURRENCY_NAME";
 		objectives.m_bonusTextLong = "OBJECTIVES_BONUS";
-		loadout.m_vehicleSelect.m_buttonSpacing = loadout.m_vehicleUpgrade.m_buttonSpacing = 0.5f;
+		loadout.m_vehicleSelect.m_buttonSpacing = loadout.m_vehicleUpgrade.m_buttonSpacing = 0.02f;
+		loadout.m_vehicleSelect.transform.localPosition = new Vector3(-3, 1.2f, 0);
+		loadout.m_vehicleUpgrade.transform.localPosition = new Vector3(2.5f, 1.2f, 0);
 
 		LevelSelectScreen select = Part<LevelSelectScreen>(gui, "LevelSelectScreen", false);
 		select.m_quitScreen = quit;
-		select.m_offScreenCameraGO = s_cam;
+		select.m_offScreenCameraGO = offScreenCam;
 		select.m_chapterButtons = new[] { Part<ChapterButton>(select.gameObject, "Chapter1"), Part<ChapterButton>(select.gameObject, "Chapter2") };
 		select.m_leaderboardsScreen = Part<LeaderboardsScreen>(select.gameObject, "LeaderboardsScreen", false);
 		select.m_leaderboardsScreen.m_leaderboardsList = Part<LeaderboardsList>(select.m_leaderboardsScreen.gameObject, "LeaderboardsList", false);
@@ -206,16 +216,28 @@ public static class Prefabs
 		select.m_leaderboardScreen = Part<LeaderboardScreen>(select.gameObject, "LeaderboardScreen", false);
 		select.m_leaderboardScreen.m_leaderboardTitleKeys = new[] { "LB_TOTAL", "LB_CHAPTER_FARM", "LB_CHAPTER_STADIUM" };
 		Fill(select.m_leaderboardScreen, select.m_leaderboardScreen.gameObject);
+		Part<TextMesh>(select.m_leaderboardScreen.m_friendsButton.gameObject, "Label");
+		Part<TextMesh>(select.m_leaderboardScreen.m_allTimeButton.gameObject, "Label");
 		select.m_leaderboardScreen.m_leaderboardList.m_leaderboardListItemPrefab = Item<LeaderboardListItem>("LeaderboardListItem");
 		Fill(select, select.gameObject);
 		select.m_achievementsScreen.m_achievementsList.m_achievementListItemPrefab = Item<AchievementListItem>("AchievementListItem");
 		select.m_levelButtons.m_levelButtonPrefab = Item<LevelButton>("LevelButton");
 		select.m_levelButtons.m_buttonSpacingX = select.m_levelButtons.m_buttonSpacing = 0.5f;
+		// The level buttons are laid out along z, so their own camera looks along -x (layer 15, found by tap).
+		GameObject side = select.m_levelButtons.m_GUICameraGO = Child(gui, "LevelButtonsCamera", 10, 0);
+		side.transform.localPosition = new Vector3(10, 0, 6);
+		side.transform.rotation = Quaternion.Euler(0, -90, 0);
+		side.layer = 15;
+		side.AddComponent<Camera>().orthographic = true;
+		side.camera.orthographicSize = 3.2f;
+		select.m_levelButtons.m_buttonPosition.localPosition = new Vector3(0, 1, 3);
 
 		OptionsScreen options = Part<OptionsScreen>(gui, "OptionsScreen", false);
 		options.m_vehicleSelect = loadout.m_vehicleSelect;
 		options.m_blackBars = Part<GUIBlackBars>(gui, "GUIBlackBars");
 		options.m_blackBars.m_bars = new[] { Child(options.m_blackBars.gameObject, "Top Bar").transform, Child(options.m_blackBars.gameObject, "Bottom Bar").transform };
+		options.m_soundToggle = Part<SoundToggle>(options.gameObject, "SoundToggle");
+		options.m_speedToggle = Part<SpeedToggle>(options.gameObject, "SpeedToggle");
 		Fill(options, options.gameObject);
 		RewardScreen reward = Part<RewardScreen>(gui, "RewardScreen", false);
 		reward.m_unhideVehicleRewards = new[] { new RewardScreen.RewardItem(), new RewardScreen.RewardItem() };
@@ -244,9 +266,32 @@ public static class Prefabs
 			source.clip = new AudioClip { name = name };
 			source.loop = loop;
 			UnitySoundSystem.SoundParam[] ps = Array.ConvertAll(loop ? new[] { "rpm", "load", "Speed", "ground contact", "Intensity", "param00" } : new string[0],
-				p => new UnitySoundSystem.SoundParam { m_paramName = p, m_maxPitchValue = 10, m_maxVolValue = 10 });
+				p => new UnitySoundSystem.SoundParam { m_paramName = p, m_maxPitchValue = s_paramMax[p], m_maxVolValue = s_paramMax[p], m_minPitch = 0.5f, m_maxPitch = 2, m_minVol = 0.25f });
 			events.Add(new UnitySoundSystem.SoundEvent { m_eventName = name, m_eventGroup = group, m_audioSources = new[] { source }, m_ignoreListenerPause = 3 == group,
 				m_randomisedSounds = new RandomisedSound[0], m_ambienceCollections = new AmbienceCollection[0], m_soundParams = ps });
+		}
+	}
+
+	// The top of each parameter's range: pitch 0.5-2 and volume 0.25-1 follow it from 0 to there.
+	static readonly Dictionary<string, float> s_paramMax = new Dictionary<string, float> { ["rpm"] = 5000, ["load"] = 1, ["Speed"] = 1, ["ground contact"] = 1, ["Intensity"] = 3, ["param00"] = 10 };
+
+	// An ambience played as a whole: a looping bed and a randomised one-shot (AmbienceCollection).
+	static void Ambience(List<UnitySoundSystem.SoundEvent> events, GameObject parent, params string[] names)
+	{
+		foreach (string name in names)
+		{
+			AmbienceCollection amb = Child(parent, "0" + name).AddComponent<AmbienceCollection>();
+			AudioSource bed = Child(amb.gameObject, "Bed").AddComponent<AudioSource>();
+			bed.clip = new AudioClip { name = name + "_bed" };
+			bed.loop = true;
+			GameObject callGO = Child(amb.gameObject, "Call");
+			callGO.AddComponent<AudioSource>();
+			RandomisedSound call = callGO.AddComponent<RandomisedSound>();
+			call.m_audioClips = new[] { new AudioClip { name = name + "_call", length = 1 } };
+			amb.m_loops = new[] { bed };
+			amb.m_randomisedSounds = new[] { call };
+			events.Add(new UnitySoundSystem.SoundEvent { m_eventName = name, m_eventGroup = 0, m_audioSources = new AudioSource[0], m_randomisedSounds = new RandomisedSound[0],
+				m_ambienceCollections = new[] { amb }, m_soundParams = new UnitySoundSystem.SoundParam[0] });
 		}
 	}
 
@@ -258,7 +303,9 @@ public static class Prefabs
 		Car car = root.GetComponent<Car>();
 		foreach (string part in new[] { "Sprite", "DamagedSprite", "Rocket", "Rocket2", "Supercharger" })
 		{
-			Child(root, part).AddComponent<MeshCollider>().sharedMesh = Box();
+			GameObject body = Child(root, part);
+			body.tag = "Player";
+			body.AddComponent<MeshCollider>().sharedMesh = Box();
 		}
 		foreach (string part in new[] { "Rocket FX Locator", "Explode FX Locator", "Nitro FX Locator", "Stunt Man Spawn", "Parachute Hinge Locator", "JumpSuspension", "SponsorLogo", "Armour" })
 		{
@@ -329,10 +376,15 @@ public static class Prefabs
 		T c = go.AddComponent<T>();
 		if (c is GUIButton)
 		{
+			// Drawn by the menu (GameScripts GUI) camera; a buy or info part sits right of its icon.
 			go.AddComponent<tk2dSprite>();
-			go.layer = s_layer;
-			Child(go, "Collider").AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.3f, 0.1f);
+			go.layer = c is LevelButton ? 15 : 13;
+			Child(go, "Collider", name.StartsWith("Buy") || name.StartsWith("Info") ? 0.45f : 0).AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.25f, 0.1f);
 			go.transform.GetChild(0).gameObject.layer = 12;
+			if (c is LevelButton lb)
+			{
+				lb.m_collider = go.transform.GetChild(0).gameObject;
+			}
 		}
 		Fill(c, go);
 		return go;

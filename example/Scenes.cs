@@ -15,6 +15,7 @@ public static class Scenes
 			EngineHost.RegisterScene(name, () => Level.Build(name));
 		}
 		FirstLevel = Prefabs.LevelNames[0];
+		OtherScenes.Register();
 	}
 
 	public static string State()
@@ -24,6 +25,7 @@ public static class Scenes
 		if (gc)
 		{
 			sb.Append("; state " + gc.GetComponent<GameController>().GetState());
+			sb.Append("; score " + GameObject.Find("Score").GetComponent<Score>().GetTotalScore());
 		}
 		if (null != SaveGame.m_singleton && null != SaveGame.m_singleton.m_saveGameData)
 		{

@@ -405,7 +405,7 @@ public class DragVehicle : MonoBehaviour
 			}
 		}
 		bool flag = IsInAir();
-		if (flag)
+		if (flag && (bool)(Object)m_gameController)
 		{
 			ApplyWind();
 		}

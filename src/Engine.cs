@@ -38,6 +38,7 @@ public class Engine : MonoBehaviour
 	private bool m_nitroActive;
 	private float m_nitroMultiplier = 1.0f;
 	private Car m_car;
+	private DragVehicle m_dragVehicle;
 	
 	private float m_nitroTimer;
 	
@@ -108,8 +109,9 @@ public class Engine : MonoBehaviour
 		
 		
 		m_car = GetComponent<Car>();
+		m_dragVehicle = GetComponent<DragVehicle>();
 		
-		if(null == m_car)
+		if(null == m_car && null == m_dragVehicle)
 		{
 			Debug.LogError("Failed to find Car!" );
 		}
@@ -527,7 +529,7 @@ public class Engine : MonoBehaviour
 		
 	private void UpdateRPM()
 	{	
-		m_rpm = m_car.GetDriveWheelRPM()*m_finalRatio*m_gears[m_gear]; 
+		m_rpm = (m_car ? m_car.GetDriveWheelRPM() : m_dragVehicle.GetDriveWheelRPM())*m_finalRatio*m_gears[m_gear]; 
 	}
 	
 	private void UpdateGear()
@@ -537,7 +539,7 @@ public class Engine : MonoBehaviour
 			ShiftDown();
 		}
 		else
-		if(m_car.AreAllDriveWheelsGrounded() && m_gears.Length-1 > m_gear && m_shiftUpRPM<=m_rpm)
+		if((m_car ? m_car.AreAllDriveWheelsGrounded() : m_dragVehicle.AreAllDriveWheelsGrounded()) && m_gears.Length-1 > m_gear && m_shiftUpRPM<=m_rpm)
 		{
 			ShiftUp();
 		}

@@ -69,6 +69,7 @@ public class ObstacleSwapToucherOnTouch : Obstacle
         m_gameObject.SetActive(true);
         m_delayTimer      = 0f;
 
+        m_original.SetActive(true);
         m_swapped.SetActive(false);
 
         if (m_originalAnimatedSprite) {

@@ -29,6 +29,13 @@ public static class TwitterManager
 	public static event Action<object> requestDidFinishEvent;
 	public static event Action<string> requestDidFailEvent;
 
-	internal static void LoginFailed(string error) => loginFailedEvent?.Invoke(error);
-	internal static void RequestFailed(string error) => requestDidFailEvent?.Invoke(error);
+	internal static void LoginFailed(string error) => Raise(loginFailedEvent, error);
+	internal static void RequestFailed(string error) => Raise(requestDidFailEvent, error);
+
+	// Handlers of objects destroyed since (an earlier run of the app, in tests) are not answered.
+	static void Raise(Action<string> handlers, string error)
+	{
+		foreach (Action<string> h in handlers?.GetInvocationList() ?? new Delegate[0])
+			if (!(h.Target is UnityEngine.Object o) || o) h(error);
+	}
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: legacy Animation with its AnimationStates, AnimationClip, AnimationCurve.
-// Keeps play state only (which states are playing, their time); nothing is animated or advanced.
+// Keeps play state only (which states are playing, their time, advanced each frame); nothing is animated.
 using System.Collections;
 using System.Collections.Generic;
 namespace UnityEngine
@@ -87,6 +87,12 @@ namespace UnityEngine
 		public void Rewind() { foreach (AnimationState s in S) s.time = 0; }
 		public void Rewind(string name) { AnimationState s = this[name]; if (s) s.time = 0; }
 		public void Sample() { }
+		// Playing states move on by the frame's time; a clip that does not repeat stops at its end.
+		internal void Advance(float dt)
+		{
+			foreach (AnimationState s in S)
+				if (s.enabled && (s.time += dt * s.speed) >= s.length && s.wrapMode != WrapMode.Loop && s.wrapMode != WrapMode.PingPong && s.wrapMode != WrapMode.ClampForever) { s.enabled = false; s.time = 0; }
+		}
 	}
 
 	public struct Keyframe

@@ -25,6 +25,8 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
+			// As when the application quits: OnDisable and OnDestroy run for the objects in play.
+			foreach (GameObject go in s_objects.ToArray()) if (go.transform.m_parent is null) Kill(go);
 			foreach (GameObject go in s_objects)
 			{
 				go.m_destroyed = true;
@@ -71,6 +73,11 @@ namespace UnityEngine
 			Hit(obj, msg, cz);
 			Hit(zone, msg, co);
 		}
+		// The wheels of a vehicle turn at rpm, resting on the ground object's collider (none: in the air).
+		public static void ReportWheels(GameObject vehicle, float rpm, GameObject ground)
+		{
+			foreach (WheelCollider w in vehicle.GetComponentsInChildren<WheelCollider>()) { w.rpm = rpm; w.m_ground = ground ? FindCollider(ground) : null; }
+		}
 		public static void ApplicationPause(bool paused)
 		{
 			foreach (MonoBehaviour mb in LiveBehaviours()) if (mb) Send(mb, "OnApplicationPause", paused);
@@ -106,6 +113,8 @@ namespace UnityEngine
 				if (co.m_done || !co.m_owner || !co.m_owner.m_go.live) co.m_done = true;
 				else if (co.Ready()) co.Run();
 			s_coroutines.RemoveAll(co => co.m_done);
+			foreach (GameObject go in s_objects.ToArray())
+				if (go.live) foreach (Component c in go.m_components.ToArray()) if (c is Animation a && a.enabled) a.Advance(Time.deltaTime);
 			Pass(all, "LateUpdate");
 			Pass(all, "OnGUI");
 			s_clicks.Clear();

@@ -44,14 +44,17 @@ namespace UnityEngine
 			=> Raycast(new Ray(origin, direction), out _, distance, layerMask);
 
 		public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers) => false;
-		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers) => new Collider[0];
+		// The colliders whose centre lies within the sphere.
+		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers)
+			=> Array.FindAll((Collider[])Object.FindObjectsOfType(typeof(Collider)), c => c.enabled && (layerMask & 1 << c.gameObject.layer) != 0 && (c.transform.position - position).magnitude <= radius);
 		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hit, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
 			hit = default;
 			return false;
 		}
+		// The sphere is swept as its centre line: what that ray crosses.
 		public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-			=> new RaycastHit[0];
+			=> RaycastAll(new Ray(origin, direction), distance, layerMask);
 	}
 
 	public class PhysicMaterial : Object
@@ -197,13 +200,16 @@ namespace UnityEngine
 		public float radius = 0.5f, suspensionDistance = 0.1f, brakeTorque, motorTorque;
 		public JointSpring suspensionSpring;
 		public WheelFrictionCurve forwardFriction = new WheelFrictionCurve { stiffness = 1 };
-		// Nothing turns the wheel and it touches no ground: there is no simulation.
-		public float rpm => 0;
-		public bool isGrounded => false;
+		// No simulation: how fast the wheel turns and what ground it rests on are what the host
+		// reports (EngineHost.ReportWheels); untouched, it turns at 0 and touches nothing.
+		public float rpm { get; internal set; }
+		internal Collider m_ground;
+		public bool isGrounded => m_ground;
 		public bool GetGroundHit(out WheelHit hit)
 		{
-			hit = default;
-			return false;
+			hit = new WheelHit { collider = m_ground, point = transform.position - transform.up * radius, normal = Vector3.up,
+				forwardDir = transform.forward, sidewaysDir = transform.right };
+			return isGrounded;
 		}
 	}
 }

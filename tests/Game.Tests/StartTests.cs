@@ -2,6 +2,9 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
+// The engine stand-in is one world of static state, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 // Job 1: the first level loads through the start, the singletons come up, the save is read and the
 // level goes through the director's speech and the intro cameras to ramp placement.
 public class StartTests

@@ -1,0 +1,149 @@
+using UnityEngine;
+using Xunit;
+
+// Jobs 8, 9, 10 and 17: the loadout, level select and options screens reached by the pause button,
+// the alerts, popups and the app-paused overlay, all driven by the example's tap and key commands.
+[Collection("Engine")]
+public class MenuTests
+{
+	static GameController Paused()
+	{
+		GameController gc = StartTests.StartFirstLevel();
+		foreach (string line in new[] { "frames 5", "tap Next", "frames 310", "tap Pause", "frames 30" })
+		{
+			Program.Run(line);
+		}
+		return gc;
+	}
+
+	static bool Shown(string name)
+	{
+		return null != GameObject.Find(name);
+	}
+
+	static string Text(string name)
+	{
+		return GameObject.Find(name).GetComponent<TextMesh>().text;
+	}
+
+	static SaveGameData Save => SaveGame.m_singleton.m_saveGameData;
+
+	// Job 8: a credits pack goes to the billing stand-in, which answers unpaid: the game's failure
+	// alert shows and no credits are given; a vehicle dearer than the credits opens the credits shop.
+	[Fact]
+	public void LoadoutRefusesUnpaidAndUnaffordablePurchases()
+	{
+		Paused();
+		Assert.True(Shown("LoadOutScreen"));
+		Program.Run("tap BuyCreditsButton");
+		Program.Run("tap BuyPack1");
+		Program.Run("frames 10");
+		Assert.Equal(Language.Get("BUY_FAIL"), Text("AlertScreen/MessageText"));
+		Program.Run("tap AlertScreen/MiddleButton");
+		Program.Run("frames 3");
+		Assert.False(Shown("AlertScreen/MessageText"));
+		Assert.Equal(1000, Save.GetCredits());
+
+		Program.Run("tap BuyCreditsScreen/CancelButton");
+		Program.Run("tap 4WDIcon(Clone)");
+		Program.Run("frames 3");
+		Program.Run("tap BuyVehicleScreen/BuyButton");
+		Program.Run("frames 3");
+		Assert.True(Shown("BuyCreditsScreen"));
+		Assert.False(Save.IsVehicleOwned("4WD"));
+		Assert.Equal(1000, Save.GetCredits());
+	}
+
+	// Job 9: Back from the loadout opens level select; a locked level takes no tap, an unlocked one loads
+	// (the loading screen marks it played).
+	[Fact]
+	public void LevelSelectLoadsOnlyUnlockedLevels()
+	{
+		Paused();
+		Program.Run("tap BackButton");
+		Program.Run("frames 10");
+		Assert.True(Shown("LevelSelectScreen"));
+		Program.Run("tap LevelButton(Clone)#2");
+		Program.Run("frames 5");
+		Assert.True(Shown("LevelSelectScreen"));
+		Assert.Equal(SaveGameData.LevelStatus.Locked, Save.GetLevelStatus(Prefabs.LevelNames[1]));
+		Program.Run("tap LevelButton(Clone)#1");
+		Program.Run("frames 30");
+		Assert.False(Shown("LevelSelectScreen"));
+		Assert.Equal(SaveGameData.LevelStatus.Played, Save.GetLevelStatus(Prefabs.LevelNames[0]));
+	}
+
+	// Job 10: the sound toggle mutes the sound system; rate-us pays its reward once only.
+	[Fact]
+	public void OptionsMuteAndRewardRateUsOnce()
+	{
+		Paused();
+		Program.Run("tap OptionsButton");
+		Program.Run("frames 10");
+		bool muted = SoundSystem.m_singleton.GetMute();
+		Program.Run("tap SoundToggle");
+		Program.Run("frames 30");
+		Assert.NotEqual(muted, SoundSystem.m_singleton.GetMute());
+
+		Program.Run("tap RateUsButton");
+		Program.Run("frames 30");
+		for (int i = 0; i < 3; i++)
+		{
+			Program.Run("key Space");
+			Program.Run("frames 30");
+		}
+		Assert.Equal(3500, Save.GetCredits());
+		Program.Run("tap RateUsButton");
+		Program.Run("frames 30");
+		Assert.Equal(3500, Save.GetCredits());
+	}
+
+	// Job 17: the host pausing the app during the director's speech shows the overlay; Resume hides it.
+	[Fact]
+	public void AppPauseShowsTheOverlayUntilResumed()
+	{
+		StartTests.StartFirstLevel();
+		Program.Run("frames 5");
+		Program.Run("pause on");
+		Assert.True(Shown("AppPausedScreen"));
+		Assert.Equal(0.0f, Time.timeScale);
+		Program.Run("tap ResumeButton");
+		Program.Run("frames 3");
+		Assert.False(Shown("AppPausedScreen"));
+		Assert.True(Shown("DirectorSpeechBubble"));
+	}
+
+	// Alerts stack: a new alert covers the shown one, which comes back once the new one is dismissed.
+	[Fact]
+	public void AlertsCoverAndUncoverInOrder()
+	{
+		StartTests.StartFirstLevel();
+		string pressed = null;
+		AlertManager.m_singleton.Add("A", "first", new[] { "OK" }, new System.Action[] { () => pressed = "first" }, null);
+		AlertManager.m_singleton.Add("B", "second", new[] { "OK" }, new System.Action[] { () => pressed = "second" }, null);
+		Program.Run("frames 2");
+		Assert.Equal("second", Text("AlertScreen/MessageText"));
+		Program.Run("tap AlertScreen/MiddleButton");
+		Program.Run("frames 3");
+		Assert.Equal("second", pressed);
+		Assert.Equal("first", Text("AlertScreen/MessageText"));
+		Program.Run("tap AlertScreen/MiddleButton");
+		Program.Run("frames 3");
+		Assert.Equal("first", pressed);
+		Assert.False(AlertScreen.m_singleton.IsActive());
+	}
+
+	// Popups queue: each shows for its time, then the next.
+	[Fact]
+	public void PopupsShowOneAfterAnother()
+	{
+		StartTests.StartFirstLevel();
+		PopupManager popups = AchievementManager.m_singleton.m_popupManager;
+		popups.Add("T1", "one", 0.5f);
+		popups.Add("T2", "two", 0.5f);
+		Program.Run("frames 2");
+		Assert.Equal("one", PopupDisplay.m_singleton.m_message.text);
+		Program.Run("frames 40");
+		Assert.Equal("two", PopupDisplay.m_singleton.m_message.text);
+	}
+}

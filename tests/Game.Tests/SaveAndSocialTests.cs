@@ -1,0 +1,299 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// Jobs 11-15: save and reload, leaderboards, achievements, sharing, ads and analytics; then the rules
+// they rest on: every older save format upgrades, checksum and device checks, rank and count parsing.
+[Collection("Engine")]
+public class SaveAndSocialTests : IDisposable
+{
+	readonly List<string> m_log = new List<string>();
+	string m_data;
+
+	public SaveAndSocialTests() { EngineHost.Log = m_log.Add; }
+
+	public void Dispose() { FacebookSDK.TestSignedIn = null; ChartBoostAndroid.TestAdAvailable = false; EngineHost.Log = Console.WriteLine; }
+
+	GameController Start(string level = null, string data = null)
+	{
+		m_data = data ?? Path.Combine(Path.GetTempPath(), "stunt-game-tests", Path.GetRandomFileName());
+		Program.Start(m_data, level);
+		Program.Run("frames 10");
+		return GameObject.Find("Game Controller").GetComponent<GameController>();
+	}
+
+	static SaveGameData Save => SaveGame.m_singleton.m_saveGameData;
+	string SaveFile => Path.Combine(m_data, "SaveGames", "savegame.sav");
+	static string AlertText => AlertScreen.m_singleton.IsActive() ? AlertScreen.m_singleton.m_messageText.text : "";
+	bool Logged(string text) => m_log.Any(l => l.Contains(text));
+
+	// Completes the running level with this score through the win path's own call.
+	static void Win(GameController gc, int score)
+	{
+		LoadingScreen.LevelCompletion completion;
+		bool newHigh;
+		int high, next;
+		string bonus;
+		LoadingScreen.m_singleton.CompletedLevel(score, 1, 1, 5f, "PickupTruck", gc.GetComponent<VehicleUpgrades>(), false, false, Vector3.zero,
+			out completion, out newHigh, out high, out next, out bonus);
+	}
+
+	[Fact]
+	public void Job11_ProgressIsSavedAndReadBackOnTheNextStart()
+	{
+		GameController gc = Start();
+		Win(gc, 1500);
+		Save.StoreMPH(false);
+		SaveGame.m_singleton.TriggerSave(false, Application.loadedLevelName);
+		Program.Run("frames 10");
+		int credits = Save.GetCredits();
+
+		Start(null, m_data);
+		Assert.Equal(1500, Save.GetLevelHighscore(Scenes.FirstLevel));
+		Assert.Equal(SaveGameData.LevelStatus.Unlocked, Save.GetLevelStatus(Prefabs.LevelNames[1]));
+		Assert.Equal(credits, Save.GetCredits());
+		Assert.False(Save.GetMPH());
+	}
+
+	[Fact]
+	public void Job12_AFinishedLevelPostsItsScoreAndTheBoardsShowRanksAndScores()
+	{
+		FacebookSDK.TestSignedIn = new[] { "fb-1", "Player One", "fb-2" };
+		GameController gc = Start("FarmLevel3");
+		Program.Run("tap " + AlertScreen.m_singleton.m_leftButton.name);   // the Facebook-permission alert: yes
+		Assert.True(Save.GetAllowedFBScores());
+		Win(gc, 900);
+		Program.Run("frames 20");
+
+		LevelSelectScreen select = OpenLevelSelect(gc, "LeaderboardsButton");   // allowed scores: straight to the first board
+		string[] rows = select.m_leaderboardScreen.GetComponentsInChildren<LeaderboardListItem>().Select(i => i.m_name.text + " " + i.m_points.text).ToArray();
+		Assert.Contains(rows, r => r.Contains("Player One") && r.Contains("900"));
+		Program.Run("tap LeaderboardsButton");
+		Program.Run("frames 10");
+		Assert.Contains("#1 " + Language.Get("LB_OF") + " 1", select.m_leaderboardsScreen.GetComponentsInChildren<TextMesh>().Select(t => t.text));
+	}
+
+	[Fact]
+	public void Job13_AchievementsReachTheSaveAndTheScreenShowsHiddenOnesOnlyOnceEarned()
+	{
+		GameController gc = Start();
+		SocialManager.m_singleton.AddProgress("grp.TrickExplode", 50f, "PickupTruck");
+		SocialManager.m_singleton.ReportCompleted("grp.TrickUpsideDown", "PickupTruck");
+		Program.Run("frames 5");
+		Assert.True(Save.HaveAchievement("grp.TrickUpsideDown"));
+		Assert.False(Save.HaveAchievement("grp.TrickExplode"));
+		Assert.True(Logged("Achievement"));
+
+		LevelSelectScreen select = OpenLevelSelect(gc, "AchievementsButton");
+		string[] shown = select.m_achievementsScreen.GetComponentsInChildren<AchievementListItem>().Select(i => i.name).ToArray();
+		int all = AchievementManager.m_singleton.m_achievements.Length;
+		Assert.Equal(all - 1, shown.Length);
+		SocialManager.m_singleton.ReportCompleted("grp.DoneItAll", "PickupTruck");
+		Program.Run("frames 5");
+		select.m_achievementsScreen.Show();
+		Program.Run("frames 5");
+		Assert.Equal(all, select.m_achievementsScreen.GetComponentsInChildren<AchievementListItem>().Length);
+	}
+
+	[Fact]
+	public void Job14_TheWinScreenSharesByEmailTweetAndFacebook()
+	{
+		GameController gc = Start();
+		WinScreen win = Field<WinScreen>(gc, "m_winScreen");
+		win.gameObject.SetActive(true);
+		win.Show(true, 100, LoadingScreen.LevelCompletion.Bronze, 200);
+		Program.Run("frames 60");
+		Program.Run("key Space");   // skips the tally
+		Program.Run("frames 60");
+		Program.Run("tap Email");
+		Assert.True(Logged("DeviceUI.ShowEmailComposer"));
+		Program.Run("tap Twitter");
+		Program.Run("frames 5");
+		Assert.Equal(Language.Get("WIN_TWEET_LOGIN_FAIL"), AlertText);
+		DismissAlerts();
+		FacebookSDK.TestSignedIn = new[] { "fb-1", "Player One", "" };
+		Program.Run("tap Facebook");
+		Program.Run("frames 5");
+		Assert.True(Logged("FacebookSDK.Post " + Language.Get("WIN_FBPOST_TITLE") + ": " + Language.Get("WIN_FBPOST")));
+	}
+
+	[Fact]
+	public void Job15_AdsAreCachedAfterAWinWithoutPurchasesAndEventsReachFlurryAndTestFlight()
+	{
+		GameController gc = Start();
+		Win(gc, 700);
+		Assert.True(Logged("TestFlight checkpoint:") && Logged("FlurryAnalytics.StartSession") && Logged("FlurryAnalytics.LogEvent LevelCompleted"));
+		ChartBoostAndroid.TestAdAvailable = true;
+		Save.AddGameTime(20 * 60);
+		Chartboost.m_singleton.CacheAd();
+		Chartboost.m_singleton.ShowAd();
+		Assert.True(Logged("ChartBoostAndroid.showInterstitial: shown"));
+		Assert.Equal(1, Save.GetInterstitialAdCount());
+		Assert.True(Logged("FlurryAnalytics.LogEvent ViewInterstitialAd"));
+	}
+
+	// Each older version's own writer makes the file; the current reader upgrades it on the next start.
+	[Theory]
+	[InlineData(typeof(SaveGame_0_0_14139))]
+	[InlineData(typeof(SaveGame_0_0_14443))]
+	[InlineData(typeof(SaveGame_1_1_15313))]
+	[InlineData(typeof(SaveGame_1_1_15474))]
+	[InlineData(typeof(SaveGame_1_1_15589))]
+	[InlineData(typeof(SaveGame_1_2_15770))]
+	[InlineData(typeof(SaveGame_1_2_15834))]
+	[InlineData(typeof(SaveGame_1_2_15914))]
+	[InlineData(null)]
+	public void OlderSaveFormatsAreUpgraded(Type version)
+	{
+		Start();
+		File.WriteAllBytes(SaveFile, null == version ? Old13856() : OldSave(version));
+		Start(null, m_data);
+		Assert.Equal(5000, Save.GetCredits());
+		Assert.Equal(null == version ? -1 : 1234, Save.GetLevelHighscore(Scenes.FirstLevel));   // 0.0.14139 drops older high scores
+		Assert.Equal(SaveGameData.LevelStatus.Unlocked, Save.GetLevelStatus(Prefabs.LevelNames[1]));
+		Assert.Equal(new[] { 1, 2, 16345 }, ReadHeader(SaveFile));
+	}
+
+	[Fact]
+	public void DamagedTamperedOrOtherDeviceSavesAreRefusedAndNewerOnesAreKept()
+	{
+		Start();
+		EngineHost.DeviceId = "another-device";
+		SaveGame.m_singleton.Load();
+		Program.Run("frames 5");
+		Assert.True(Logged("Different device ID"));
+		Assert.Equal(Language.Get("LOADING_ERROR"), AlertText);
+
+		byte[] tampered = File.ReadAllBytes(SaveFile);
+		tampered[Array.LastIndexOf(tampered, (byte)0xE8)] = 0xE9;   // 1000 credits made 1001
+		File.WriteAllBytes(SaveFile, tampered);
+		Start(null, m_data);
+		Assert.True(Logged("Invalid hash string"));
+		Assert.Equal(Language.Get("LOADING_ERROR"), AlertText);
+		Assert.Equal(1000, Save.GetCredits());
+
+		byte[] newer = new byte[] { 1, 0, 0, 0, 3, 0, 0, 0, 1, 0, 0, 0, 9, 9 };
+		File.WriteAllBytes(SaveFile, newer);
+		Start(null, m_data);
+		Assert.True(Logged("Newer save game version found!"));
+		Assert.Contains(Language.Get("SAVE_NEWERVERSION"), DismissAlerts());
+		Assert.Equal(newer, File.ReadAllBytes(SaveFile));
+	}
+
+	[Fact]
+	public void RanksAndCountsAreParsedFromTheServersAnswers()
+	{
+		FacebookSDK.TestSignedIn = new[] { "fb-1", "Me", "" };
+		Start();
+		Save.SetAllowedFBScores();
+		LeaderboardServer server = LeaderboardServer.Register();
+		foreach (string[] p in new[] { new[] { "a", "500" }, new[] { "b", "100" } })
+		{
+			WWWForm f = new WWWForm();
+			foreach (string[] kv in new[] { new[] { "api_key", "k" }, new[] { "game_id", "g" }, new[] { "username", p[0] }, new[] { "first_name", p[0] }, new[] { "score", p[1] }, new[] { "difficulty", "0" } })
+				f.AddField(kv[0], kv[1]);
+			server.Handle("https://www.scoreoid.com/api/createPlayer", f);
+		}
+		Scoreoid.m_singleton.ReportScore("grp.Total", 300);
+		Program.Run("frames 20");
+		int[] got = null;
+		Scoreoid.m_singleton.GetLeaderboardRank(0, (id, rank, count) => got = new[] { id, rank, count });
+		Program.Run("frames 5");
+		Assert.Equal(new[] { 0, 2, 3 }, got);
+		Scoreoid.m_singleton.GetLeaderboardRank(1, (id, rank, count) => got = new[] { id, rank, count });
+		Program.Run("frames 5");
+		Assert.Equal(new[] { 1, -1, -1 }, got);
+	}
+
+	// Closes every queued alert (the cancel button where there is one) and returns their texts.
+	static List<string> DismissAlerts()
+	{
+		List<string> texts = new List<string>();
+		for (int i = 0; i < 10 && AlertScreen.m_singleton.IsActive(); i++)
+		{
+			texts.Add(AlertText);
+			GUIButton b = AlertScreen.m_singleton.m_rightButton.gameObject.activeSelf ? AlertScreen.m_singleton.m_rightButton : AlertScreen.m_singleton.m_middleButton;
+			Program.Run("tap " + b.name);
+			Program.Run("frames 2");
+		}
+		return texts;
+	}
+
+	static LevelSelectScreen OpenLevelSelect(GameController gc, string button)
+	{
+		LevelSelectScreen select = Field<LevelSelectScreen>(gc, "m_levelSelectScreen");
+		select.Show(true, false, false, Scenes.FirstLevel);
+		Program.Run("frames 5");
+		Program.Run("tap " + button);
+		Program.Run("frames 10");
+		return select;
+	}
+
+	static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
+
+	static int[] ReadHeader(string file)
+	{
+		using BinaryReader r = new BinaryReader(File.OpenRead(file));
+		return new[] { r.ReadInt32(), r.ReadInt32(), r.ReadInt32() };
+	}
+
+	// An old version's save made by its own class: FarmLevel1 scored 1234, FarmLevel2 unlocked, 5000 credits.
+	static byte[] OldSave(Type t)
+	{
+		object save = Activator.CreateInstance(t);
+		Set(save, "m_levels", Items(t, "LevelDef", Prefabs.LevelNames.Select((n, i) => new object[] { "m_levelName", n, "m_levelStatus", i < 2 ? 2 : 1, "m_highscore", 0 == i ? 1234 : -1 })));
+		Set(save, "m_vehicles", Items(t, "VehicleDef", new[] { new object[] { "m_vehicleName", "PickupTruck", "m_purchaseStatus", 2 } }));
+		Set(save, "m_upgrades", Items(t, "UpgradeDef", new[] { new object[] { "m_upgradeName", "Nitro", "m_purchaseStatus", 1 } }));
+		Set(save, "m_achievements", Items(t, "Achievement", new[] { new object[] { "m_id", "grp.FarmLevel1" } }));
+		Set(save, "m_leaderboards", Items(t, "Leaderboard", new[] { new object[] { "m_id", "grp.Total" } }));
+		Set(save, "m_totalCredits", 5000);
+		Set(save, "m_lastLevelLoaded", Scenes.FirstLevel);
+		MemoryStream stream = new MemoryStream();
+		t.GetMethod("Save").Invoke(save, new object[] { new BinaryWriter(stream) });
+		return stream.ToArray();
+	}
+
+	// 0.0.13856 has a reader but no writer in src: its bytes are laid out in the order its Load reads them.
+	static byte[] Old13856()
+	{
+		MemoryStream stream = new MemoryStream();
+		BinaryWriter w = new BinaryWriter(stream);
+		w.Write(0); w.Write(0); w.Write(13856);
+		w.Write(Prefabs.LevelNames.Length);
+		for (int i = 0; i < Prefabs.LevelNames.Length; i++)
+		{
+			w.Write(Prefabs.LevelNames[i]); w.Write(i < 2 ? 2 : 1); w.Write(0 == i ? 1234 : 0);
+		}
+		w.Write(1); w.Write("PickupTruck"); w.Write(2); w.Write(0);
+		w.Write(1); w.Write("Nitro"); w.Write(1);
+		w.Write(5000); w.Write(Scenes.FirstLevel); w.Write("PickupTruck");
+		return stream.ToArray();
+	}
+
+	static Array Items(Type t, string nested, IEnumerable<object[]> values)
+	{
+		Type item = t.GetNestedType(nested);
+		if (null == item)
+		{
+			return null;
+		}
+		object[] all = values.Select(v => { object o = Activator.CreateInstance(item); for (int i = 0; i < v.Length; i += 2) Set(o, (string)v[i], v[i + 1]); return o; }).ToArray();
+		Array array = Array.CreateInstance(item, all.Length);
+		Array.Copy(all, array, all.Length);
+		return array;
+	}
+
+	static void Set(object o, string name, object value)
+	{
+		FieldInfo f = o.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+		if (null != f && null != value)
+		{
+			f.SetValue(o, f.FieldType.IsEnum ? Enum.ToObject(f.FieldType, value) : value);
+		}
+	}
+}

@@ -1,0 +1,212 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Jobs 2-7 through the example's commands: place ramps and go, drive, win, fail, obstacles, the
+// tutorial and cutscene levels; then the rules they rest on: score categories, trophies, unlocks.
+[Collection("Engine")]
+public class TakeTests
+{
+	const string Car = "PickupTruck(Clone)", Body = "PickupTruck(Clone)/Sprite";
+
+	static void Run(params string[] lines)
+	{
+		foreach (string line in lines)
+		{
+			Program.Run(line);
+		}
+	}
+
+	static T Get<T>(string name) where T : Component => GameObject.Find(name).GetComponent<T>();
+
+	// The first level to ramp placement, the ramp dragged up out of the zone's middle and its back end down to the ground, Go.
+	static GameController Go(string level = null)
+	{
+		Program.Start(Path.Combine(Path.GetTempPath(), "stunt-game-tests", Path.GetRandomFileName()), level);
+		GameController gc = Get<GameController>("Game Controller");
+		Run("frames 5", "tap Next", "frames 310", "wheels " + Car + " 0 Ground", "drag \"Ramp Zone\" 747 347", "drag \"Control Point 2\" 213 160", "tap Go", "frames 60");
+		return gc;
+	}
+
+	[Fact]
+	public void DraggedRampSnapsToTheGroundAndGoStartsTheTake()
+	{
+		GameController gc = Go();
+		Assert.Equal("Running", gc.GetState());
+		Transform ramp = GameObject.Find("Ramp(Clone)").transform;
+		Vector3 low = ramp.position - ramp.forward * ramp.localScale.z * 0.5f, high = ramp.position + ramp.forward * ramp.localScale.z * 0.5f;
+		Assert.True(ramp.collider.enabled);
+		Assert.Equal(-0.1f, Mathf.Min(low.y, high.y), 2);
+		Assert.Equal(20.0f, Mathf.Min(low.z, high.z), 0);
+		Assert.Equal(3.5f, Mathf.Max(low.y, high.y), 0);
+		Assert.Null(GameObject.Find("Control Point 1"));
+		Assert.Equal("Running Camera", CameraController.m_sSingleton.GetCamera().name);
+	}
+
+	[Fact]
+	public void ControlsAndTouchesScore()
+	{
+		GameController gc = Go("FarmLevel2");
+		Score score = Get<Score>("Score");
+		Run("move " + Car + " 0 10 30", "wheels " + Car + " 0", "velocity " + Car + " 0 0 0", "hold Accelerator 170");
+		Assert.Equal(500, score.GetScore(Score.ScoreType.BackFlip));
+		float fuel = gc.GetCar().GetRocketTimeLeft();
+		Run("hold Boost 10", "trigger " + Body + " Star", "collide " + Body + " Crate 10", "collide Crate Helicopter/Sprite 10");
+		Assert.True(gc.GetCar().GetRocketTimeLeft() < fuel);
+		Assert.True(gc.GetFinishTimer() < 20.0f);
+		Assert.Equal(100, score.GetScore(Score.ScoreType.Pickup));
+		Assert.Equal(100, score.GetScore(Score.ScoreType.Collision));
+		Assert.Equal(1000, score.GetScore(Score.ScoreType.Helicopter));
+		Run("tap \"Vehicle Parachute\"");
+		Assert.True(gc.GetCar().HasParachuteBeenActive());
+		Run("tap Eject", "frames 2", "tap \"Stunt Man Parachute\"");
+		StuntManSpawner spawner = Get<StuntManSpawner>("StuntManSpawner");
+		Assert.True(gc.IsEjected());
+		Assert.True(spawner.IsParachuteSpawned());
+	}
+
+	[Fact]
+	public void RestingInTheLandingZoneWinsTalliesBanksAndUnlocks()
+	{
+		GameController gc = Go();
+		Run("move " + Car + " 0 1 70", "velocity " + Car + " 0 0 0", "trigger " + Body + " \"Landing Zone\"", "frames 20");
+		Assert.Equal("Won", gc.GetState());
+		Score score = Get<Score>("Score");
+		int total = score.GetTotalScore();
+		Assert.InRange(total - (2000 + 1000 + 500 + LoadingScreen.m_singleton.GetLevelBonus() + Mathf.RoundToInt(100 * gc.GetFinishTimer())), -100, 100);
+		SaveGameData save = SaveGame.m_singleton.m_saveGameData;
+		Assert.Equal(1000 + total, save.GetCredits());
+		Assert.Equal(total, save.GetLevelHighscore(Scenes.FirstLevel));
+		Assert.Equal(SaveGameData.LevelStatus.Unlocked, save.GetLevelStatus(Prefabs.TutorialLevel));
+
+		WinScreen win = Get<WinScreen>("WinScreen");
+		Run("frames 1000");
+		Assert.StartsWith(total + " ", win.m_totalScore.text);
+		Assert.True(win.m_trophies[2].activeSelf);
+		Run("tap Play", "frames 60");
+		Assert.Equal("WaitingForNextLevelSelect", gc.GetState());
+		Assert.True(GameObject.Find("LevelSelectScreen"));
+	}
+
+	[Fact]
+	public void EachFailShowsItsReasonRestartRestoresTheTakeAndBailoutOpensTheUpgrade()
+	{
+		GameController gc = Go();
+		FailScreen fail = Utils.FindChild(GameObject.Find("Level"), "FailScreen").GetComponent<FailScreen>();
+		Score score = Get<Score>("Score");
+		var takes = new (FailScreen.FailReason reason, string[] lines)[] {
+			(FailScreen.FailReason.FailTrigger, new[] { "trigger " + Body + " \"Fail Zone\"" }),
+			(FailScreen.FailReason.VehicleDestroyed, new[] { "collide " + Body + " Tractor 10" }),
+			(FailScreen.FailReason.HitHead, new[] { "move " + Car + " 0 0 55", "frames 2" }),
+			(FailScreen.FailReason.TimeOut, new[] { "hold Accelerator 2", "frames 1000" }),
+			(FailScreen.FailReason.StoppedOutOfFlags, new[] { "tap Eject", "velocity StuntManEject(Clone) 0 0 0", "frames 30" }) };
+		foreach (var take in takes)
+		{
+			Run("trigger " + Body + " Star");
+			Run(take.lines);
+			Run("frames 110");
+			Assert.Equal("Failed", gc.GetState());
+			Assert.Equal(Language.Get(fail.m_reasonKeys[(int)take.reason]), fail.m_reasonText.text);
+			Run("tap Retry", "frames 60");
+			Assert.Equal("WaitingForTouch", gc.GetState());
+			Assert.Equal(0, score.GetTotalScore());
+			Assert.Equal(new Vector3(0, 0.6f, 0), GameObject.Find(Car).transform.position);
+			Assert.True(GameObject.Find("Ramp(Clone)") && GameObject.Find("Star"));
+			Run("wheels " + Car + " 0 Ground", "tap Go", "frames 60");
+			Assert.Equal("Running", gc.GetState());
+		}
+		Run("trigger " + Body + " \"Fail Zone\"", "frames 5", "tap Bailout", "frames 60");
+		Assert.True(GameObject.Find("BuyIAPUpgradeScreen"));
+	}
+
+	[Fact]
+	public void ObstaclesReactToTouchesAndAreRestoredOnRestart()
+	{
+		GameController gc = Go();
+		Vector3 busPos = GameObject.Find("Bus").transform.position;
+		Run("trigger " + Body + " \"Fence Trigger\"", "trigger Scarecrow \"Scarecrow Trigger\"", "trigger " + Body + " \"Hay Trigger\"",
+			"collide Crate Helicopter/Sprite 10", "collide Crate \"Gas Tank\" 10", "move Bus 0 1.5 57", "velocity Bus 0 0 5", "frames 20");
+		Assert.True(GameObject.Find("Broken Fence") && GameObject.Find("Fallen Scarecrow") && GameObject.Find("Hay Bale(Clone)"));
+		Assert.Null(GameObject.Find("Fence"));
+		Assert.True(Get<HelicopterHovering>("Helicopter").IsBroken());
+		Assert.False(GameObject.Find("Gas Tank").renderer.enabled);
+		Run("move " + Car + " 0 0.6 40", "trigger " + Body + " \"Exploding Barrel\"", "frames 110");
+		Assert.Null(GameObject.Find("Exploding Barrel"));
+		Assert.Null(gc.GetCar());
+		Assert.Equal("Failed", gc.GetState());
+
+		Run("tap Retry", "frames 5");
+		Assert.True(GameObject.Find("Fence") && GameObject.Find("Scarecrow") && GameObject.Find("Exploding Barrel"));
+		Assert.Null(GameObject.Find("Broken Fence") ?? GameObject.Find("Hay Bale(Clone)") ?? GameObject.Find("Fallen Scarecrow"));
+		Assert.False(Get<HelicopterHovering>("Helicopter").IsBroken());
+		Assert.Equal(busPos, GameObject.Find("Bus").transform.position);
+		Assert.Equal(Vector3.zero, GameObject.Find("Bus").rigidbody.velocity);
+	}
+
+	[Fact]
+	public void TutorialStepsAndTheCutsceneMoveOn()
+	{
+		Program.Start(Path.Combine(Path.GetTempPath(), "stunt-game-tests", Path.GetRandomFileName()), Prefabs.TutorialLevel);
+		GameController gc = GameObject.Find("Game Controller").GetComponent<GameController>();
+		Run("frames 5", "tap Next", "frames 310", "move " + Car + " 0 10 20", "hold Accelerator 130");
+		Assert.True(GameObject.Find("TUTORIAL_FRONTFLIP/Bubble") || GameObject.Find("TUTORIAL_FRONTFLIP"));
+		Run("hold Brake 400", "velocity " + Car + " 0 0 0", "frames 10", "tap Next", "frames 5");
+		Assert.Equal("Running", gc.GetState());
+		Assert.Equal(1000, Get<Score>("Score").GetTotalScore());
+
+		Program.Start(Path.Combine(Path.GetTempPath(), "stunt-game-tests", Path.GetRandomFileName()), Prefabs.CutsceneLevel);
+		Run("frames 905");
+		Assert.Equal("FarmLevel4", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void ScoreCategoriesAddUpAndBonusNeedsTheObjectives()
+	{
+		Go();
+		Score score = Get<Score>("Score");
+		Vector3 zone = GameObject.Find("Landing Zone").transform.position;
+		score.Stopped(zone + new Vector3(0, 0, 2.5f), zone, 10, 3.4f, false, true);
+		Assert.Equal(new[] { 1000, 340, 1000, 500, LoadingScreen.m_singleton.GetLevelBonus() }, new[] { score.GetScore(Score.ScoreType.Target),
+			score.GetScore(Score.ScoreType.TimeLeft), score.GetScore(Score.ScoreType.NoDamage), score.GetScore(Score.ScoreType.Upright), score.GetScore(Score.ScoreType.Bonus) });
+		Assert.Equal(2840 + LoadingScreen.m_singleton.GetLevelBonus(), score.GetTotalScore());
+		score.ResetScore();
+		score.Stopped(zone + new Vector3(0, 0, 6), zone, 10, -1, true, false);
+		Assert.Equal(0, score.GetTotalScore());
+	}
+
+	[Fact]
+	public void TrophiesFollowTheLevelsThresholds()
+	{
+		LevelDefinition level = new GameObject("Level").AddComponent<LevelDefinition>();
+		level.m_scoreForTrophies = new[] { 500, 1000, 1500 };
+		Assert.Equal(new[] { LoadingScreen.LevelCompletion.Unlocked, LoadingScreen.LevelCompletion.Bronze, LoadingScreen.LevelCompletion.Bronze,
+			LoadingScreen.LevelCompletion.Silver, LoadingScreen.LevelCompletion.Gold, LoadingScreen.LevelCompletion.Gold },
+			System.Array.ConvertAll(new[] { 499, 500, 999, 1000, 1500, 9000 }, level.GetTrophyForScore));
+	}
+
+	[Fact]
+	public void CompletingALevelUnlocksWhatItsDefinitionNamesAndGoldEverywhereUnlocksTheBonusLevel()
+	{
+		StartTests.StartFirstLevel();
+		SaveGameData save = SaveGame.m_singleton.m_saveGameData;
+		VehicleUpgrades upgrades = GameObject.Find("Game Controller").GetComponent<VehicleUpgrades>();
+		LoadingScreen.LevelCompletion completion;
+		bool high;
+		int best, next;
+		string bonus = null;
+		foreach (string level in new[] { "FarmLevel1", Prefabs.TutorialLevel, "FarmLevel2", "FarmLevel3", Prefabs.CutsceneLevel, "FarmLevel4", "FarmLevel5", "FarmLevel6" })
+		{
+			Assert.Equal(string.Empty, bonus ?? string.Empty);
+			Application.LoadLevel(level);
+			LoadingScreen.m_singleton.CompletedLevel("FarmLevel2" == level ? 1200 : 5000, 1, 1, 5, "PickupTruck", upgrades, false, false, Vector3.zero, out completion, out high, out best, out next, out bonus);
+		}
+		Assert.Equal(SaveGameData.PurchaseStatus.Unlocked, save.GetVehiclePurchaseStatus("4WD"));
+		Assert.Equal(10, save.GetUpgradeCount("StickierTyres"));
+		Assert.Equal(string.Empty, bonus);
+		Assert.Equal(SaveGameData.LevelStatus.Hidden, save.GetLevelStatus("FarmLevelBonus"));
+		Application.LoadLevel("FarmLevel2");
+		LoadingScreen.m_singleton.CompletedLevel(5000, 1, 1, 5, "PickupTruck", upgrades, false, false, Vector3.zero, out completion, out high, out best, out next, out bonus);
+		Assert.Equal("FarmLevelBonus", bonus);
+		Assert.Equal(SaveGameData.LevelStatus.Unlocked, save.GetLevelStatus("FarmLevelBonus"));
+	}
+}
