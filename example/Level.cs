@@ -255,6 +255,8 @@ public static class Level
 		GUISpeedo speedo = Add<GUISpeedo>(root, "Speedo", Gui(-1.2f, 0.6f));
 		speedo.m_speedoKPHHD = Obj(speedo.gameObject, "Speedo KPH", Gui(-1.2f, 0.6f), typeof(tk2dSprite));
 		speedo.m_speedoMPHHD = Obj(speedo.gameObject, "Speedo MPH", Gui(-1.2f, 0.6f), typeof(tk2dSprite));
+		speedo.m_speedoKPHHD.AddComponent<TextMesh>().text = "KPH";
+		speedo.m_speedoMPHHD.AddComponent<TextMesh>().text = "MPH";
 		Obj(root, "Speedo Needle", Gui(-1.2f, 0.6f), typeof(tk2dSprite), typeof(GUISpeedoNeedle));
 
 		GameObject timerGO = Obj(root, "GUITimer", Gui(0, 0.85f), typeof(Animation), typeof(MeshRenderer), typeof(TextMesh), typeof(GUITimer));

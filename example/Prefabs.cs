@@ -197,6 +197,7 @@ public static class Prefabs
 		loadout.m_vehicleSelect.m_buttonSpacing = loadout.m_vehicleUpgrade.m_buttonSpacing = 0.02f;
 		loadout.m_vehicleSelect.transform.localPosition = new Vector3(-3, 1.2f, 0);
 		loadout.m_vehicleUpgrade.transform.localPosition = new Vector3(2.5f, 1.2f, 0);
+		loadout.m_vehicleUpgrade.m_multiSelect = true;
 
 		LevelSelectScreen select = Part<LevelSelectScreen>(gui, "LevelSelectScreen", false);
 		select.m_quitScreen = quit;
@@ -239,6 +240,11 @@ public static class Prefabs
 		options.m_soundToggle = Part<SoundToggle>(options.gameObject, "SoundToggle");
 		options.m_speedToggle = Part<SpeedToggle>(options.gameObject, "SpeedToggle");
 		Fill(options, options.gameObject);
+		// The language button's label: a LocalizedTextMesh, re-localized when the screen is shown again after LanguageSelect.
+		TextMesh label = Part<TextMesh>(options.m_langButton.gameObject, "Label");
+		LocalizedTextMesh loc = label.gameObject.AddComponent<LocalizedTextMesh>();
+		typeof(LocalizedTextMesh).GetField("m_textMesh", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(loc, label);
+		typeof(LocalizedTextMesh).GetField("m_textKey", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(loc, "OPTIONS_LANGUAGE");
 		RewardScreen reward = Part<RewardScreen>(gui, "RewardScreen", false);
 		reward.m_unhideVehicleRewards = new[] { new RewardScreen.RewardItem(), new RewardScreen.RewardItem() };
 		reward.m_unlockedUpgradeRewards = new[] { new RewardScreen.RewardItem(), new RewardScreen.RewardItem(), new RewardScreen.RewardItem() };

@@ -113,6 +113,107 @@ public class MenuTests
 		Assert.True(Shown("DirectorSpeechBubble"));
 	}
 
+	// Job 10: a language picked from the options screen relabels its LocalizedTextMesh when the screen
+	// comes back; the speed toggle switches the speedo to miles per hour once the take runs.
+	[Fact]
+	public void OptionsSwitchLanguageAndSpeedoUnits()
+	{
+		Paused();
+		Program.Run("tap OptionsButton");
+		Program.Run("frames 10");
+		Assert.Equal("Language", Text("LangButton/Label"));
+		foreach (string line in new[] { "tap LangButton", "frames 10", "tap DEButton", "frames 10" })
+		{
+			Program.Run(line);
+		}
+		Assert.Equal("Sprache", Text("LangButton/Label"));
+		Language.SwitchLanguage(LanguageCode.EN);
+		Assert.False(Save.GetMPH());
+		foreach (string line in new[] { "tap SpeedToggle", "frames 30", "tap PlayButton", "frames 60", "wheels PickupTruck(Clone) 0 Ground",
+			"drag \"Ramp Zone\" 747 347", "drag \"Control Point 2\" 213 160", "tap Go", "frames 60" })
+		{
+			Program.Run(line);
+		}
+		Assert.True(Save.GetMPH() && Shown("Speedo MPH"));
+		Assert.False(Shown("Speedo KPH"));
+	}
+
+	// Job 9: the level select exit button asks first; cancel keeps the game, confirm quits.
+	[Fact]
+	public void LevelSelectExitAsksBeforeQuitting()
+	{
+		Paused();
+		System.Collections.Generic.List<string> log = new System.Collections.Generic.List<string>();
+		System.Action<string> was = EngineHost.Log;
+		EngineHost.Log = log.Add;
+		foreach (string line in new[] { "tap BackButton", "frames 10", "tap ExitButton", "frames 5", "tap QuitScreen/CancelButton", "frames 5" })
+		{
+			Program.Run(line);
+		}
+		Assert.False(Shown("QuitScreen"));
+		Assert.True(Shown("ExitButton"));
+		Program.Run("tap ExitButton");
+		Program.Run("frames 5");
+		Program.Run("tap QuitScreen/ConfirmButton");
+		EngineHost.Log = was;
+		Assert.Single(log.FindAll(l => "Application.Quit" == l));
+		Assert.False(Shown("QuitScreen"));
+	}
+
+	// Job 8: buying an upgrade pack adds its count and ticks it; a tap unticks it; the help screen closes
+	// on a tap; Play with upgrades changed restarts the take with a new car.
+	[Fact]
+	public void LoadoutTicksUpgradesShowsHelpAndPlays()
+	{
+		VehicleUpgrades upgrades = Paused().GetVehicleUpgrades();
+		Assert.Equal("x0", Text("NitroIcon(Clone)/CountPrefab(Clone)"));
+		foreach (string line in new[] { "tap NitroIcon(Clone)", "frames 5", "tap BuyUpgradeScreen/Buy1", "frames 10" })
+		{
+			Program.Run(line);
+		}
+		Assert.Equal("x3", Text("NitroIcon(Clone)/CountPrefab(Clone)"));
+		Assert.Equal(700, Save.GetCredits());
+		Assert.True(upgrades.m_nitro);
+		Program.Run("tap NitroIcon(Clone)");
+		Program.Run("frames 5");
+		Assert.False(upgrades.m_nitro);
+		Program.Run("tap HelpButton");
+		Program.Run("frames 5");
+		Assert.True(Shown("HelpScreen"));
+		Program.Run("tap LoadOutScreen");
+		Program.Run("frames 10");
+		Assert.False(Shown("HelpScreen"));
+		GameObject car = GameObject.Find("PickupTruck(Clone)");
+		Program.Run("tap PlayButton");
+		Program.Run("frames 60");
+		Assert.False(car);
+		Assert.True(Shown("PickupTruck(Clone)") && Shown("InGameObjectives"));
+	}
+
+	// The save's upgrade counts: bought packs add up, a used one is taken off, unlocking gives only to
+	// locked or hidden ones; level select grades each level from the save (hidden, locked, trophies).
+	[Fact]
+	public void UpgradeCountsAndLevelGradesFollowTheSave()
+	{
+		StartTests.StartFirstLevel();
+		Save.BuyUpgrade("Nitro", 3, 300);
+		Save.BuyUpgrade("Nitro", 2);
+		Save.Consume("Nitro");
+		Save.UnlockUpgrades(new[] { "Nitro", "Durable" }, 1);
+		Assert.Equal(4, Save.GetUpgradeCount("Nitro"));
+		Assert.Equal(1, Save.GetUpgradeCount("Durable"));
+		Assert.True(Save.IsUpgradeHidden("DanceMoves"));
+
+		LoadingScreen ls = LoadingScreen.m_singleton;
+		Assert.Equal(LoadingScreen.LevelCompletion.Unlocked, ls.GetLevelCompletion(0, 0));
+		Assert.Equal(LoadingScreen.LevelCompletion.Locked, ls.GetLevelCompletion(0, 1));
+		Assert.Equal(LoadingScreen.LevelCompletion.Hidden, ls.GetLevelCompletion(0, 8));
+		Save.UnlockLevel(Prefabs.LevelNames[1]);
+		Save.PostScore(Prefabs.LevelNames[0], 1000000, out bool best, out int high);
+		Assert.Equal(LoadingScreen.LevelCompletion.Unlocked, ls.GetLevelCompletion(0, 1));
+		Assert.Equal(LoadingScreen.LevelCompletion.Gold, ls.GetLevelCompletion(0, 0));
+	}
+
 	// Alerts stack: a new alert covers the shown one, which comes back once the new one is dismissed.
 	[Fact]
 	public void AlertsCoverAndUncoverInOrder()

@@ -67,15 +67,29 @@ public class SaveAndSocialTests : IDisposable
 		GameController gc = Start("FarmLevel3");
 		Program.Run("tap " + AlertScreen.m_singleton.m_leftButton.name);   // the Facebook-permission alert: yes
 		Assert.True(Save.GetAllowedFBScores());
+		LeaderboardServer server = LeaderboardServer.Register();
+		AddPlayer(server, "fb-2", "Friend", 500);
+		AddPlayer(server, "fb-3", "Stranger", 800);
 		Win(gc, 900);
 		Program.Run("frames 20");
 
 		LevelSelectScreen select = OpenLevelSelect(gc, "LeaderboardsButton");   // allowed scores: straight to the first board
-		string[] rows = select.m_leaderboardScreen.GetComponentsInChildren<LeaderboardListItem>().Select(i => i.m_name.text + " " + i.m_points.text).ToArray();
-		Assert.Contains(rows, r => r.Contains("Player One") && r.Contains("900"));
+		Func<string[]> rows = () => select.m_leaderboardScreen.GetComponentsInChildren<LeaderboardListItem>().Select(i => i.m_name.text + " " + i.m_points.text).ToArray();
+		Assert.Contains(rows(), r => r.Contains("Player One") && r.Contains("900"));
+		Assert.Contains(rows(), r => r.Contains("Stranger"));
+		Program.Run("tap FriendsButton");
+		Program.Run("frames 10");
+		Assert.Equal(2, rows().Length);
+		Assert.Contains(rows(), r => r.Contains("Friend") && r.Contains("500"));
+		Assert.DoesNotContain(rows(), r => r.Contains("Stranger"));
 		Program.Run("tap LeaderboardsButton");
 		Program.Run("frames 10");
-		Assert.Contains("#1 " + Language.Get("LB_OF") + " 1", select.m_leaderboardsScreen.GetComponentsInChildren<TextMesh>().Select(t => t.text));
+		Assert.Contains("#1 " + Language.Get("LB_OF") + " 3", select.m_leaderboardsScreen.GetComponentsInChildren<TextMesh>().Select(t => t.text));
+
+		EngineHost.RegisterWWWHandler(LeaderboardServer.Host, (url, form) => throw new Exception("Could not resolve host"));   // server unreachable
+		Program.Run("tap grp.Chapter_Farm");
+		Program.Run("frames 10");
+		Assert.Equal(Language.Get("LB_LOADFAIL"), AlertText);
 	}
 
 	[Fact]
@@ -122,19 +136,28 @@ public class SaveAndSocialTests : IDisposable
 		Assert.True(Logged("FacebookSDK.Post " + Language.Get("WIN_FBPOST_TITLE") + ": " + Language.Get("WIN_FBPOST")));
 	}
 
-	[Fact]
-	public void Job15_AdsAreCachedAfterAWinWithoutPurchasesAndEventsReachFlurryAndTestFlight()
+	// The win path caches an interstitial only with no purchase made (and FarmLevel6 passed, no rewards, 10 game minutes on); the next level's start shows it.
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void Job15_AfterAWinAnAdIsCachedAndShownOnlyWithoutPurchasesAndEventsReachFlurryAndTestFlight(bool purchased)
 	{
-		GameController gc = Start();
-		Win(gc, 700);
-		Assert.True(Logged("TestFlight checkpoint:") && Logged("FlurryAnalytics.StartSession") && Logged("FlurryAnalytics.LogEvent LevelCompleted"));
-		ChartBoostAndroid.TestAdAvailable = true;
+		Start();
+		Save.PostScore("FarmLevel6", 100, out bool _, out int _);
 		Save.AddGameTime(20 * 60);
-		Chartboost.m_singleton.CacheAd();
-		Chartboost.m_singleton.ShowAd();
-		Assert.True(Logged("ChartBoostAndroid.showInterstitial: shown"));
-		Assert.Equal(1, Save.GetInterstitialAdCount());
-		Assert.True(Logged("FlurryAnalytics.LogEvent ViewInterstitialAd"));
+		if (purchased)
+		{
+			Save.SetMadeIAP();
+		}
+		ChartBoostAndroid.TestAdAvailable = true;
+		foreach (string line in new[] { "tap Next", "frames 310", "wheels PickupTruck(Clone) 0 Ground", "drag \"Ramp Zone\" 747 347", "drag \"Control Point 2\" 213 160", "tap Go", "frames 60",
+			"move PickupTruck(Clone) 0 1 70", "velocity PickupTruck(Clone) 0 0 0", "trigger PickupTruck(Clone)/Sprite \"Landing Zone\"", "frames 1000", "tap Play", "frames 60", "tap LevelButton(Clone)#2", "frames 10" })
+			Program.Run(line);
+		Assert.True(Logged("TestFlight checkpoint:") && Logged("FlurryAnalytics.StartSession") && Logged("FlurryAnalytics.LogEvent LevelCompleted"));
+		Assert.Equal(!purchased, Logged("ChartBoostAndroid.cacheInterstitial: cached"));
+		Assert.Equal(!purchased, Logged("ChartBoostAndroid.showInterstitial: shown"));
+		Assert.Equal(purchased ? 0 : 1, Save.GetInterstitialAdCount());
+		Assert.Equal(!purchased, Logged("FlurryAnalytics.LogEvent ViewInterstitialAd"));
 	}
 
 	// Each older version's own writer makes the file; the current reader upgrades it on the next start.
@@ -192,13 +215,8 @@ public class SaveAndSocialTests : IDisposable
 		Start();
 		Save.SetAllowedFBScores();
 		LeaderboardServer server = LeaderboardServer.Register();
-		foreach (string[] p in new[] { new[] { "a", "500" }, new[] { "b", "100" } })
-		{
-			WWWForm f = new WWWForm();
-			foreach (string[] kv in new[] { new[] { "api_key", "k" }, new[] { "game_id", "g" }, new[] { "username", p[0] }, new[] { "first_name", p[0] }, new[] { "score", p[1] }, new[] { "difficulty", "0" } })
-				f.AddField(kv[0], kv[1]);
-			server.Handle("https://www.scoreoid.com/api/createPlayer", f);
-		}
+		AddPlayer(server, "a", "a", 500);
+		AddPlayer(server, "b", "b", 100);
 		Scoreoid.m_singleton.ReportScore("grp.Total", 300);
 		Program.Run("frames 20");
 		int[] got = null;
@@ -208,6 +226,14 @@ public class SaveAndSocialTests : IDisposable
 		Scoreoid.m_singleton.GetLeaderboardRank(1, (id, rank, count) => got = new[] { id, rank, count });
 		Program.Run("frames 5");
 		Assert.Equal(new[] { 1, -1, -1 }, got);
+	}
+
+	static void AddPlayer(LeaderboardServer server, string id, string name, int score)
+	{
+		WWWForm f = new WWWForm();
+		foreach (string[] kv in new[] { new[] { "api_key", "k" }, new[] { "game_id", "g" }, new[] { "username", id }, new[] { "first_name", name }, new[] { "score", score.ToString() }, new[] { "difficulty", "0" } })
+			f.AddField(kv[0], kv[1]);
+		server.Handle("https://www.scoreoid.com/api/createPlayer", f);
 	}
 
 	// Closes every queued alert (the cancel button where there is one) and returns their texts.
