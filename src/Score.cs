@@ -167,14 +167,14 @@ public class Score : MonoBehaviour
 		return m_lastColour;
 	}
 
-	// Each category scored in a winning take adds progress to its achievement, "grp.Score" + name.
+	// Each flip scored in a winning take adds progress to its achievement, "grp.Score" + name.
 	public void ReportAchievementProgress(string vehicleName)
 	{
-		for (int i = 0; i < m_scores.Length; ++i)
+		foreach (ScoreType type in new ScoreType[] { ScoreType.FrontFlip, ScoreType.BackFlip })
 		{
-			if (0 < m_scores[i])
+			if (0 < GetScore(type))
 			{
-				SocialManager.m_singleton.AddProgress("grp.Score" + (ScoreType)i, 10.0f, vehicleName);
+				SocialManager.m_singleton.AddProgress("grp.Score" + type, 10.0f, vehicleName);
 			}
 		}
 	}

@@ -21,10 +21,8 @@ namespace UnityEngine
 		public GUIText guiText => m_go.guiText;
 		public T GetComponent<T>() where T : Component => m_go.GetComponent<T>();
 		public Component GetComponent(Type type) => m_go.GetComponent(type);
-		public Component GetComponent(string type) => m_go.GetComponent(type);
 		public T[] GetComponents<T>() where T : Component => m_go.GetComponents<T>();
 		public T GetComponentInChildren<T>() where T : Component => m_go.GetComponentInChildren<T>();
-		public Component GetComponentInChildren(Type type) => m_go.GetComponentInChildren(type);
 		public T[] GetComponentsInChildren<T>() where T : Component => m_go.GetComponentsInChildren<T>();
 		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component => m_go.GetComponentsInChildren<T>(includeInactive);
 	}

@@ -54,7 +54,6 @@ namespace UnityEngine
 
 		public T GetComponent<T>() where T : Component => (T)GetComponent(typeof(T));
 		public Component GetComponent(Type type) => m_components.Find(c => !c.m_destroyed && type.IsInstanceOfType(c));
-		public Component GetComponent(string type) => m_components.Find(c => !c.m_destroyed && c.GetType().Name == type);
 		public T[] GetComponents<T>() where T : Component => Collect<T>(false, true).ToArray();
 		public T GetComponentInChildren<T>() where T : Component => (T)GetComponentInChildren(typeof(T));
 		public Component GetComponentInChildren(Type type)

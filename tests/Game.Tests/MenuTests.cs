@@ -3,7 +3,6 @@ using Xunit;
 
 // Jobs 8, 9, 10 and 17: the loadout, level select and options screens reached by the pause button,
 // the alerts, popups and the app-paused overlay, all driven by the example's tap and key commands.
-[Collection("Engine")]
 public class MenuTests
 {
 	static GameController Paused()

@@ -31,7 +31,7 @@ public class OtherScenesTests
 	[Fact]
 	public void SoundEventsPlayByGroupAndNameWithAmbienceWindClicksFireworksMuteAndPause()
 	{
-		GameController gc = StartTests.StartFirstLevel();
+		StartTests.StartFirstLevel();
 		// Farm ambience with param00 in chapter 0's 6.5-10 (pitch 0.5-2 over 0-10), and the wind
 		Assert.True(Source(0, "Environment").isPlaying);
 		Assert.InRange(Source(0, "Environment").pitch, 0.5f + 1.5f * 0.65f, 2.0f);

@@ -9,7 +9,6 @@ using Xunit;
 
 // Jobs 11-15: save and reload, leaderboards, achievements, sharing, ads and analytics; then the rules
 // they rest on: every older save format upgrades, checksum and device checks, rank and count parsing.
-[Collection("Engine")]
 public class SaveAndSocialTests : IDisposable
 {
 	readonly List<string> m_log = new List<string>();

@@ -4,7 +4,6 @@ using Xunit;
 
 // Jobs 2-7 through the example's commands: place ramps and go, drive, win, fail, obstacles, the
 // tutorial and cutscene levels; then the rules they rest on: score categories, trophies, unlocks.
-[Collection("Engine")]
 public class TakeTests
 {
 	const string Car = "PickupTruck(Clone)", Body = "PickupTruck(Clone)/Sprite";
