@@ -7,11 +7,8 @@ public class MenuTests
 {
 	static GameController Paused()
 	{
-		GameController gc = StartTests.StartFirstLevel();
-		foreach (string line in new[] { "frames 5", "tap Next", "frames 310", "tap Pause", "frames 30" })
-		{
-			Program.Run(line);
-		}
+		GameController gc = StartTests.StartGame();
+		StartTests.Run("frames 5", "tap Next", "frames 310", "tap Pause", "frames 30");
 		return gc;
 	}
 
@@ -101,7 +98,7 @@ public class MenuTests
 	[Fact]
 	public void AppPauseShowsTheOverlayUntilResumed()
 	{
-		StartTests.StartFirstLevel();
+		StartTests.StartGame();
 		Program.Run("frames 5");
 		Program.Run("pause on");
 		Assert.True(Shown("AppPausedScreen"));
@@ -121,18 +118,12 @@ public class MenuTests
 		Program.Run("tap OptionsButton");
 		Program.Run("frames 10");
 		Assert.Equal("Language", Text("LangButton/Label"));
-		foreach (string line in new[] { "tap LangButton", "frames 10", "tap DEButton", "frames 10" })
-		{
-			Program.Run(line);
-		}
+		StartTests.Run("tap LangButton", "frames 10", "tap DEButton", "frames 10");
 		Assert.Equal("Sprache", Text("LangButton/Label"));
 		Language.SwitchLanguage(LanguageCode.EN);
 		Assert.False(Save.GetMPH());
-		foreach (string line in new[] { "tap SpeedToggle", "frames 30", "tap PlayButton", "frames 60", "wheels PickupTruck(Clone) 0 Ground",
-			"drag \"Ramp Zone\" 747 347", "drag \"Control Point 2\" 213 160", "tap Go", "frames 60" })
-		{
-			Program.Run(line);
-		}
+		StartTests.Run("tap SpeedToggle", "frames 30", "tap PlayButton", "frames 60", "wheels PickupTruck(Clone) 0 Ground",
+			"drag \"Ramp Zone\" 747 347", "drag \"Control Point 2\" 213 160", "tap Go", "frames 60");
 		Assert.True(Save.GetMPH() && Shown("Speedo MPH"));
 		Assert.False(Shown("Speedo KPH"));
 	}
@@ -145,10 +136,7 @@ public class MenuTests
 		System.Collections.Generic.List<string> log = new System.Collections.Generic.List<string>();
 		System.Action<string> was = EngineHost.Log;
 		EngineHost.Log = log.Add;
-		foreach (string line in new[] { "tap BackButton", "frames 10", "tap ExitButton", "frames 5", "tap QuitScreen/CancelButton", "frames 5" })
-		{
-			Program.Run(line);
-		}
+		StartTests.Run("tap BackButton", "frames 10", "tap ExitButton", "frames 5", "tap QuitScreen/CancelButton", "frames 5");
 		Assert.False(Shown("QuitScreen"));
 		Assert.True(Shown("ExitButton"));
 		Program.Run("tap ExitButton");
@@ -166,10 +154,7 @@ public class MenuTests
 	{
 		VehicleUpgrades upgrades = Paused().GetVehicleUpgrades();
 		Assert.Equal("x0", Text("NitroIcon(Clone)/CountPrefab(Clone)"));
-		foreach (string line in new[] { "tap NitroIcon(Clone)", "frames 5", "tap BuyUpgradeScreen/Buy1", "frames 10" })
-		{
-			Program.Run(line);
-		}
+		StartTests.Run("tap NitroIcon(Clone)", "frames 5", "tap BuyUpgradeScreen/Buy1", "frames 10");
 		Assert.Equal("x3", Text("NitroIcon(Clone)/CountPrefab(Clone)"));
 		Assert.Equal(700, Save.GetCredits());
 		Assert.True(upgrades.m_nitro);
@@ -194,7 +179,7 @@ public class MenuTests
 	[Fact]
 	public void UpgradeCountsAndLevelGradesFollowTheSave()
 	{
-		StartTests.StartFirstLevel();
+		StartTests.StartGame();
 		Save.BuyUpgrade("Nitro", 3, 300);
 		Save.BuyUpgrade("Nitro", 2);
 		Save.Consume("Nitro");
@@ -217,7 +202,7 @@ public class MenuTests
 	[Fact]
 	public void AlertsCoverAndUncoverInOrder()
 	{
-		StartTests.StartFirstLevel();
+		StartTests.StartGame();
 		string pressed = null;
 		AlertManager.m_singleton.Add("A", "first", new[] { "OK" }, new System.Action[] { () => pressed = "first" }, null);
 		AlertManager.m_singleton.Add("B", "second", new[] { "OK" }, new System.Action[] { () => pressed = "second" }, null);
@@ -237,7 +222,7 @@ public class MenuTests
 	[Fact]
 	public void PopupsShowOneAfterAnother()
 	{
-		StartTests.StartFirstLevel();
+		StartTests.StartGame();
 		PopupManager popups = AchievementManager.m_singleton.m_popupManager;
 		popups.Add("T1", "one", 0.5f);
 		popups.Add("T2", "two", 0.5f);

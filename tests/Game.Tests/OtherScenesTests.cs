@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -10,7 +9,7 @@ public class OtherScenesTests
 {
 	static void StartScene(string scene)
 	{
-		Program.Start(Path.Combine(Path.GetTempPath(), "stunt-game-tests", Path.GetRandomFileName()), scene);
+		StartTests.StartGame(scene);
 	}
 
 	static AudioSource Source(int group, string name)
@@ -31,7 +30,7 @@ public class OtherScenesTests
 	[Fact]
 	public void SoundEventsPlayByGroupAndNameWithAmbienceWindClicksFireworksMuteAndPause()
 	{
-		StartTests.StartFirstLevel();
+		StartTests.StartGame();
 		// Farm ambience with param00 in chapter 0's 6.5-10 (pitch 0.5-2 over 0-10), and the wind
 		Assert.True(Source(0, "Environment").isPlaying);
 		Assert.InRange(Source(0, "Environment").pitch, 0.5f + 1.5f * 0.65f, 2.0f);
@@ -64,7 +63,7 @@ public class OtherScenesTests
 	[Fact]
 	public void TimerClicksAsTheFinishTimerCrossesThreeTwoAndOne()
 	{
-		GameController gc = StartTests.StartFirstLevel();
+		GameController gc = StartTests.StartGame();
 		System.Reflection.FieldInfo timer = typeof(GameController).GetField("m_finishTimer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 		GameScripts.m_singleton.GetComponent<TimerSound>().Init(gc);
 		int clicks = 0;

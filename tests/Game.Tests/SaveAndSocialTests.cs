@@ -20,7 +20,7 @@ public class SaveAndSocialTests : IDisposable
 
 	GameController Start(string level = null, string data = null)
 	{
-		m_data = data ?? Path.Combine(Path.GetTempPath(), "stunt-game-tests", Path.GetRandomFileName());
+		m_data = data ?? StartTests.NewDataFolder();
 		Program.Start(m_data, level);
 		Program.Run("frames 10");
 		return GameObject.Find("Game Controller").GetComponent<GameController>();
@@ -149,9 +149,8 @@ public class SaveAndSocialTests : IDisposable
 			Save.SetMadeIAP();
 		}
 		ChartBoostAndroid.TestAdAvailable = true;
-		foreach (string line in new[] { "tap Next", "frames 310", "wheels PickupTruck(Clone) 0 Ground", "drag \"Ramp Zone\" 747 347", "drag \"Control Point 2\" 213 160", "tap Go", "frames 60",
-			"move PickupTruck(Clone) 0 1 70", "velocity PickupTruck(Clone) 0 0 0", "trigger PickupTruck(Clone)/Sprite \"Landing Zone\"", "frames 1000", "tap Play", "frames 60", "tap LevelButton(Clone)#2", "frames 10" })
-			Program.Run(line);
+		StartTests.Run("tap Next", "frames 310", "wheels PickupTruck(Clone) 0 Ground", "drag \"Ramp Zone\" 747 347", "drag \"Control Point 2\" 213 160", "tap Go", "frames 60",
+			"move PickupTruck(Clone) 0 1 70", "velocity PickupTruck(Clone) 0 0 0", "trigger PickupTruck(Clone)/Sprite \"Landing Zone\"", "frames 1000", "tap Play", "frames 60", "tap LevelButton(Clone)#2", "frames 10");
 		Assert.True(Logged("TestFlight checkpoint:") && Logged("FlurryAnalytics.StartSession") && Logged("FlurryAnalytics.LogEvent LevelCompleted"));
 		Assert.Equal(!purchased, Logged("ChartBoostAndroid.cacheInterstitial: cached"));
 		Assert.Equal(!purchased, Logged("ChartBoostAndroid.showInterstitial: shown"));

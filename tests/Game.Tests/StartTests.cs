@@ -9,17 +9,28 @@ using Xunit;
 // level goes through the director's speech and the intro cameras to ramp placement.
 public class StartTests
 {
-	public static GameController StartFirstLevel()
+	public static string NewDataFolder() => Path.Combine(Path.GetTempPath(), "stunt-game-tests", Path.GetRandomFileName());
+
+	// Starts the game on a fresh data folder at the scene (the first level by default).
+	public static GameController StartGame(string scene = null)
 	{
-		string dataPath = Path.Combine(Path.GetTempPath(), "stunt-game-tests", Path.GetRandomFileName());
-		Program.Start(dataPath, null);
-		return GameObject.Find("Game Controller").GetComponent<GameController>();
+		Program.Start(NewDataFolder(), scene);
+		GameObject gc = GameObject.Find("Game Controller");
+		return gc ? gc.GetComponent<GameController>() : null;
+	}
+
+	public static void Run(params string[] lines)
+	{
+		foreach (string line in lines)
+		{
+			Program.Run(line);
+		}
 	}
 
 	[Fact]
 	public void FirstLevelGoesThroughTheDirectorAndIntroToRampPlacement()
 	{
-		GameController gc = StartFirstLevel();
+		GameController gc = StartGame();
 		Program.Run("frames 5");
 		Assert.Equal("DirectorsSpeech", gc.GetState());
 		Assert.True(SaveGame.m_singleton && LoadingScreen.m_singleton && StoreManager.m_singleton && SocialManager.m_singleton);
@@ -35,7 +46,7 @@ public class StartTests
 	[Fact]
 	public void PersistentAndGameScriptsSurviveALevelLoadAndASecondCopyDestroysItself()
 	{
-		StartFirstLevel();
+		StartGame();
 		Persistent persistent = Persistent.m_singleton;
 		GameScripts gameScripts = GameScripts.m_singleton;
 		Object.Instantiate(Prefabs.Persistent);

@@ -1,6 +1,6 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
+using static StartTests;
 
 // Jobs 2-7 through the example's commands: place ramps and go, drive, win, fail, obstacles, the
 // tutorial and cutscene levels; then the rules they rest on: score categories, trophies, unlocks.
@@ -8,21 +8,12 @@ public class TakeTests
 {
 	const string Car = "PickupTruck(Clone)", Body = "PickupTruck(Clone)/Sprite";
 
-	static void Run(params string[] lines)
-	{
-		foreach (string line in lines)
-		{
-			Program.Run(line);
-		}
-	}
-
 	static T Get<T>(string name) where T : Component => GameObject.Find(name).GetComponent<T>();
 
 	// The first level to ramp placement, the ramp dragged up out of the zone's middle and its back end down to the ground, Go.
 	static GameController Go(string level = null)
 	{
-		Program.Start(Path.Combine(Path.GetTempPath(), "stunt-game-tests", Path.GetRandomFileName()), level);
-		GameController gc = Get<GameController>("Game Controller");
+		GameController gc = StartGame(level);
 		Run("frames 5", "tap Next", "frames 310", "wheels " + Car + " 0 Ground", "drag \"Ramp Zone\" 747 347", "drag \"Control Point 2\" 213 160", "tap Go", "frames 60");
 		return gc;
 	}
@@ -145,15 +136,14 @@ public class TakeTests
 	[Fact]
 	public void TutorialStepsAndTheCutsceneMoveOn()
 	{
-		Program.Start(Path.Combine(Path.GetTempPath(), "stunt-game-tests", Path.GetRandomFileName()), Prefabs.TutorialLevel);
-		GameController gc = GameObject.Find("Game Controller").GetComponent<GameController>();
+		GameController gc = StartGame(Prefabs.TutorialLevel);
 		Run("frames 5", "tap Next", "frames 310", "move " + Car + " 0 10 20", "hold Accelerator 130");
 		Assert.True(GameObject.Find("TUTORIAL_FRONTFLIP/Bubble") || GameObject.Find("TUTORIAL_FRONTFLIP"));
 		Run("hold Brake 400", "velocity " + Car + " 0 0 0", "frames 10", "tap Next", "frames 5");
 		Assert.Equal("Running", gc.GetState());
 		Assert.Equal(1000, Get<Score>("Score").GetTotalScore());
 
-		Program.Start(Path.Combine(Path.GetTempPath(), "stunt-game-tests", Path.GetRandomFileName()), Prefabs.CutsceneLevel);
+		StartGame(Prefabs.CutsceneLevel);
 		Run("frames 905");
 		Assert.Equal("FarmLevel4", Application.loadedLevelName);
 	}
@@ -186,7 +176,7 @@ public class TakeTests
 	[Fact]
 	public void CompletingALevelUnlocksWhatItsDefinitionNamesAndGoldEverywhereUnlocksTheBonusLevel()
 	{
-		StartTests.StartFirstLevel();
+		StartGame();
 		SaveGameData save = SaveGame.m_singleton.m_saveGameData;
 		VehicleUpgrades upgrades = GameObject.Find("Game Controller").GetComponent<VehicleUpgrades>();
 		LoadingScreen.LevelCompletion completion;
