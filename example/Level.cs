@@ -112,20 +112,13 @@ public static class Level
 		ExplodeFX fx = Add<ExplodeFX>(root, "ExplodeFX", Vector3.zero);
 		fx.gameObject.AddComponent<DamageFX>();
 		fx.m_explosionPrefab = Prefab("Explosion", null, typeof(ParticleSystem));
-		if (!Has("PauseScreen"))
-		{
-			Add<PauseScreen>(root, "PauseScreen", Gui(0, 0));
-		}
+		Add<PauseScreen>(root, "PauseScreen", Gui(0, 0));
 		root.SetActive(true);
 	}
 
 	static LevelDefinition FindLevel(string levelName)
 	{
-		LoadingScreen ls = Prefabs.GameScripts.GetComponentInChildren<LoadingScreen>() ?? Prefabs.Persistent.GetComponentInChildren<LoadingScreen>();
-		if (null == ls)
-		{
-			return null;
-		}
+		LoadingScreen ls = Prefabs.Persistent.GetComponent<LoadingScreen>();
 		foreach (LoadingScreen.ChapterDef chapter in ls.m_chapterDefinitions)
 		{
 			foreach (LevelDefinition def in chapter.m_levelDefs)
@@ -137,12 +130,6 @@ public static class Level
 			}
 		}
 		return null;
-	}
-
-	// True when the GameScripts prefab already holds an object of that name.
-	static bool Has(string name)
-	{
-		return null != Utils.FindChild(Prefabs.GameScripts, name);
 	}
 
 	static Vector3 Gui(float x, float y, float z = 0.0f)
@@ -298,12 +285,6 @@ public static class Level
 		controls.m_stuntManParachuteButton = Button<FlashingButton>(controls.gameObject, "Stunt Man Parachute", 0, 0);
 		controls.m_pauseButton = Button<PauseButton>(controls.gameObject, "Pause", -1.3f, 0.85f);
 		controls.m_restartButton = Button<GUIButton>(controls.gameObject, "Restart", 1.3f, 0.85f);
-
-		if (!Has("GUIBlackBars"))
-		{
-			GUIBlackBars bars = Add<GUIBlackBars>(root, "GUIBlackBars", Gui(0, 0, 1));
-			bars.m_bars = new[] { Obj(bars.gameObject, "Top Bar", Gui(0, 1, 1)).transform, Obj(bars.gameObject, "Bottom Bar", Gui(0, -1, 1)).transform };
-		}
 	}
 
 	// The director's speech bubble: one bubble a size, each with its text, and the Next button.
