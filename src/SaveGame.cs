@@ -32,6 +32,7 @@ public class SaveGame : MonoBehaviour
 	bool m_newerVersionDetected;
 	bool m_shownNewerMessage;
 	bool m_canceledRetryLoading;
+	bool m_appliedSettingsOnBoot;
 	/// <summary>
 	/// Path relative to the cloud document store. AsyncSave creates the "SaveGames" directory when
 	/// it is missing.
@@ -71,6 +72,8 @@ public class SaveGame : MonoBehaviour
 					m_saveGameData.StoreLangauge();
 					m_saveGameData.StoreMPH();
 					m_saveGameData.StoreSoundOn();
+					if(!m_appliedSettingsOnBoot)
+						ApplySettingsOnBoot();
 					// A save from a newer build is never overwritten by this older format.
 					if(!m_newerVersionDetected)
 						Save();
@@ -79,6 +82,21 @@ public class SaveGame : MonoBehaviour
 				break;
 			}
 		}
+	}
+
+	/// <summary>
+	/// Once the save has first been read, its language and sound setting take effect.
+	/// </summary>
+	void ApplySettingsOnBoot()
+	{
+		m_appliedSettingsOnBoot = true;
+		string language = m_saveGameData.GetLanguage();
+		if("N" != language)
+		{
+			Analytics.SwitchLanguage(true, language);
+			Language.SwitchLanguage((LanguageCode)System.Enum.Parse(typeof(LanguageCode), language));
+		}
+		SoundSystem.m_singleton.SetMute(!m_saveGameData.GetSoundOn());
 	}
 
 	public void TriggerSave(bool force, string lastLevelLoaded)

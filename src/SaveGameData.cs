@@ -308,11 +308,11 @@ public class SaveGameData
     bool m_allowedFBScores = false;
 
     bool m_dirty = false;
-    bool m_toSaveMPH;
-    bool m_toSaveSoundOn;
+    bool? m_toSaveMPH;
+    bool? m_toSaveSoundOn;
     string m_toSaveLastLevelLoaded = "StadiumLevelIntro";
     string m_toSaveLastVehicleUsed = "PickupTruck";
-    public string m_toSaveLanguage = "N";
+    public string m_toSaveLanguage;
 
 
     public SaveGameData()
@@ -1485,7 +1485,8 @@ public class SaveGameData
 
     public void StoreLangauge()
     {
-        StoreLangauge(m_toSaveLanguage);
+        if (null != m_toSaveLanguage)
+            StoreLangauge(m_toSaveLanguage);
     }
 
     public void StoreLangauge(string language)
@@ -1500,7 +1501,8 @@ public class SaveGameData
 
     public void StoreMPH()
     {
-        StoreMPH(m_toSaveMPH);
+        if (null != m_toSaveMPH)
+            StoreMPH((bool)m_toSaveMPH);
     }
 
     public void StoreMPH(bool mph)
@@ -1515,7 +1517,8 @@ public class SaveGameData
 
     public void StoreSoundOn()
     {
-        StoreSoundOn(m_toSaveSoundOn);
+        if (null != m_toSaveSoundOn)
+            StoreSoundOn((bool)m_toSaveSoundOn);
     }
     public void StoreSoundOn(bool soundOn)
     {

@@ -110,7 +110,7 @@ public class MenuTests
 	}
 
 	// Job 10: a language picked from the options screen relabels its LocalizedTextMesh when the screen
-	// comes back; the speed toggle switches the speedo to miles per hour once the take runs.
+	// comes back; the speed toggle switches the speedo from miles per hour to km/h once the take runs.
 	[Fact]
 	public void OptionsSwitchLanguageAndSpeedoUnits()
 	{
@@ -121,11 +121,11 @@ public class MenuTests
 		StartTests.Run("tap LangButton", "frames 10", "tap DEButton", "frames 10");
 		Assert.Equal("Sprache", Text("LangButton/Label"));
 		Language.SwitchLanguage(LanguageCode.EN);
-		Assert.False(Save.GetMPH());
+		Assert.True(Save.GetMPH());
 		StartTests.Run("tap SpeedToggle", "frames 30", "tap PlayButton", "frames 60", "wheels PickupTruck(Clone) 0 Ground",
 			"drag \"Ramp Zone\" 747 347", "drag \"Control Point 2\" 213 160", "tap Go", "frames 60");
-		Assert.True(Save.GetMPH() && Shown("Speedo MPH"));
-		Assert.False(Shown("Speedo KPH"));
+		Assert.False(Save.GetMPH() || Shown("Speedo MPH"));
+		Assert.True(Shown("Speedo KPH"));
 	}
 
 	// Job 9: the level select exit button asks first; cancel keeps the game, confirm quits.

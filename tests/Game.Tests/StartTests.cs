@@ -57,4 +57,22 @@ public class StartTests
 		Assert.Single(Object.FindObjectsOfType(typeof(Persistent)));
 		Assert.Single(Object.FindObjectsOfType(typeof(GameScripts)));
 	}
+
+	// Job 10: the options chosen in one run (German, km/h, sound off) are what the next start on the same
+	// data folder switches to, once the save has been read.
+	[Fact]
+	public void ASecondStartKeepsTheLanguageUnitsAndSoundChosenInOptions()
+	{
+		string data = NewDataFolder();
+		Program.Start(data, null);
+		Run("frames 5", "tap Next", "frames 310", "tap Pause", "frames 30", "tap OptionsButton", "frames 10", "tap LangButton", "frames 10", "tap DEButton",
+			"frames 10", "tap SpeedToggle", "frames 30", "tap SoundToggle", "frames 30", "tap BackButton", "frames 10", "tap BackButton", "frames 10", "tap LevelButton(Clone)#1", "frames 30");
+		Language.SwitchLanguage(LanguageCode.EN);
+		Program.Start(data, null);
+		Run("frames 5");
+		Assert.Equal(LanguageCode.DE, Language.CurrentLanguage());
+		Assert.False(SaveGame.m_singleton.m_saveGameData.GetMPH());
+		Assert.True(SoundSystem.m_singleton.GetMute());
+		Language.SwitchLanguage(LanguageCode.EN);
+	}
 }
