@@ -1,5 +1,4 @@
-// The device the game runs on. The host sets platform at start (an Android build by default);
-// the rest follows from it.
+// The device the game runs on: an Android build; the rest follows from it.
 public static class Platforms
 {
 	public static Platform platform = Platform.Android;

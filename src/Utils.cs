@@ -122,7 +122,12 @@ public class Utils
 	// Lower-case hex MD5 of the UTF-8 text.
 	public static string Md5Sum(string text)
 	{
-		return System.Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(text)));
+		string hash = "";
+		foreach(byte b in MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(text)))
+		{
+			hash += b.ToString("x2");
+		}
+		return hash;
 	}
 	
 	public static void Quit()

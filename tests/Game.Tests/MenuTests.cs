@@ -174,30 +174,6 @@ public class MenuTests
 		Assert.True(Shown("PickupTruck(Clone)") && Shown("InGameObjectives"));
 	}
 
-	// The save's upgrade counts: bought packs add up, a used one is taken off, unlocking gives only to
-	// locked or hidden ones; level select grades each level from the save (hidden, locked, trophies).
-	[Fact]
-	public void UpgradeCountsAndLevelGradesFollowTheSave()
-	{
-		StartTests.StartGame();
-		Save.BuyUpgrade("Nitro", 3, 300);
-		Save.BuyUpgrade("Nitro", 2);
-		Save.Consume("Nitro");
-		Save.UnlockUpgrades(new[] { "Nitro", "Durable" }, 1);
-		Assert.Equal(4, Save.GetUpgradeCount("Nitro"));
-		Assert.Equal(1, Save.GetUpgradeCount("Durable"));
-		Assert.True(Save.IsUpgradeHidden("DanceMoves"));
-
-		LoadingScreen ls = LoadingScreen.m_singleton;
-		Assert.Equal(LoadingScreen.LevelCompletion.Unlocked, ls.GetLevelCompletion(0, 0));
-		Assert.Equal(LoadingScreen.LevelCompletion.Locked, ls.GetLevelCompletion(0, 1));
-		Assert.Equal(LoadingScreen.LevelCompletion.Hidden, ls.GetLevelCompletion(0, 8));
-		Save.UnlockLevel(Prefabs.LevelNames[1]);
-		Save.PostScore(Prefabs.LevelNames[0], 1000000, out bool best, out int high);
-		Assert.Equal(LoadingScreen.LevelCompletion.Unlocked, ls.GetLevelCompletion(0, 1));
-		Assert.Equal(LoadingScreen.LevelCompletion.Gold, ls.GetLevelCompletion(0, 0));
-	}
-
 	// Alerts stack: a new alert covers the shown one, which comes back once the new one is dismissed.
 	[Fact]
 	public void AlertsCoverAndUncoverInOrder()

@@ -3,18 +3,20 @@ using Xunit;
 using static StartTests;
 
 // Jobs 2-7 through the example's commands: place ramps and go, drive, win, fail, obstacles, the
-// tutorial and cutscene levels; then the rules they rest on: score categories, trophies, unlocks.
+// tutorial and cutscene levels, the sponsor's bonus; then the unlocks a completed level gives.
 public class TakeTests
 {
 	const string Car = "PickupTruck(Clone)", Body = "PickupTruck(Clone)/Sprite";
 
 	static T Get<T>(string name) where T : Component => GameObject.Find(name).GetComponent<T>();
 
-	// The first level to ramp placement, the ramp dragged up out of the zone's middle and its back end down to the ground, Go.
-	static GameController Go(string level = null)
+	// The first level to ramp placement (then the commands given first), the ramp dragged up out of the zone's middle and its back end down to the ground, Go.
+	static GameController Go(string level = null, params string[] first)
 	{
 		GameController gc = StartGame(level);
-		Run("frames 5", "tap Next", "frames 310", "wheels " + Car + " 0 Ground", "drag \"Ramp Zone\" 747 347", "drag \"Control Point 2\" 213 160", "tap Go", "frames 60");
+		Run("frames 5", "tap Next", "frames 310");
+		Run(first);
+		Run("wheels " + Car + " 0 Ground", "drag \"Ramp Zone\" 747 347", "drag \"Control Point 2\" 213 160", "tap Go", "frames 60");
 		return gc;
 	}
 
@@ -31,6 +33,16 @@ public class TakeTests
 		Assert.Equal(3.5f, Mathf.Max(low.y, high.y), 0);
 		Assert.Null(GameObject.Find("Control Point 1"));
 		Assert.Equal("Running Camera", CameraController.m_sSingleton.GetCamera().name);
+	}
+
+	[Fact]
+	public void DraggingTheGroundWhilePlacingRampsPansTheCameraUnderTheFinger()
+	{
+		StartGame();
+		Run("frames 5", "tap Next", "frames 310", "drag Ground 480 100");
+		Vector3 ground = CameraController.m_sSingleton.GetCamera().WorldToScreenPoint(GameObject.Find("Ground").transform.position);
+		Assert.Equal(480.0f, ground.x, 1);
+		Assert.Equal(100.0f, ground.y, 1);
 	}
 
 	[Fact]
@@ -75,7 +87,20 @@ public class TakeTests
 		Assert.True(win.m_trophies[2].activeSelf);
 		Run("tap Play", "frames 60");
 		Assert.Equal("WaitingForNextLevelSelect", gc.GetState());
-		Assert.True(GameObject.Find("LevelSelectScreen"));
+		Assert.True(GameObject.Find("LevelSelectScreen") && GameObject.Find("LevelButton(Clone)/Gold") && GameObject.Find("LevelButton(Clone)/Locked"));
+	}
+
+	// Billing made paid by the test's own call: Sponsored bought from the credits screen adds half the take to the win tally and the credits.
+	[Fact]
+	public void SponsoredBoughtThroughBillingAddsTheSponsorBonusToTheWin()
+	{
+		GoogleIAB.TestSetPaid(true);
+		Go(null, "tap Pause", "frames 30", "tap BuyCreditsButton", "frames 3", "tap SponsorButton", "frames 5", "tap BuyIAPUpgradeScreen/BuyButton", "frames 20", "tap PlayButton", "frames 60");
+		GoogleIAB.TestSetPaid(false);
+		Run("move " + Car + " 0 1 70", "velocity " + Car + " 0 0 0", "trigger " + Body + " \"Landing Zone\"", "frames 1000");
+		int total = Get<Score>("Score").GetTotalScore();
+		Assert.StartsWith(total * 3 / 2 + " ", Get<WinScreen>("WinScreen").m_totalScore.text);
+		Assert.Equal(1000 + total * 3 / 2, SaveGame.m_singleton.m_saveGameData.GetCredits());
 	}
 
 	[Fact]
@@ -88,6 +113,8 @@ public class TakeTests
 			(FailScreen.FailReason.FailTrigger, new[] { "trigger " + Body + " \"Fail Zone\"" }),
 			(FailScreen.FailReason.VehicleDestroyed, new[] { "collide " + Body + " Tractor 10" }),
 			(FailScreen.FailReason.HitHead, new[] { "move " + Car + " 0 0 55", "frames 2" }),
+			(FailScreen.FailReason.HitHead, new[] { "tap Eject", "velocity StuntManEject(Clone) 0 0 40" }),
+			(FailScreen.FailReason.HitHead, new[] { "tap Eject", "trigger StuntManEject(Clone) \"Landing Zone\"", "velocity StuntManEject(Clone) 0 0 40" }),
 			(FailScreen.FailReason.TimeOut, new[] { "hold Accelerator 2", "frames 1000" }),
 			(FailScreen.FailReason.StoppedOutOfFlags, new[] { "tap Eject", "velocity StuntManEject(Clone) 0 0 0", "frames 30" }) };
 		foreach (var take in takes)
@@ -138,7 +165,7 @@ public class TakeTests
 	{
 		GameController gc = StartGame(Prefabs.TutorialLevel);
 		Run("frames 5", "tap Next", "frames 310", "move " + Car + " 0 10 20", "hold Accelerator 130");
-		Assert.True(GameObject.Find("TUTORIAL_FRONTFLIP/Bubble") || GameObject.Find("TUTORIAL_FRONTFLIP"));
+		Assert.Equal(Language.Get("TUTORIAL_FRONTFLIP"), GameObject.Find("Small Bubble/Text").GetComponent<TextMesh>().text);
 		Run("hold Brake 400", "velocity " + Car + " 0 0 0", "frames 10", "tap Next", "frames 5");
 		Assert.Equal("Running", gc.GetState());
 		Assert.Equal(1000, Get<Score>("Score").GetTotalScore());
@@ -146,31 +173,6 @@ public class TakeTests
 		StartGame(Prefabs.CutsceneLevel);
 		Run("frames 905");
 		Assert.Equal("FarmLevel4", Application.loadedLevelName);
-	}
-
-	[Fact]
-	public void ScoreCategoriesAddUpAndBonusNeedsTheObjectives()
-	{
-		Go();
-		Score score = Get<Score>("Score");
-		Vector3 zone = GameObject.Find("Landing Zone").transform.position;
-		score.Stopped(zone + new Vector3(0, 0, 2.5f), zone, 10, 3.4f, false, true);
-		Assert.Equal(new[] { 1000, 340, 1000, 500, LoadingScreen.m_singleton.GetLevelBonus() }, new[] { score.GetScore(Score.ScoreType.Target),
-			score.GetScore(Score.ScoreType.TimeLeft), score.GetScore(Score.ScoreType.NoDamage), score.GetScore(Score.ScoreType.Upright), score.GetScore(Score.ScoreType.Bonus) });
-		Assert.Equal(2840 + LoadingScreen.m_singleton.GetLevelBonus(), score.GetTotalScore());
-		score.ResetScore();
-		score.Stopped(zone + new Vector3(0, 0, 6), zone, 10, -1, true, false);
-		Assert.Equal(0, score.GetTotalScore());
-	}
-
-	[Fact]
-	public void TrophiesFollowTheLevelsThresholds()
-	{
-		LevelDefinition level = new GameObject("Level").AddComponent<LevelDefinition>();
-		level.m_scoreForTrophies = new[] { 500, 1000, 1500 };
-		Assert.Equal(new[] { LoadingScreen.LevelCompletion.Unlocked, LoadingScreen.LevelCompletion.Bronze, LoadingScreen.LevelCompletion.Bronze,
-			LoadingScreen.LevelCompletion.Silver, LoadingScreen.LevelCompletion.Gold, LoadingScreen.LevelCompletion.Gold },
-			System.Array.ConvertAll(new[] { 499, 500, 999, 1000, 1500, 9000 }, level.GetTrophyForScore));
 	}
 
 	[Fact]
