@@ -422,7 +422,11 @@ public static class Level
 		Obj(root, "Rolling Bus", new Vector3(0, 1.5f, 58), typeof(Rigidbody), typeof(BoxCollider), typeof(ObstacleBusRolling)).GetComponent<ObstacleBusRolling>().m_freeWheels = new WheelDef[0];
 
 		GameObject heli = Obj(root, "Helicopter", new Vector3(0, 6, 60), typeof(Rigidbody), typeof(Animation), typeof(PlaySoundOnCollision), typeof(HelicopterHovering));
-		heli.GetComponent<Animation>().clip = Clip("Hover", 2.0f);
+		Animation hover = heli.GetComponent<Animation>();
+		hover.clip = Clip("Hover", 2.0f);
+		hover.clip.localPosition = Vector3.zero;
+		hover.Play();
+		hover["Hover"].wrapMode = WrapMode.Loop;
 		Obj(heli, "Sprite", new Vector3(0, 6, 60), typeof(BoxCollider), typeof(tk2dSprite));
 		Obj(heli, "DamagedSprite", new Vector3(0, 6, 60), typeof(BoxCollider), typeof(tk2dSprite));
 		HelicopterBlades blades = Obj(heli, "Blades", new Vector3(0, 7, 60), typeof(BoxCollider), typeof(HelicopterBlades)).GetComponent<HelicopterBlades>();

@@ -50,7 +50,7 @@ public class SoundSystem : MonoBehaviour
 	{
 		if(0.0f != m_fadeSpeed)
 		{
-			m_volume = Mathf.Clamp(m_volume + m_fadeSpeed * Time.deltaTime, 0.0f, 1.0f);
+			m_volume = Mathf.Clamp(m_volume + m_fadeSpeed * RealTime.m_singleton.GetDelta(), 0.0f, 1.0f);
 			if(0.0f == m_volume || 1.0f == m_volume)
 			{
 				m_fadeSpeed = 0.0f;

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: legacy Animation with its AnimationStates, AnimationClip, AnimationCurve.
-// Keeps play state only (which states are playing, their time, advanced each frame); nothing is animated.
+// Keeps play state (which states are playing, their time, advanced each frame); a playing clip holds its
+// transform at the local position the scene gives the clip, if any; nothing else is animated.
 using System.Collections;
 using System.Collections.Generic;
 namespace UnityEngine
@@ -10,6 +11,7 @@ namespace UnityEngine
 	public class AnimationClip : Object
 	{
 		public float length;
+		public Vector3? localPosition;
 	}
 
 	public class AnimationState
@@ -90,6 +92,8 @@ namespace UnityEngine
 		// Playing states move on by the frame's time; a clip that does not repeat stops at its end.
 		internal void Advance(float dt)
 		{
+			foreach (AnimationState s in S)
+				if (s.enabled && s.clip?.localPosition is Vector3 p) transform.localPosition = p;
 			foreach (AnimationState s in S)
 				if (s.enabled && (s.time += dt * s.speed) >= s.length && s.wrapMode != WrapMode.Loop && s.wrapMode != WrapMode.PingPong && s.wrapMode != WrapMode.ClampForever) { s.enabled = false; s.time = 0; }
 		}

@@ -16,7 +16,7 @@ namespace UnityEngine
 		internal static readonly List<GameObject> s_objects = new List<GameObject>();
 		internal static readonly List<Object> s_pending = new List<Object>();
 		internal static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
-		internal static readonly List<Action> s_nextFrame = new List<Action>();
+		internal static readonly List<Action> s_nextFrame = new List<Action>(), s_contacts = new List<Action>();
 		internal static readonly Dictionary<string, Action> s_scenes = new Dictionary<string, Action>();
 		internal static readonly Dictionary<string, WWWHandler> s_www = new Dictionary<string, WWWHandler>();
 		internal static HashSet<string> s_clicks = new HashSet<string>(), s_nextClicks = new HashSet<string>();
@@ -32,7 +32,7 @@ namespace UnityEngine
 				go.m_destroyed = true;
 				foreach (Component c in go.m_components) c.m_destroyed = true;
 			}
-			s_objects.Clear(); s_pending.Clear(); s_coroutines.Clear(); s_nextFrame.Clear(); s_scenes.Clear(); s_www.Clear();
+			s_objects.Clear(); s_pending.Clear(); s_coroutines.Clear(); s_nextFrame.Clear(); s_contacts.Clear(); s_scenes.Clear(); s_www.Clear();
 			s_clicks.Clear(); s_nextClicks.Clear();
 			Input.Reset();
 			Time.s_time = Time.s_real = s_fixedTime = 0; Time.frameCount = 0; Time.timeScale = 1; Time.deltaTime = 0;
@@ -53,11 +53,10 @@ namespace UnityEngine
 		public static void SetMouseButton(int button, bool down) => SetKey(KeyCode.Mouse0 + button, down);
 		public static void SetMousePosition(Vector3 position) => Input.mousePosition = position;
 		public static void SetTouches(params Touch[] touches) => Input.touches = touches;
-		public static void SetAxis(string name, float value) => Input.s_axes[name] = value;
-		public static void SetAcceleration(Vector3 acceleration) => Input.acceleration = acceleration;
 		public static void ClickGUI(string label) => s_nextClicks.Add(label);
 
-		public static void ReportCollision(GameObject a, GameObject b, Vector3 relativeVelocity)
+		// Reported contacts reach the scripts in the next physics step, after FixedUpdate.
+		public static void ReportCollision(GameObject a, GameObject b, Vector3 relativeVelocity) => s_contacts.Add(() =>
 		{
 			Collider ca = FindCollider(a), cb = FindCollider(b);
 			Vector3 pa = a.transform.position, pb = b.transform.position, n = pa - pb;
@@ -65,18 +64,18 @@ namespace UnityEngine
 			Vector3 point = (pa + pb) * 0.5f;
 			Hit(a, "OnCollisionEnter", new Collision(b, cb, relativeVelocity, new ContactPoint(point, n, ca, cb)));
 			Hit(b, "OnCollisionEnter", new Collision(a, ca, relativeVelocity * -1, new ContactPoint(point, n * -1, cb, ca)));
-		}
-		public static void ReportTrigger(GameObject obj, GameObject zone, bool enter = true)
+		});
+		public static void ReportTrigger(GameObject obj, GameObject zone, bool enter = true) => s_contacts.Add(() =>
 		{
 			string msg = enter ? "OnTriggerEnter" : "OnTriggerExit";
 			Collider co = FindCollider(obj), cz = FindCollider(zone);
 			Hit(obj, msg, cz);
 			Hit(zone, msg, co);
-		}
+		});
 		// The wheels of a vehicle turn at rpm, resting on the ground object's collider (none: in the air).
 		public static void ReportWheels(GameObject vehicle, float rpm, GameObject ground)
 		{
-			foreach (WheelCollider w in vehicle.GetComponentsInChildren<WheelCollider>()) { w.rpm = rpm; w.m_ground = ground ? FindCollider(ground) : null; }
+			foreach (WheelCollider w in vehicle.GetComponentsInChildren<WheelCollider>()) { w.rpm = rpm; w.m_reported = true; w.m_ground = ground ? FindCollider(ground) : null; }
 		}
 		public static void ApplicationPause(bool paused)
 		{
@@ -106,6 +105,9 @@ namespace UnityEngine
 				s_fixedTime += Time.fixedDeltaTime;
 				Time.deltaTime = Time.fixedDeltaTime;
 				Pass(all, "FixedUpdate");
+				var contacts = s_contacts.ToArray();
+				s_contacts.Clear();
+				foreach (Action a in contacts) a();
 			}
 			Time.deltaTime = dt;
 			Pass(all, "Update");

@@ -163,7 +163,6 @@ namespace UnityEngine
 		public static float Acos(float v) => (float)Math.Acos(v);
 		public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
 		public static float Floor(float v) => (float)Math.Floor(v);
-		public static float Round(float v) => (float)Math.Round(v, MidpointRounding.ToEven);
 		public static int FloorToInt(float v) => (int)Math.Floor(v);
 		public static int CeilToInt(float v) => (int)Math.Ceiling(v);
 		public static int RoundToInt(float v) => (int)Math.Round(v, MidpointRounding.ToEven);

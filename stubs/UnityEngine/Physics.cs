@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine: physics queries (raycasts against BoxColliders with layer masks; other
-// shapes and sphere queries find nothing), colliders, rigidbodies that keep what is set on them, joints, wheels.
+// Stand-in for the Unity engine: physics queries (raycasts against BoxColliders with layer masks, sphere casts
+// along their centre line, sphere overlaps by collider centre), colliders, rigidbodies that keep what is set
+// on them, joints, wheels.
 // No simulation: collisions and triggers are reported by the host.
 using System;
 using System.Collections.Generic;
@@ -43,16 +44,13 @@ namespace UnityEngine
 		public static bool Raycast(Vector3 origin, Vector3 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 			=> Raycast(new Ray(origin, direction), out _, distance, layerMask);
 
-		public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers) => false;
+		public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers) => 0 < OverlapSphere(position, radius, layerMask).Length;
 		// The colliders whose centre lies within the sphere.
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers)
 			=> Array.FindAll((Collider[])Object.FindObjectsOfType(typeof(Collider)), c => c.enabled && (layerMask & 1 << c.gameObject.layer) != 0 && (c.transform.position - position).magnitude <= radius);
-		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hit, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			hit = default;
-			return false;
-		}
 		// The sphere is swept as its centre line: what that ray crosses.
+		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hit, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+			=> Raycast(origin, direction, out hit, distance, layerMask);
 		public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 			=> RaycastAll(new Ray(origin, direction), distance, layerMask);
 	}
@@ -179,7 +177,7 @@ namespace UnityEngine
 
 	public struct JointSpring
 	{
-		public float spring, damper, targetPosition;
+		public float spring, damper;
 	}
 
 	public struct WheelFrictionCurve
@@ -200,13 +198,16 @@ namespace UnityEngine
 		public JointSpring suspensionSpring;
 		public WheelFrictionCurve forwardFriction = new WheelFrictionCurve { stiffness = 1 };
 		// No simulation: how fast the wheel turns and what ground it rests on are what the host
-		// reports (EngineHost.ReportWheels); untouched, it turns at 0 and touches nothing.
+		// reports (EngineHost.ReportWheels); until then it turns at 0 and rests on the first solid
+		// collider within its reach (radius and suspension) below it.
 		public float rpm { get; internal set; }
 		internal Collider m_ground;
-		public bool isGrounded => m_ground;
+		internal bool m_reported;
+		Collider Ground => m_reported ? m_ground : Array.Find(Physics.RaycastAll(transform.position, -transform.up, radius + suspensionDistance), h => !h.collider.isTrigger).collider;
+		public bool isGrounded => Ground;
 		public bool GetGroundHit(out WheelHit hit)
 		{
-			hit = new WheelHit { collider = m_ground, point = transform.position - transform.up * radius, normal = Vector3.up,
+			hit = new WheelHit { collider = Ground, point = transform.position - transform.up * radius, normal = Vector3.up,
 				forwardDir = transform.forward, sidewaysDir = transform.right };
 			return isGrounded;
 		}

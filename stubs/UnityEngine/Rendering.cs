@@ -9,9 +9,8 @@ namespace UnityEngine
 		internal Renderer m_owner;
 		public Color color = Color.white;
 		public int renderQueue = 2000;
-		public Texture mainTexture;
 		public Material() { }
-		public Material(Material source) { name = source.name; color = source.color; renderQueue = source.renderQueue; mainTexture = source.mainTexture; }
+		public Material(Material source) { name = source.name; color = source.color; renderQueue = source.renderQueue; }
 	}
 
 	public class Renderer : Component
