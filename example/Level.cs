@@ -137,7 +137,7 @@ public static class Level
 		return new Vector3(x, GuiY + y, z);
 	}
 
-	static GameObject Obj(GameObject parent, string name, Vector3 pos, params Type[] types)
+	internal static GameObject Obj(GameObject parent, string name, Vector3 pos, params Type[] types)
 	{
 		GameObject go = new GameObject(name);
 		go.transform.parent = parent.transform;
@@ -323,7 +323,8 @@ public static class Level
 		win.m_fxPrefabs = new GameObject[3];
 		for (int i = 0; i < 3; ++i)
 		{
-			win.m_fxPrefabs[i] = Prefab("Firework " + i, null, typeof(Firework), typeof(ParticleSystem));
+			win.m_fxPrefabs[i] = Prefab("Firework " + i, p => { p.GetComponent<ParticleSystem>().emissionRate = 5; p.GetComponent<ParticleSystem>().startLifetime = 1.5f; },
+				typeof(Firework), typeof(ParticleSystem), typeof(FireworkSound));
 		}
 		win.m_scoreScreenParent = Obj(go, "Score Rows", Gui(-0.6f, 0.4f));
 		ScoreScreen rows = win.m_scoreScreen = MakeScreen<ScoreScreen>(win.m_scoreScreenParent, "Score Screen", Gui(-0.6f, 0.4f));
@@ -368,13 +369,12 @@ public static class Level
 		win.m_FBButton = Button<GUIButton>(go, "Facebook", -0.4f, -0.75f);
 	}
 
-	// The objectives shown while placing ramps, and the Go button.
+	// The objectives shown while placing ramps, and the Go button hidden with them.
 	static void BuildObjectives(GameObject root)
 	{
 		InGameObjectivesDisplay screen = MakeScreen<InGameObjectivesDisplay>(root, "InGameObjectives", Gui(0, 0.7f));
 		ObjectivesDisplay objectives = screen.gameObject.AddComponent<ObjectivesDisplay>();
-		// Go sits beside the objectives, not under them: ObjectivesDisplay switches its object off when the level has none.
-		screen.m_goButton = Button<FlashingButton>(root, "Go", 1.2f, -0.75f);
+		screen.m_goButton = Button<FlashingButton>(screen.gameObject, "Go", 1.2f, -0.75f);
 		objectives.m_iconLocator = Obj(screen.gameObject, "Icons", Gui(0, 0.7f)).transform;
 		objectives.m_starIconPrefab = Prefab("Star Icon", null, typeof(tk2dSprite));
 		objectives.m_noUpgradeIconPrefab = Prefab("No Upgrade Icon", null, typeof(tk2dSprite));

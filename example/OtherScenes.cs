@@ -1,10 +1,10 @@
 // The scenes besides the levels, as the editor would have laid them out: the credits roll, the drag
 // race, the vehicle test track, the stunt demo and a scene holding the debug scripts. Placeholder
 // geometry along z (y up); each is built under an inactive root and then switched on.
-using System;
 using System.Linq;
 using System.Text;
 using UnityEngine;
+using static Level;
 
 public static class OtherScenes
 {
@@ -17,10 +17,16 @@ public static class OtherScenes
 		EngineHost.RegisterScene("Debug", DebugScene);
 	}
 
-	// Localized texts shown one after another; skip returns to the last level played.
+	// Localized texts shown one after another; skip returns to the last level played. The scene's own
+	// camera sees the menu layer (13), so the pause overlay keeps a camera when the credits' Awake
+	// switches off the menus' own.
 	static void Credits()
 	{
 		GameObject root = Root();
+		GameObject cam = Obj(root, "Credits Camera", new Vector3(0, 2000, -10), typeof(Camera));
+		cam.layer = 13;
+		cam.camera.orthographic = true;
+		cam.camera.orthographicSize = 3.2f;
 		CreditsController cc = Obj(root, "Credits Controller", Vector3.zero).AddComponent<CreditsController>();
 		cc.m_persistentPrefab = Prefabs.Persistent;
 		cc.m_gameScriptsPrefab = Prefabs.GameScripts;
@@ -190,18 +196,6 @@ public static class OtherScenes
 		return go;
 	}
 
-	static GameObject Obj(GameObject parent, string name, Vector3 pos, params Type[] types)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.transform.position = pos;
-		foreach (Type t in types)
-		{
-			go.AddComponent(t);
-		}
-		return go;
-	}
-
 	static GameObject Child(GameObject parent, string name, float z)
 	{
 		GameObject go = EngineHost.Prefab(name);
@@ -213,11 +207,7 @@ public static class OtherScenes
 	// `text NAME`: what a GUIText or TextMesh on the named object shows.
 	public static string Text(string name)
 	{
-		GameObject go = GameObject.Find(name);
-		if (null == go)
-		{
-			return "! no active object " + name;
-		}
+		GameObject go = Program.Find(name);
 		GUIText gt = go.GetComponent<GUIText>();
 		TextMesh tm = go.GetComponent<TextMesh>();
 		return (gt ? gt.text : tm ? tm.text + " (alpha " + tm.color.a.ToString("0.00") + ")" : "! no text on " + name).Replace("\n", " | ");

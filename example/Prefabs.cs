@@ -99,7 +99,7 @@ public static class Prefabs
 		ls.m_loadingScreenText = Part<LoadingScreenText>(root, "LoadingScreenText");
 		ls.m_loadingScreenText.gameObject.SetActive(false);
 
-		// The starting save: every level (first chapter's bonus hidden), vehicle, upgrade, achievement and board
+		// The starting save: every level (bonus levels hidden), vehicle (the 4WD for sale, the others hidden), upgrade, achievement and board
 		SaveGameData save = root.GetComponent<SaveGame>().m_saveGameData = new SaveGameData { m_totalCredits = 1000 };
 		List<SaveGameData.LevelDef> levels = new List<SaveGameData.LevelDef>();
 		foreach (LoadingScreen.ChapterDef c in chapters)
@@ -111,7 +111,7 @@ public static class Prefabs
 		}
 		save.m_levels = levels.ToArray();
 		save.m_vehicles = Array.ConvertAll(ls.m_vehicleDefinitions, v => new SaveGameData.VehicleDef { m_vehicleName = v.m_vehicleName,
-			m_purchaseStatus = "PickupTruck" == v.m_vehicleName ? SaveGameData.PurchaseStatus.Unlocked : 0 < v.m_cost ? SaveGameData.PurchaseStatus.Locked : SaveGameData.PurchaseStatus.Hidden });
+			m_purchaseStatus = "PickupTruck" == v.m_vehicleName ? SaveGameData.PurchaseStatus.Unlocked : "4WD" == v.m_vehicleName ? SaveGameData.PurchaseStatus.Locked : SaveGameData.PurchaseStatus.Hidden });
 		save.m_upgrades = Array.ConvertAll(s_upgrades, u => new SaveGameData.UpgradeDef { m_upgradeName = u, m_purchaseStatus = "DanceMoves" == u ? SaveGameData.PurchaseStatus.Hidden : SaveGameData.PurchaseStatus.Locked });
 		save.m_achievements = Array.ConvertAll(s_achievements, a => new SaveGameData.Achievement { m_id = a });
 		save.m_leaderboards = Array.ConvertAll(s_leaderboards, b => new SaveGameData.Leaderboard { m_id = b });
@@ -150,13 +150,16 @@ public static class Prefabs
 		root.GetComponent<EnvironmentSounds>().m_soundListener = root.GetComponent<SoundListener>();
 		GameObject sounds = Child(root, "Sounds");
 		List<UnitySoundSystem.SoundEvent> events = new List<UnitySoundSystem.SoundEvent>();
+		Sounds(events, sounds, 3, true, "Counter_Beep", "Ramp");
 		Sounds(events, sounds, 3, false, "Confirm", "Cancel", "Select", "Back", "Swoosh", "Purchase", "Clapper", "Timer_click", "Star", "Upgrade_confirm", "power_chord", "Sponsor_Stamp", "counter_beep_single", "Firework_bang");
-		Sounds(events, sounds, 0, true, "Crowd", "Environment", "Atmos");
+		Sounds(events, sounds, 0, true, "Crowd", "Environment", "Atmos", "Music01");
 		Ambience(events, sounds, "Hawk_Desert", "Moonscape");
 		Sounds(events, sounds, 0, false, "Crowd_Cheer", "Crowd_Cheer_Delay", "Crowd_aww");
-		Sounds(events, sounds, 1, true, "Truck", "Buggy", "Road_Noise", "Metal_track_crush", "Skid");
+		Sounds(events, sounds, 1, true, "Truck", "Buggy", "Bike01", "Road_Noise", "Metal_track_crush", "Skid");
 		Sounds(events, sounds, 1, false, "Ground Impact", "Start_Skid");
-		Sounds(events, sounds, 4, false, "Explode", "Parachute", "Doh", "Magnet", "Vehicle_Landing", "Rocket", "Gate_Triggers", "Super_Charger", "Nitro");
+		Sounds(events, sounds, 2, true, "Helicopter", "Helicopter Large", "Road");
+		Sounds(events, sounds, 4, true, "Parachute_Flap");
+		Sounds(events, sounds, 4, false, "Explode", "Parachute", "Doh", "Magnet", "Vehicle_Landing", "Rocket", "Gate_Triggers", "Super_Charger", "Nitro", "Crash");
 		root.GetComponent<UnitySoundSystem>().m_soundEvents = events.ToArray();
 
 		// The menu screens under GUI (GameController and CreditsController reactivate them on each load)
@@ -272,14 +275,17 @@ public static class Prefabs
 			source.clip = new AudioClip { name = name };
 			source.loop = loop;
 			UnitySoundSystem.SoundParam[] ps = Array.ConvertAll(loop ? new[] { "rpm", "load", "Speed", "ground contact", "Intensity", "param00" } : new string[0],
-				p => new UnitySoundSystem.SoundParam { m_paramName = p, m_maxPitchValue = s_paramMax[p], m_maxVolValue = s_paramMax[p], m_minPitch = 0.5f, m_maxPitch = 2, m_minVol = 0.25f });
+				p => new UnitySoundSystem.SoundParam { m_paramName = p, m_maxPitchValue = s_paramMax[p], m_maxVolValue = s_paramMax[p], m_minPitch = s_volumeOnly.Contains(p) ? 1 : 0.5f,
+					m_maxPitch = s_volumeOnly.Contains(p) ? 1 : 2, m_minVol = 0.25f });
 			events.Add(new UnitySoundSystem.SoundEvent { m_eventName = name, m_eventGroup = group, m_audioSources = new[] { source }, m_ignoreListenerPause = 3 == group,
 				m_randomisedSounds = new RandomisedSound[0], m_ambienceCollections = new AmbienceCollection[0], m_soundParams = ps });
 		}
 	}
 
-	// The top of each parameter's range: pitch 0.5-2 and volume 0.25-1 follow it from 0 to there.
+	// The top of each parameter's range: pitch 0.5-2 and volume 0.25-1 follow it from 0 to there; load and
+	// ground contact set only the volume, so the engine's pitch follows rpm and the road noise's its speed.
 	static readonly Dictionary<string, float> s_paramMax = new Dictionary<string, float> { ["rpm"] = 5000, ["load"] = 1, ["Speed"] = 1, ["ground contact"] = 1, ["Intensity"] = 3, ["param00"] = 10 };
+	static readonly HashSet<string> s_volumeOnly = new HashSet<string> { "load", "ground contact" };
 
 	// An ambience played as a whole: a looping bed and a randomised one-shot (AmbienceCollection).
 	static void Ambience(List<UnitySoundSystem.SoundEvent> events, GameObject parent, params string[] names)

@@ -128,7 +128,7 @@ public static class Program
 	}
 
 	// NAME or Parent/Child; NAME#N is the Nth active object of that name (run-time clones share one).
-	static GameObject Find(string name)
+	internal static GameObject Find(string name)
 	{
 		string[] nth = name.Split('#');
 		GameObject go = 1 == nth.Length ? GameObject.Find(name) : ((Transform[])UnityEngine.Object.FindObjectsOfType(typeof(Transform)))

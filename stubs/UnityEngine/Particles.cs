@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: legacy ParticleEmitter and ParticleSystem. Keeps emit/play state; a
-// system holds only the particles emitted into it, each until its lifetime is up.
+// playing system emits emissionRate particles a second, each living startLifetime.
 namespace UnityEngine
 {
 	public class ParticleEmitter : Component
@@ -17,20 +17,25 @@ namespace UnityEngine
 		}
 
 		bool m_playing;
-		public bool isPlaying => m_playing;
-		public void Play() { m_playing = true; }
-		public void Stop() { m_playing = false; }
-		// Particles come only from Emit (by the host, as the emission module would) and each lives startLifetime.
-		public float startLifetime = 1;
+		float m_emitted;   // when the last particle was emitted (or play began)
+		public float emissionRate = 10, startLifetime = 1;
 		readonly System.Collections.Generic.List<float> m_births = new System.Collections.Generic.List<float>();
-		public void Emit(int count) { for (int i = 0; i < count; i++) m_births.Add(Time.time); }
+		public void Play() { if (!m_playing) m_emitted = Time.time; m_playing = true; }
+		public void Stop() { Advance(); m_playing = false; }
 		public void Clear() => m_births.Clear();
 		public int GetParticles(Particle[] particles)
 		{
-			m_births.RemoveAll(b => Time.time - b >= startLifetime);
+			Advance();
 			int n = System.Math.Min(m_births.Count, particles.Length);
 			for (int i = 0; i < n; i++) particles[i].lifetime = startLifetime - (Time.time - m_births[i]);
 			return n;
+		}
+
+		// Brings the particles up to now: those emitted since the last, less those whose lifetime is up.
+		void Advance()
+		{
+			for (float t = m_emitted + 1 / emissionRate; m_playing && t <= Time.time; t += 1 / emissionRate) m_births.Add(m_emitted = t);
+			m_births.RemoveAll(b => Time.time - b >= startLifetime);
 		}
 	}
 }

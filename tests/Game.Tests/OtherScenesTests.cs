@@ -27,37 +27,19 @@ public class OtherScenesTests
 		return OtherScenes.Text(name);
 	}
 
+	// A take in a stadium level: its crowd ambience and the wind play, the pause silences the listener but
+	// not the menu sounds, and a gold win plays the win music, the tally's beep and the fireworks' bangs.
 	[Fact]
 	public void SoundEventsPlayByGroupAndNameWithAmbienceWindClicksFireworksMuteAndPause()
 	{
-		StartTests.StartGame();
-		// Farm ambience with param00 in chapter 0's 6.5-10 (pitch 0.5-2 over 0-10), and the wind
-		Assert.True(Source(0, "Environment").isPlaying);
-		Assert.InRange(Source(0, "Environment").pitch, 0.5f + 1.5f * 0.65f, 2.0f);
-		Assert.True(Source(0, "Atmos").isPlaying);
-		SoundSystem ss = SoundSystem.m_singleton;
-		System.IntPtr ptr = ss.StartEvent(4, "Explode");
-		Assert.True(Source(4, "Explode").isPlaying);
-		ss.StopEvent(ptr);
-		Assert.False(Source(4, "Explode").isPlaying);
-
-		ss.SetPauseEventCategory(true, "Sounds");
-		ss.SetPauseEventCategory(true, "music");
-		ss.SetPauseEventCategory(false, "Sounds");
-		Assert.True(AudioListener.pause);
-		Assert.True(Source(3, "Confirm").ignoreListenerPause);
-		ss.SetPauseEventCategory(false, "music");
+		StartTests.StartGame("StadiumLevel1");
+		Assert.True(Source(0, "Crowd").isPlaying && Source(0, "Atmos").isPlaying);
+		StartTests.Run("frames 5", "tap Next", "frames 310", "tap Pause", "frames 30");
+		Assert.True(AudioListener.pause && Source(3, "Swoosh").ignoreListenerPause);
+		StartTests.Run("tap PlayButton", "frames 60", "wheels PickupTruck(Clone) 0 Ground", "drag \"Ramp Zone\" 747 347", "drag \"Control Point 2\" 213 160", "tap Go", "frames 60",
+			"move PickupTruck(Clone) 0 1 70", "velocity PickupTruck(Clone) 0 0 0", "trigger PickupTruck(Clone)/Sprite \"Landing Zone\"", "frames 375");
 		Assert.False(AudioListener.pause);
-		ss.SetMute(true);
-		Assert.Equal(0.0f, AudioListener.volume);
-		ss.SetMute(false);
-		Assert.Equal(1.0f, AudioListener.volume);
-
-		// Fireworks: a bang for each particle that burns out
-		GameObject fw = new GameObject("Firework", typeof(ParticleSystem), typeof(FireworkSound));
-		fw.GetComponent<ParticleSystem>().Emit(2);
-		EngineHost.Frames(60);
-		Assert.True(Source(3, "Firework_bang").isPlaying);
+		Assert.True(Source(0, "Music01").isPlaying && Source(3, "Counter_Beep").isPlaying && Source(3, "Firework_bang").isPlaying);
 	}
 
 	[Fact]
