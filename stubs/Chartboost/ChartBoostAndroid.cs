@@ -1,10 +1,11 @@
-// Stand-in for the Chartboost interstitial ad plug-in for Android: logs each call, never has an ad.
+// Stand-in for the Chartboost interstitial ad plug-in for Android: logs each call; the ad network has
+// an interstitial whenever one is asked for.
 using UnityEngine;
 
 public static class ChartBoostAndroid
 {
-	// Test only (never set by src or the example's start): the ad network has an interstitial to give.
-	public static bool TestAdAvailable;
+	// Test only (never set by src or the example's start): a test's own call empties the ad network.
+	public static bool TestNoAds;
 	static bool s_cached;
 
 	public static void init(string appId, string appSignature) => Debug.Log("ChartBoostAndroid.init");
@@ -12,7 +13,7 @@ public static class ChartBoostAndroid
 	public static void onStop() => Debug.Log("ChartBoostAndroid.onStop");
 	public static void onDestroy() => Debug.Log("ChartBoostAndroid.onDestroy");
 	public static void onBackPressed() => Debug.Log("ChartBoostAndroid.onBackPressed");
-	public static void cacheInterstitial(string location) => Debug.Log("ChartBoostAndroid.cacheInterstitial: " + ((s_cached |= TestAdAvailable) ? "cached" : "no ad available"));
+	public static void cacheInterstitial(string location) => Debug.Log("ChartBoostAndroid.cacheInterstitial: " + ((s_cached |= !TestNoAds) ? "cached" : "no ad available"));
 	public static bool hasCachedInterstitial(string location) => s_cached;
 	public static void showInterstitial(string location)
 	{

@@ -1,20 +1,22 @@
-// Stand-in for the Facebook sign-in SDK: no Facebook account is signed in on this device, so every
-// login is refused and nothing can be posted.
+// Stand-in for the Facebook sign-in SDK: this device has a Facebook account signed in, so a login
+// answers with it and posts succeed (logged).
 using System;
 using UnityEngine;
 
 public static class FacebookSDK
 {
-	// Test only (never set by src or the example's start): a test's own call signs this player in
-	// (id, display name, friends' ids comma separated); null is no account, as on this device.
-	public static string[] TestSignedIn;
+	// The account signed in on this device: id, display name and friends' ids (comma separated).
+	static readonly string[] s_account = { "fb-1", "Player One", "fb-2" };
+
+	// Test only (never set by src or the example's start): a test's own call signs the account out.
+	public static bool TestSignedOut;
 
 	// On success the answer carries the user's id, display name and friends' ids (comma separated).
 	public static void Login(Action<string, string, string> succeeded, Action<string> failed)
 	{
-		if (TestSignedIn != null)
+		if (!TestSignedOut)
 		{
-			succeeded(TestSignedIn[0], TestSignedIn[1], TestSignedIn[2]);
+			succeeded(s_account[0], s_account[1], s_account[2]);
 			return;
 		}
 		Debug.Log("FacebookSDK.Login: no Facebook account signed in");
@@ -23,7 +25,7 @@ public static class FacebookSDK
 
 	public static void Post(string message, string link, string title, Action<bool> done)
 	{
-		Debug.Log("FacebookSDK.Post " + title + (TestSignedIn != null ? ": " + message + " " + link : ": not logged in"));
-		done(TestSignedIn != null);
+		Debug.Log("FacebookSDK.Post " + title + (TestSignedOut ? ": not logged in" : ": " + message + " " + link));
+		done(!TestSignedOut);
 	}
 }

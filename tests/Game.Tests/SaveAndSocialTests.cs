@@ -16,7 +16,7 @@ public class SaveAndSocialTests : IDisposable
 
 	public SaveAndSocialTests() { EngineHost.Log = m_log.Add; }
 
-	public void Dispose() { FacebookSDK.TestSignedIn = null; ChartBoostAndroid.TestAdAvailable = false; EngineHost.Log = Console.WriteLine; }
+	public void Dispose() { FacebookSDK.TestSignedOut = TwitterAndroid.TestSignedOut = false; EngineHost.Log = Console.WriteLine; }
 
 	GameController Start(string level = null, string data = null)
 	{
@@ -62,7 +62,6 @@ public class SaveAndSocialTests : IDisposable
 	[Fact]
 	public void Job12_AFinishedLevelPostsItsScoreAndTheBoardsShowRanksAndScores()
 	{
-		FacebookSDK.TestSignedIn = new[] { "fb-1", "Player One", "fb-2" };
 		GameController gc = Start("FarmLevel3");
 		Program.Run("tap " + AlertScreen.m_singleton.m_leftButton.name);   // the Facebook-permission alert: yes
 		Assert.True(Save.GetAllowedFBScores());
@@ -125,14 +124,18 @@ public class SaveAndSocialTests : IDisposable
 		Program.Run("frames 60");
 		Program.Run("tap Email");
 		Assert.True(Logged("DeviceUI.ShowEmailComposer"));
-		Program.Run("tap Twitter");
-		Program.Run("frames 5");
+		StartTests.Run("tap Twitter", "frames 5", "tap " + AlertScreen.m_singleton.m_leftButton.name, "frames 5");   // the tweet prompt: send
+		Assert.True(Logged("TwitterAndroid.postStatusUpdate: "));
+		StartTests.Run("tap Facebook", "frames 5");
+		Assert.True(Logged("FacebookSDK.Post " + Language.Get("WIN_FBPOST_TITLE") + ": " + Language.Get("WIN_FBPOST")));
+		Assert.Equal("", AlertText);
+
+		FacebookSDK.TestSignedOut = TwitterAndroid.TestSignedOut = true;
+		StartTests.Run("tap Twitter", "frames 5");
 		Assert.Equal(Language.Get("WIN_TWEET_LOGIN_FAIL"), AlertText);
 		DismissAlerts();
-		FacebookSDK.TestSignedIn = new[] { "fb-1", "Player One", "" };
-		Program.Run("tap Facebook");
-		Program.Run("frames 5");
-		Assert.True(Logged("FacebookSDK.Post " + Language.Get("WIN_FBPOST_TITLE") + ": " + Language.Get("WIN_FBPOST")));
+		StartTests.Run("tap Facebook", "frames 5");
+		Assert.Equal(Language.Get("WIN_FBPOST_LOGIN_FAIL"), AlertText);
 	}
 
 	// The win path caches an interstitial only with no purchase made (and FarmLevel6 passed, no rewards, 10 game minutes on); the next level's start shows it.
@@ -148,7 +151,6 @@ public class SaveAndSocialTests : IDisposable
 		{
 			Save.SetMadeIAP();
 		}
-		ChartBoostAndroid.TestAdAvailable = true;
 		StartTests.Run("tap Next", "frames 310", "wheels PickupTruck(Clone) 0 Ground", "drag \"Ramp Zone\" 747 347", "drag \"Control Point 2\" 213 160", "tap Go", "frames 60",
 			"move PickupTruck(Clone) 0 1 70", "velocity PickupTruck(Clone) 0 0 0", "trigger PickupTruck(Clone)/Sprite \"Landing Zone\"", "frames 1000", "tap Play", "frames 60", "tap LevelButton(Clone)#2", "frames 10");
 		Assert.True(Logged("TestFlight checkpoint:") && Logged("FlurryAnalytics.StartSession") && Logged("FlurryAnalytics.LogEvent LevelCompleted"));
@@ -209,7 +211,6 @@ public class SaveAndSocialTests : IDisposable
 	[Fact]
 	public void RanksAndCountsAreParsedFromTheServersAnswers()
 	{
-		FacebookSDK.TestSignedIn = new[] { "fb-1", "Me", "" };
 		Start();
 		Save.SetAllowedFBScores();
 		LeaderboardServer server = LeaderboardServer.Register();
