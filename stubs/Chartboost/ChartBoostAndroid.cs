@@ -4,8 +4,6 @@ using UnityEngine;
 
 public static class ChartBoostAndroid
 {
-	// Test only (never set by src or the example's start): a test's own call empties the ad network.
-	public static bool TestNoAds;
 	static bool s_cached;
 
 	public static void init(string appId, string appSignature) => Debug.Log("ChartBoostAndroid.init");
@@ -13,7 +11,11 @@ public static class ChartBoostAndroid
 	public static void onStop() => Debug.Log("ChartBoostAndroid.onStop");
 	public static void onDestroy() => Debug.Log("ChartBoostAndroid.onDestroy");
 	public static void onBackPressed() => Debug.Log("ChartBoostAndroid.onBackPressed");
-	public static void cacheInterstitial(string location) => Debug.Log("ChartBoostAndroid.cacheInterstitial: " + ((s_cached |= !TestNoAds) ? "cached" : "no ad available"));
+	public static void cacheInterstitial(string location)
+	{
+		Debug.Log("ChartBoostAndroid.cacheInterstitial: cached");
+		s_cached = true;
+	}
 	public static bool hasCachedInterstitial(string location) => s_cached;
 	public static void showInterstitial(string location)
 	{

@@ -30,7 +30,7 @@ public class OtherScenesTests
 	// A take in a stadium level: its crowd ambience and the wind play, the pause silences the listener but
 	// not the menu sounds, and a gold win plays the win music, the tally's beep and the fireworks' bangs.
 	[Fact]
-	public void SoundEventsPlayByGroupAndNameWithAmbienceWindClicksFireworksMuteAndPause()
+	public void AStadiumTakePlaysItsAmbienceSilencesThePauseAndAGoldWinPlaysMusicTallyAndFireworks()
 	{
 		StartTests.StartGame("StadiumLevel1");
 		Assert.True(Source(0, "Crowd").isPlaying && Source(0, "Atmos").isPlaying);
