@@ -122,8 +122,8 @@ public class MenuTests
 		Assert.Equal("Sprache", Text("LangButton/Label"));
 		Language.SwitchLanguage(LanguageCode.EN);
 		Assert.True(Save.GetMPH());
-		StartTests.Run("tap SpeedToggle", "frames 30", "tap PlayButton", "frames 60", "wheels PickupTruck(Clone) 0 Ground",
-			"drag \"Ramp Zone\" 747 347", "drag \"Control Point 2\" 213 160", "tap Go", "frames 60");
+		StartTests.Run("tap SpeedToggle", "frames 30", "tap PlayButton", "frames 60");
+		StartTests.Run(StartTests.RampAndGo);
 		Assert.False(Save.GetMPH() || Shown("Speedo MPH"));
 		Assert.True(Shown("Speedo KPH"));
 	}

@@ -36,8 +36,10 @@ public class OtherScenesTests
 		Assert.True(Source(0, "Crowd").isPlaying && Source(0, "Atmos").isPlaying);
 		StartTests.Run("frames 5", "tap Next", "frames 310", "tap Pause", "frames 30");
 		Assert.True(AudioListener.pause && Source(3, "Swoosh").ignoreListenerPause);
-		StartTests.Run("tap PlayButton", "frames 60", "wheels PickupTruck(Clone) 0 Ground", "drag \"Ramp Zone\" 747 347", "drag \"Control Point 2\" 213 160", "tap Go", "frames 60",
-			"move PickupTruck(Clone) 0 1 70", "velocity PickupTruck(Clone) 0 0 0", "trigger PickupTruck(Clone)/Sprite \"Landing Zone\"", "frames 375");
+		StartTests.Run("tap PlayButton", "frames 60");
+		StartTests.Run(StartTests.RampAndGo);
+		StartTests.Run(StartTests.Land);
+		StartTests.Run("frames 375");
 		Assert.False(AudioListener.pause);
 		Assert.True(Source(0, "Music01").isPlaying && Source(3, "Counter_Beep").isPlaying && Source(3, "Firework_bang").isPlaying);
 	}

@@ -151,8 +151,10 @@ public class SaveAndSocialTests : IDisposable
 		{
 			Save.SetMadeIAP();
 		}
-		StartTests.Run("tap Next", "frames 310", "wheels PickupTruck(Clone) 0 Ground", "drag \"Ramp Zone\" 747 347", "drag \"Control Point 2\" 213 160", "tap Go", "frames 60",
-			"move PickupTruck(Clone) 0 1 70", "velocity PickupTruck(Clone) 0 0 0", "trigger PickupTruck(Clone)/Sprite \"Landing Zone\"", "frames 1000", "tap Play", "frames 60", "tap LevelButton(Clone)#2", "frames 10");
+		StartTests.Run("tap Next", "frames 310");
+		StartTests.Run(StartTests.RampAndGo);
+		StartTests.Run(StartTests.Land);
+		StartTests.Run("frames 1000", "tap Play", "frames 60", "tap LevelButton(Clone)#2", "frames 10");
 		Assert.True(Logged("TestFlight checkpoint:") && Logged("FlurryAnalytics.StartSession") && Logged("FlurryAnalytics.LogEvent LevelCompleted"));
 		Assert.Equal(!purchased, Logged("ChartBoostAndroid.cacheInterstitial: cached"));
 		Assert.Equal(!purchased, Logged("ChartBoostAndroid.showInterstitial: shown"));

@@ -19,6 +19,10 @@ public class StartTests
 		return gc ? gc.GetComponent<GameController>() : null;
 	}
 
+	// From ramp placement: the ramp laid and Go pressed; then the truck at rest in the landing zone.
+	public static readonly string[] RampAndGo = { "wheels PickupTruck(Clone) 0 Ground", "drag \"Ramp Zone\" 747 347", "drag \"Control Point 2\" 213 160", "tap Go", "frames 60" };
+	public static readonly string[] Land = { "move PickupTruck(Clone) 0 1 70", "velocity PickupTruck(Clone) 0 0 0", "trigger PickupTruck(Clone)/Sprite \"Landing Zone\"" };
+
 	public static void Run(params string[] lines)
 	{
 		foreach (string line in lines)

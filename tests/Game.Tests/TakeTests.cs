@@ -16,7 +16,7 @@ public class TakeTests
 		GameController gc = StartGame(level);
 		Run("frames 5", "tap Next", "frames 310");
 		Run(first);
-		Run("wheels " + Car + " 0 Ground", "drag \"Ramp Zone\" 747 347", "drag \"Control Point 2\" 213 160", "tap Go", "frames 60");
+		Run(RampAndGo);
 		return gc;
 	}
 
@@ -71,7 +71,8 @@ public class TakeTests
 	public void RestingInTheLandingZoneWinsTalliesBanksAndUnlocks()
 	{
 		GameController gc = Go();
-		Run("move " + Car + " 0 1 70", "velocity " + Car + " 0 0 0", "trigger " + Body + " \"Landing Zone\"", "frames 20");
+		Run(Land);
+		Run("frames 20");
 		Assert.Equal("Won", gc.GetState());
 		Score score = Get<Score>("Score");
 		int total = score.GetTotalScore();
@@ -97,7 +98,8 @@ public class TakeTests
 		GoogleIAB.TestSetPaid(true);
 		Go(null, "tap Pause", "frames 30", "tap BuyCreditsButton", "frames 3", "tap SponsorButton", "frames 5", "tap BuyIAPUpgradeScreen/BuyButton", "frames 20", "tap PlayButton", "frames 60");
 		GoogleIAB.TestSetPaid(false);
-		Run("move " + Car + " 0 1 70", "velocity " + Car + " 0 0 0", "trigger " + Body + " \"Landing Zone\"", "frames 1000");
+		Run(Land);
+		Run("frames 1000");
 		int total = Get<Score>("Score").GetTotalScore();
 		Assert.StartsWith(total * 3 / 2 + " ", Get<WinScreen>("WinScreen").m_totalScore.text);
 		Assert.Equal(1000 + total * 3 / 2, SaveGame.m_singleton.m_saveGameData.GetCredits());
