@@ -209,7 +209,7 @@ namespace UnityEngine
 		{
 			hit = new WheelHit { collider = Ground, point = transform.position - transform.up * radius, normal = Vector3.up,
 				forwardDir = transform.forward, sidewaysDir = transform.right };
-			return isGrounded;
+			return hit.collider;
 		}
 	}
 }
