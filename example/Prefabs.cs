@@ -158,8 +158,8 @@ public static class Prefabs
 		Sounds(events, sounds, 1, true, "Truck", "Buggy", "Bike01", "Road_Noise", "Metal_track_crush", "Skid");
 		Sounds(events, sounds, 1, false, "Ground Impact", "Start_Skid");
 		Sounds(events, sounds, 2, true, "Helicopter", "Helicopter Large", "Road");
-		Sounds(events, sounds, 4, true, "Parachute_Flap");
-		Sounds(events, sounds, 4, false, "Explode", "Parachute", "Doh", "Magnet", "Vehicle_Landing", "Rocket", "Gate_Triggers", "Super_Charger", "Nitro", "Crash");
+		Sounds(events, sounds, 4, true, "Parachute_Flap", "Rocket", "Super_Charger", "Nitro");
+		Sounds(events, sounds, 4, false, "Explode", "Parachute", "Doh", "Magnet", "Vehicle_Landing", "Gate_Triggers", "Crash");
 		root.GetComponent<UnitySoundSystem>().m_soundEvents = events.ToArray();
 
 		// The menu screens under GUI (GameController and CreditsController reactivate them on each load)
@@ -266,15 +266,15 @@ public static class Prefabs
 		Fill(reward, reward.gameObject);
 	}
 
-	// One event a name, each played by its own AudioSource with a blank clip; loops carry their parameters.
+	// One event a name, each played by its own AudioSource with a blank clip (a one-shot's a second long); loops carry their parameters.
 	static void Sounds(List<UnitySoundSystem.SoundEvent> events, GameObject parent, int group, bool loop, params string[] names)
 	{
 		foreach (string name in names)
 		{
 			AudioSource source = Child(parent, group + name).AddComponent<AudioSource>();
-			source.clip = new AudioClip { name = name };
+			source.clip = new AudioClip { name = name, length = loop ? 0 : 1 };
 			source.loop = loop;
-			UnitySoundSystem.SoundParam[] ps = Array.ConvertAll(loop ? new[] { "rpm", "load", "Speed", "ground contact", "Intensity", "param00" } : new string[0],
+			UnitySoundSystem.SoundParam[] ps = Array.ConvertAll(loop ? new[] { "rpm", "RPM", "load", "Speed", "ground contact", "Intensity", "param00" } : new string[0],
 				p => new UnitySoundSystem.SoundParam { m_paramName = p, m_maxPitchValue = s_paramMax[p], m_maxVolValue = s_paramMax[p], m_minPitch = s_volumeOnly.Contains(p) ? 1 : 0.5f,
 					m_maxPitch = s_volumeOnly.Contains(p) ? 1 : 2, m_minVol = 0.25f });
 			events.Add(new UnitySoundSystem.SoundEvent { m_eventName = name, m_eventGroup = group, m_audioSources = new[] { source }, m_ignoreListenerPause = 3 == group,
@@ -284,7 +284,7 @@ public static class Prefabs
 
 	// The top of each parameter's range: pitch 0.5-2 and volume 0.25-1 follow it from 0 to there; load and
 	// ground contact set only the volume, so the engine's pitch follows rpm and the road noise's its speed.
-	static readonly Dictionary<string, float> s_paramMax = new Dictionary<string, float> { ["rpm"] = 5000, ["load"] = 1, ["Speed"] = 1, ["ground contact"] = 1, ["Intensity"] = 3, ["param00"] = 10 };
+	static readonly Dictionary<string, float> s_paramMax = new Dictionary<string, float> { ["rpm"] = 5000, ["RPM"] = 5000, ["load"] = 1, ["Speed"] = 1, ["ground contact"] = 1, ["Intensity"] = 3, ["param00"] = 10 };
 	static readonly HashSet<string> s_volumeOnly = new HashSet<string> { "load", "ground contact" };
 
 	// An ambience played as a whole: a looping bed and a randomised one-shot (AmbienceCollection).

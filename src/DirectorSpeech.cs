@@ -25,6 +25,15 @@ public class DirectorSpeech : MonoBehaviour
 		bubbles.m_nextButton.gameObject.SetActive(nextButton);
 	}
 
+	// The speech on show is shown again in the language now in use (the saved one, once the save is read).
+	public void Relocalize()
+	{
+		if (m_showing)
+		{
+			Show(m_nextButton, m_backButton);
+		}
+	}
+
 	// Only the speech on show hides the bubble, which the speeches share.
 	public void Hide()
 	{

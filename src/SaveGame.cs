@@ -85,7 +85,7 @@ public class SaveGame : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Once the save has first been read, its language and sound setting take effect.
+	/// Once the save has first been read, its language (also on the speech shown) and sound setting take effect.
 	/// </summary>
 	void ApplySettingsOnBoot()
 	{
@@ -95,6 +95,8 @@ public class SaveGame : MonoBehaviour
 		{
 			Analytics.SwitchLanguage(true, language);
 			Language.SwitchLanguage((LanguageCode)System.Enum.Parse(typeof(LanguageCode), language));
+			foreach(DirectorSpeech speech in FindObjectsOfType(typeof(DirectorSpeech)))
+				speech.Relocalize();
 		}
 		SoundSystem.m_singleton.SetMute(!m_saveGameData.GetSoundOn());
 	}

@@ -169,6 +169,6 @@ public class Utils
 	
 	public static string GetRateUsURL()
 	{
-		return "http://studio.example/StuntStar/RateUs";
+		return "http://studio.example/RateUs";
 	}
 }

@@ -63,7 +63,7 @@ public class StartTests
 	}
 
 	// Job 10: the options chosen in one run (German, km/h, sound off) are what the next start on the same
-	// data folder switches to, once the save has been read.
+	// data folder switches to, once the save has been read, the first speech too.
 	[Fact]
 	public void ASecondStartKeepsTheLanguageUnitsAndSoundChosenInOptions()
 	{
@@ -75,6 +75,7 @@ public class StartTests
 		Program.Start(data, null);
 		Run("frames 5");
 		Assert.Equal(LanguageCode.DE, Language.CurrentLanguage());
+		Assert.Equal(Language.Get("DIRECTOR_RAMPS"), GameObject.Find("Small Bubble/Text").GetComponent<TextMesh>().text);
 		Assert.False(SaveGame.m_singleton.m_saveGameData.GetMPH());
 		Assert.True(SoundSystem.m_singleton.GetMute());
 		Language.SwitchLanguage(LanguageCode.EN);
