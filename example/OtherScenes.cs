@@ -116,6 +116,12 @@ public static class OtherScenes
 		MeshSwapExample swap = Obj(root, "MeshSwapExample", new Vector3(5, 0, 0)).AddComponent<MeshSwapExample>();
 		swap.highPolyObject = EngineHost.Prefab("HighPolyMesh", typeof(MeshRenderer));
 		swap.lowPolyObject = EngineHost.Prefab("LowPolyMesh", typeof(MeshRenderer));
+		Obj(root, "GUITilt", Vector3.zero, typeof(GUIText), typeof(GUITilt));
+		GameObject body = Obj(root, "CarController", new Vector3(-5, 1, 0), typeof(Rigidbody));
+		CarController car = body.AddComponent<CarController>();
+		car.m_frontWheel = Obj(body, "FrontWheel", new Vector3(-5, 0.5f, 1), typeof(WheelColliderSource));
+		car.m_backWheel = Obj(body, "BackWheel", new Vector3(-5, 0.5f, -1), typeof(WheelColliderSource));
+		car.m_frontWheel.GetComponent<WheelColliderSource>().m_rigidbody = car.m_backWheel.GetComponent<WheelColliderSource>().m_rigidbody = body.rigidbody;
 		GameScripts gui = GameScripts.m_singleton;
 		Obj(root, "LoadoutScreenDebug", Vector3.zero).AddComponent<LoadoutScreenDebug>().m_loadoutScreen = gui.GetComponentsInChildren<LoadoutScreen>(true)[0];
 		Obj(root, "LevelSelectScreenDebug", Vector3.zero).AddComponent<LevelSelectScreenDebug>().m_levelSelectScreen = gui.GetComponentsInChildren<LevelSelectScreen>(true)[0];

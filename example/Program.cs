@@ -69,6 +69,12 @@ public static class Program
 				Drag(Find(w[1]), null, null, int.Parse(w[2]));
 			}
 			break;
+		case "axis":
+			EngineHost.SetAxis(w[1], float.Parse(w[2]));
+			EngineHost.Frames(int.Parse(w[3]));
+			EngineHost.SetAxis(w[1], 0);
+			EngineHost.Frame();
+			break;
 		case "tap":
 			Drag(Find(w[1]), null, null, 0);
 			break;

@@ -50,6 +50,8 @@ namespace UnityEngine
 		}
 
 		public static void SetKey(KeyCode key, bool down) { if (down) Input.s_held.Add(key); else Input.s_held.Remove(key); }
+		// A named axis or button of the input manager (a button is down while it is non-zero).
+		public static void SetAxis(string name, float value) => Input.s_axes[name] = value;
 		public static void SetMouseButton(int button, bool down) => SetKey(KeyCode.Mouse0 + button, down);
 		public static void SetMousePosition(Vector3 position) => Input.mousePosition = position;
 		public static void SetTouches(params Touch[] touches) => Input.touches = touches;

@@ -109,6 +109,9 @@ public class OtherScenesTests
 		Assert.Null(dr.GetVehicle());
 		Assert.Null(GameObject.Find("DragVehicleUI"));
 		Assert.True(Source(4, "Explode").isPlaying);
+		StartTests.Run("axis \"Next Vehicle\" 1 1", "axis \"Next Camera\" 1 2");
+		Assert.NotNull(dr.GetVehicle());
+		Assert.True(dr.m_wideCameraGO.activeSelf);
 	}
 
 	[Fact]
