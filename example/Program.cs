@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
@@ -75,6 +76,9 @@ public static class Program
 			EngineHost.SetAxis(w[1], 0);
 			EngineHost.Frame();
 			break;
+		case "call":
+			Call(w[1].Split('.'), w.Skip(2).ToArray());
+			break;
 		case "tap":
 			Drag(Find(w[1]), null, null, 0);
 			break;
@@ -131,6 +135,16 @@ public static class Program
 		EngineHost.Frames(frames);
 		EngineHost.SetKey(key, false);
 		EngineHost.Frame();
+	}
+
+	// TYPE.METHOD ARGS, as the editor's debug inspectors call them: the public method on the live component of
+	// that type (SaveGameData: the save's data), the args converted to its parameters.
+	static void Call(string[] name, string[] args)
+	{
+		Type type = typeof(GameController).Assembly.GetType(name[0]);
+		object target = typeof(SaveGameData) == type ? SaveGame.m_singleton.m_saveGameData : UnityEngine.Object.FindObjectsOfType(type)[0];
+		MethodInfo m = type.GetMethods().First(mi => mi.Name == name[1] && mi.GetParameters().Length == args.Length);
+		m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, m.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType)).ToArray(), null);
 	}
 
 	// NAME or Parent/Child; NAME#N is the Nth active object of that name (run-time clones share one).

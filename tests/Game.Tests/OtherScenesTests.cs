@@ -173,6 +173,11 @@ public class OtherScenesTests
 			EngineHost.Log = System.Console.WriteLine;
 		}
 		Assert.NotNull(GameObject.Find("HighPolyMesh(Clone)"));
+		StartTests.Run("call LoadingScreen.StartGamebot 1", "frames 600");
+		Assert.Equal("StadiumLevel2", Application.loadedLevelName);
+		StartTests.Run("frames 600");
+		Assert.Equal("StadiumLevel3", Application.loadedLevelName);
+		Assert.False(LoadingScreen.m_singleton.IsGamebotActive());
 	}
 
 	// Engine RPM is the drive wheels' RPM through the gear and final ratio; the automatic gearbox
