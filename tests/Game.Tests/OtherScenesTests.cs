@@ -109,6 +109,9 @@ public class OtherScenesTests
 		Assert.Null(dr.GetVehicle());
 		Assert.Null(GameObject.Find("DragVehicleUI"));
 		Assert.True(Source(4, "Explode").isPlaying);
+		StartTests.Run("axis \"Next Vehicle\" 1 1", "axis \"Next Camera\" 1 2");
+		Assert.NotNull(dr.GetVehicle());
+		Assert.True(dr.m_wideCameraGO.activeSelf);
 	}
 
 	[Fact]
@@ -170,6 +173,11 @@ public class OtherScenesTests
 			EngineHost.Log = System.Console.WriteLine;
 		}
 		Assert.NotNull(GameObject.Find("HighPolyMesh(Clone)"));
+		StartTests.Run("call LoadingScreen.StartGamebot 1", "frames 600");
+		Assert.Equal("StadiumLevel2", Application.loadedLevelName);
+		StartTests.Run("frames 600");
+		Assert.Equal("StadiumLevel3", Application.loadedLevelName);
+		Assert.False(LoadingScreen.m_singleton.IsGamebotActive());
 	}
 
 	// Engine RPM is the drive wheels' RPM through the gear and final ratio; the automatic gearbox
