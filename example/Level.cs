@@ -102,9 +102,17 @@ public static class Level
 		cc.m_runningCamera = Cam(root, "Running Camera", 3, 0, 6, typeof(RunningCamera));
 		cc.m_fallingCamera = Cam(root, "Falling Camera", 3, 0, 8, typeof(FallingCamera));
 		cc.m_disconnectCamera = Cam(root, "Disconnect Camera", 3, 0, 6, typeof(DisconnectCamera));
+		cc.m_introObject = Obj(root, "Intro Text", Vector3.zero, typeof(IntroText));
 		DisconnectCamera dc = cc.m_disconnectCamera.GetComponent<DisconnectCamera>();
 		dc.m_minPos = swipe.m_minPos;
 		dc.m_maxPos = swipe.m_maxPos;
+
+		// The sky and a hill layer behind the track, scrolled with the camera, and their render queues
+		GameObject sky = Obj(root, "Sky", new Vector3(-50, 20, 100), typeof(MeshFilter), typeof(MeshRenderer), typeof(Sky), typeof(ParallaxScrolling));
+		sky.GetComponent<MeshFilter>().sharedMesh = new Mesh { uv = new[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(0, 1), new Vector2(1, 1) } };
+		sky.GetComponent<ParallaxScrolling>().m_cameraMovementMultiplier = 1.0f;
+		GameObject hills = Obj(root, "Hills", new Vector3(-20, 2, 100), typeof(MeshRenderer), typeof(ParallaxScrolling));
+		Add<RenderQueueSorter>(root, "RenderQueueSorter", Vector3.zero).queueGroups = new[] { new RenderQueueSorter.QueueGroup { queue = 1000, materials = new[] { sky.renderer.material, hills.renderer.material } } };
 
 		// Scene-wide settings, the stunt man, effects and the pause screen (it finds the menu screens)
 		Add<RampZoneProperties>(root, "RampZoneProperties", Vector3.zero);
@@ -245,6 +253,7 @@ public static class Level
 		speedo.m_speedoKPHHD.AddComponent<TextMesh>().text = "KPH";
 		speedo.m_speedoMPHHD.AddComponent<TextMesh>().text = "MPH";
 		Obj(root, "Speedo Needle", Gui(-1.2f, 0.6f), typeof(tk2dSprite), typeof(GUISpeedoNeedle));
+		Obj(root, "GUISpeed", new Vector3(0.5f, 0.95f, 0), typeof(GUIText), typeof(GUISpeed));
 
 		GameObject timerGO = Obj(root, "GUITimer", Gui(0, 0.85f), typeof(Animation), typeof(MeshRenderer), typeof(TextMesh), typeof(GUITimer));
 		GUITimer timer = timerGO.GetComponent<GUITimer>();
@@ -299,6 +308,7 @@ public static class Level
 			Text(bubbles.m_bubbles[i], "Text", Gui(0, 0.3f));
 		}
 		bubbles.m_nextButton = Button<GUIButton>(bubbles.gameObject, "Next", 0.9f, -0.2f);
+		Obj(bubbles.gameObject, "Director Body", Gui(-0.9f, 0.3f), typeof(MeshFilter), typeof(MeshRenderer), typeof(SetUVsForRtT));
 	}
 
 	static void BuildFailScreen(GameObject root)
@@ -392,7 +402,8 @@ public static class Level
 		objectives.m_bonusTextLong = "OBJECTIVES_BONUS";
 	}
 
-	// One obstacle of each kind, as boxes along the track between the ramp and the landing zone.
+	// One obstacle of each kind, as boxes along the track between the ramp and the landing zone; the flag pole
+	// by the landing zone; past it a zoom zone, a metal stretch, a road with its traffic and a hazard.
 	static void BuildObstacles(GameObject root)
 	{
 		GameObject barrel = Obj(root, "Exploding Barrel", new Vector3(0, 0.5f, 40), typeof(BoxCollider), typeof(ObstacleExplodeOnTouch));
@@ -439,6 +450,29 @@ public static class Level
 		GameObject attract = Obj(star, "Attract", new Vector3(0, 3, 62), typeof(CapsuleCollider), typeof(AttractTrigger));
 		attract.GetComponent<CapsuleCollider>().isTrigger = true;
 		star.GetComponent<Pickup>().m_attractTrigger = attract.GetComponent<AttractTrigger>();
+
+		Animation flag = Obj(root, "Flag Pole", new Vector3(-4, 3, 76), typeof(Animation), typeof(FlagPole)).GetComponent<Animation>();
+		flag.AddClip(Clip("FlagPoleSway", 2.0f), "FlagPoleSway");
+		flag.AddClip(Clip("FlagExtremeWind", 1.0f), "FlagExtremeWind");
+		flag["FlagPoleSway"].wrapMode = flag["FlagExtremeWind"].wrapMode = WrapMode.Loop;
+		Trigger<ZoomTrigger>(root, "Zoom Zone", new Vector3(0, 5, 90)).m_zoomToSize = 12;
+		Trigger<SwapRoadNoiseTrigger>(root, "Metal Track", new Vector3(0, 0.5f, 110));
+		RoadTrigger road = Trigger<RoadTrigger>(root, "Road", new Vector3(0, 0.5f, 130));
+		GameObject traffic = Obj(root, "Traffic", new Vector3(0, 1, 130), typeof(Animation), typeof(BoxCollider), typeof(tk2dAnimatedSprite), typeof(ObstacleRoadVehicle));
+		traffic.tag = "RoadVehicle";
+		traffic.GetComponent<Animation>().clip = Clip("Drive", 4.0f);
+		traffic.GetComponent<Animation>()["Drive"].wrapMode = WrapMode.Loop;
+		road.m_animatedObjects = new[] { traffic };
+		road.m_turnAroundTriggers = new[] { Trigger<TurnAroundTrigger>(root, "Turn Around 1", new Vector3(0, 0.5f, 126)).gameObject, Trigger<TurnAroundTrigger>(root, "Turn Around 2", new Vector3(0, 0.5f, 134)).gameObject };
+		Trigger<ExplodeTrigger>(root, "Mine", new Vector3(0, 0.5f, 160));
+	}
+
+	// A trigger box with the script that reacts to what enters it.
+	static T Trigger<T>(GameObject root, string name, Vector3 pos) where T : Component
+	{
+		T t = Add<T>(root, name, pos);
+		t.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		return t;
 	}
 
 	// The stunt man's four stages, each made from its own prefab.

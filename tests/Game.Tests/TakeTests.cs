@@ -49,6 +49,11 @@ public class TakeTests
 	public void ControlsAndTouchesScore()
 	{
 		GameController gc = Go("FarmLevel2");
+		Run("wheels " + Car + " 300 Ground", "trigger " + Body + " \"Metal Track\"", "trigger " + Body + " \"Zoom Zone\"", "frames 60");
+		Assert.Equal("57km/h", OtherScenes.Text("GUISpeed"));
+		Assert.Contains("1Metal_track_crush", OtherScenes.Sounds());
+		Assert.DoesNotContain("1Road_Noise", OtherScenes.Sounds());
+		Assert.Equal(12.0f, CameraController.m_sSingleton.GetCamera().orthographicSize);
 		Score score = Get<Score>("Score");
 		Run("move " + Car + " 0 10 30", "wheels " + Car + " 0", "velocity " + Car + " 0 0 0", "hold Accelerator 170");
 		Assert.Equal(500, score.GetScore(Score.ScoreType.BackFlip));
@@ -114,6 +119,7 @@ public class TakeTests
 		var takes = new (FailScreen.FailReason reason, string[] lines)[] {
 			(FailScreen.FailReason.FailTrigger, new[] { "trigger " + Body + " \"Fail Zone\"" }),
 			(FailScreen.FailReason.VehicleDestroyed, new[] { "collide " + Body + " Tractor 10" }),
+			(FailScreen.FailReason.VehicleDestroyed, new[] { "trigger " + Body + " Mine" }),
 			(FailScreen.FailReason.HitHead, new[] { "move " + Car + " 0 0 55", "frames 2" }),
 			(FailScreen.FailReason.HitHead, new[] { "tap Eject", "velocity StuntManEject(Clone) 0 0 40" }),
 			(FailScreen.FailReason.HitHead, new[] { "tap Eject", "trigger StuntManEject(Clone) \"Landing Zone\"", "velocity StuntManEject(Clone) 0 0 40" }),
@@ -153,8 +159,14 @@ public class TakeTests
 		Assert.Null(GameObject.Find("Exploding Barrel"));
 		Assert.Null(gc.GetCar());
 		Assert.Equal("Failed", gc.GetState());
+		Animation flag = Get<Animation>("Flag Pole"), traffic = Get<Animation>("Traffic");
+		Assert.True(flag.IsPlaying("FlagPoleSway") && traffic.isPlaying && OtherScenes.Sounds().Contains("2Road"));
+		Run("trigger StuntManEject(Clone) Road");
+		Assert.False(traffic.isPlaying || traffic.collider.enabled || GameObject.Find("Turn Around 1") || OtherScenes.Sounds().Contains("2Road"));
 
+		gc.m_windSpeed = 100; // a windy level: Retry picks the flag's clip again
 		Run("tap Retry", "frames 5");
+		Assert.True(flag.IsPlaying("FlagExtremeWind") && traffic.isPlaying && GameObject.Find("Turn Around 1") && OtherScenes.Sounds().Contains("2Road"));
 		Assert.True(GameObject.Find("Fence") && GameObject.Find("Scarecrow") && GameObject.Find("Exploding Barrel"));
 		Assert.Null(GameObject.Find("Broken Fence") ?? GameObject.Find("Hay Bale(Clone)") ?? GameObject.Find("Fallen Scarecrow"));
 		Assert.False(Get<HelicopterHovering>("Helicopter").IsBroken());
