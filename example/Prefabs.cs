@@ -11,16 +11,18 @@ public static class Prefabs
 {
 	public static GameObject Persistent, GameScripts;
 	public static string[] LevelNames;
-	public const string TutorialLevel = "FarmLevelTutorial", CutsceneLevel = "FarmLevelCutscene";
+	public const string TutorialLevel = "FarmLevelTutorial", CutsceneLevel = "StadiumLevelIntro";
 
 	static readonly string[] s_upgrades = { "JumpSuspension", "StickierTyres", "AntiMono", "AntiEndo", "VehicleParachute", "Supercharger", "Nitro",
 		"QuickShift", "UnlimitedBoost", "Magnetism", "Durable", "QuickTilt", "StuntManParachute", "DanceMoves", "Bailout", "Sponsored" };
 	static readonly string[] s_achievements = { "grp.FarmLevel1", "grp.TrickUpsideDown", "grp.TrickExplode", "grp.TrickFreefall", "grp.TrickTimeLeft",
-		"grp.TrickNoParachute", "grp.TrickDestroyedHelicopter", "grp.GoldChpt1", "grp.GoldChpt2", "grp.BoughtAVehicle", "grp.BoughtAnUpgrade",
+		"grp.TrickNoParachute", "grp.TrickDestroyedHelicopter", "grp.GoldChpt1", "grp.GoldChpt2", "grp.GoldChpt3", "grp.GoldChpt4", "grp.BoughtAVehicle", "grp.BoughtAnUpgrade",
 		"grp.OwnAllVehicles", "grp.OwnAllVehicles1", "grp.OwnAllVehicles2", "grp.UsedEveryVehicle", "grp.UsedBailOut", "grp.UsedUnlimitedBoost",
-		"grp.UsedVehicleParachute", "grp.UsedSponsored", "grp.UsedDanceMoves", "grp.UpgradeGrounded", "grp.UpgradeNitro", "grp.ScoreFrontFlip",
-		"grp.ScoreBackFlip", "grp.DoneItAll" };
-	static readonly string[] s_leaderboards = { "grp.Total", "grp.Chapter_Farm", "grp.Chapter_Stadium" };
+		"grp.UsedVehicleParachute", "grp.UsedSponsored", "grp.UsedDanceMoves", "grp.UpgradeGrounded", "grp.UpgradeNitro", "grp.UpgradePowerHungry",
+		"grp.UpgradeShifty", "grp.UpgradeMagnetism", "grp.UpgradeAmour", "grp.UpgradeOffroader", "grp.UpgradeSkyDiver", "grp.ScoreFrontFlip",
+		"grp.ScoreBackFlip", "grp.ReShootsLevel5", "grp.DoneItAll" };
+	static readonly string[] s_leaderboards = { "grp.Total", "grp.Chapter_Farm", "grp.Chapter_Desert", "grp.Chapter_Stadium", "grp.Chapter_ReShoots",
+		"grp.Level_FarmB", "grp.Level_DesertB", "grp.Level_StadiumB", "grp.Level_ReShootsB" };
 	static GameObject s_cam;
 	static int s_layer, s_slot;
 	static float s_y;
@@ -29,9 +31,19 @@ public static class Prefabs
 	{
 		s_icons.Clear();
 		LoadingScreen.ChapterDef[] chapters = {
-			Chapter("Farm", LevelDefinition.Environment.Farm, "FarmLevel1", TutorialLevel, "FarmLevel2", "FarmLevel3", CutsceneLevel, "FarmLevel4", "FarmLevel5", "FarmLevel6", "FarmLevelBonus"),
-			Chapter("Stadium", LevelDefinition.Environment.Stadium, "StadiumLevel1", "StadiumLevel2", "StadiumLevel3", "StadiumLevelBonus") };
-		chapters[0].m_levelDefs[chapters[0].m_levelDefs.Length - 2].m_nextLevel = chapters[1].m_levelDefs[0];
+			Chapter("Farm", LevelDefinition.Environment.Farm, "4WD", new[] { "WRX" }, "FarmLevel1", TutorialLevel, "FarmLevel2", "FarmLevel3", "FarmLevel4", "FarmLevel5", "FarmLevel6", "FarmLevelBonus"),
+			Chapter("Desert", LevelDefinition.Environment.Desert, "DuneBuggy", new[] { "BigWheel", "BusMonsterTruck" }, "DesertLevel1", "DesertLevel2", "DesertLevel3", "DesertLevel4", "DesertLevel5", "DesertLevel6", "DesertLevelBonus"),
+			Chapter("Stadium", LevelDefinition.Environment.Stadium, "StadiumRacer", new[] { "GeneralLee" }, CutsceneLevel, "StadiumLevel1", "StadiumLevel2", "StadiumLevel3", "StadiumLevel4", "StadiumLevel5", "StadiumLevel6",
+				"StadiumLevel7", "StadiumLevel8", "StadiumLevel9", "StadiumLevel10", "StadiumLevel11", "StadiumLevel12", "StadiumLevel13", "StadiumLevel14", "StadiumLevel15", "StadiumLevelBonus"),
+			Chapter("ReShoots", LevelDefinition.Environment.Mars, "MoonBuggy", new[] { "BatMobile", "Truckasaurus" }, "ReShootsLevel1", "ReShootsLevel2", "ReShootsLevel3", "ReShootsLevel4", "ReShootsLevel5",
+				"ReShootsLevelBumpyLoopBack", "ReShootsLevelCaveEscape", "ReShootsLevelMXTrack", "ReShootsLevelThreadTheNeedle", "ReShootsLevel-Loop", "ReShootsLevelFarmHills", "ReShootsLevelBonus") };
+		// Farm, Desert and Stadium play on in a row; LoadingScreen.UpdateUnlockBonus unlocks the reshoots (on Mars, the last on the farm)
+		// once StadiumLevel15 is done.
+		for (int i = 0; i < 2; i++)
+		{
+			chapters[i].m_levelDefs[chapters[i].m_levelDefs.Length - 2].m_nextLevel = chapters[i + 1].m_levelDefs[0];
+		}
+		chapters[3].m_levelDefs[10].m_environment = LevelDefinition.Environment.Farm;
 		List<string> names = new List<string>();
 		foreach (LoadingScreen.ChapterDef c in chapters)
 		{
@@ -45,15 +57,16 @@ public static class Prefabs
 		BuildGameScripts();
 	}
 
-	// Chapter levels chain by m_nextLevel; the last one is the chapter's bonus level, hidden at first.
-	static LoadingScreen.ChapterDef Chapter(string name, LevelDefinition.Environment env, params string[] levels)
+	// Chapter levels chain by m_nextLevel; the last one is the chapter's bonus level ("B"), hidden at first. The fourth level
+	// gives the vehicle, the last before the bonus level puts the others up for sale.
+	static LoadingScreen.ChapterDef Chapter(string name, LevelDefinition.Environment env, string vehicle, string[] unhide, params string[] levels)
 	{
 		LevelDefinition[] defs = new LevelDefinition[levels.Length];
 		for (int i = levels.Length - 1; i >= 0; i--)
 		{
 			LevelDefinition d = defs[i] = Fill(EngineHost.Prefab(levels[i], typeof(LevelDefinition)).GetComponent<LevelDefinition>());
 			d.m_levelName = levels[i];
-			d.m_levelDisplayName = (i + 1).ToString();
+			d.m_levelDisplayName = i < levels.Length - 1 ? (i + 1).ToString() : "B";
 			d.m_environment = env;
 			d.m_loadingScreenTextKey = "LOADING_" + name.ToUpper();
 			d.m_cutsceneLevel = levels[i] == CutsceneLevel;
@@ -67,9 +80,9 @@ public static class Prefabs
 		defs[2].m_freeUpgrades = new[] { "VehicleParachute", "StuntManParachute" };
 		defs[2].m_upgradeToUnlockOnCompletion = new[] { "JumpSuspension", "StickierTyres", "AntiMono" };
 		defs[2].m_upgradeUnlockMessage = "MSG_UPGRADES_UNLOCKED";
-		defs[3].m_vehicleToUnlockOnCompletion = "Farm" == name ? "4WD" : "DuneBuggy";
+		defs[3].m_vehicleToUnlockOnCompletion = vehicle;
 		defs[3].m_vehicleUnlockMessage = "MSG_VEHICLE_UNLOCKED";
-		defs[levels.Length - 2].m_vehiclesToUnhideOnCompletion = new[] { "DuneBuggy" };
+		defs[levels.Length - 2].m_vehiclesToUnhideOnCompletion = unhide;
 		defs[levels.Length - 2].m_vehicleUnhideMessage = "MSG_VEHICLE_UNHIDDEN";
 		defs[levels.Length - 2].m_showCreditsAfter = "Stadium" == name;
 		return new LoadingScreen.ChapterDef { m_chapterName = name, m_chapterDisplayName = "CHAPTER_" + name.ToUpper(), m_levelDefs = defs };
@@ -83,7 +96,10 @@ public static class Prefabs
 		GuiRoot(root, 14, 3000);
 		LoadingScreen ls = root.GetComponent<LoadingScreen>();
 		ls.m_chapterDefinitions = chapters;
-		ls.m_vehicleDefinitions = new[] { Vehicle("PickupTruck", 0, 1, "Truck"), Vehicle("4WD", 2000, 1, "Truck"), Vehicle("DuneBuggy", 5000, 2, "Buggy"), Vehicle("Caddy", 0, -1, "Truck") };
+		ls.m_vehicleDefinitions = new[] { Vehicle("PickupTruck", 0, 1, "Truck"), Vehicle("4WD", 2000, 1, "Truck"), Vehicle("WRX", 3000, 1, "Buggy"),
+			Vehicle("DuneBuggy", 5000, 2, "Buggy"), Vehicle("BigWheel", 6000, 2, "Truck"), Vehicle("BusMonsterTruck", 7000, 2, "Truck"), Vehicle("StadiumRacer", 8000, 3, "Buggy"),
+			Vehicle("GeneralLee", 9000, 3, "Truck"), Vehicle("Ambo", 10000, 3, "Truck"), Vehicle("MoonBuggy", 12000, 4, "Buggy"), Vehicle("BatMobile", 14000, 4, "Truck"),
+			Vehicle("Truckasaurus", 16000, 4, "Truck"), Vehicle("Caddy", 0, -1, "Truck") };
 		List<LoadingScreen.UpgradeDef> upgrades = new List<LoadingScreen.UpgradeDef>();
 		foreach (string u in s_upgrades)
 		{
@@ -99,19 +115,22 @@ public static class Prefabs
 		ls.m_loadingScreenText = Part<LoadingScreenText>(root, "LoadingScreenText");
 		ls.m_loadingScreenText.gameObject.SetActive(false);
 
-		// The starting save: every level (bonus levels hidden), vehicle (the 4WD for sale, the others hidden), upgrade, achievement and board
+		// The starting save: every level (bonus levels hidden), vehicle (hidden where a level unhides it later, or the code: the director's gift
+		// and the ambulance; the others for sale), upgrade, achievement and board
 		SaveGameData save = root.GetComponent<SaveGame>().m_saveGameData = new SaveGameData { m_totalCredits = 1000 };
 		List<SaveGameData.LevelDef> levels = new List<SaveGameData.LevelDef>();
+		List<string> hidden = new List<string> { "Caddy", "Ambo" };
 		foreach (LoadingScreen.ChapterDef c in chapters)
 		{
 			for (int i = 0; i < c.m_levelDefs.Length; i++)
 			{
 				levels.Add(new SaveGameData.LevelDef { m_levelName = c.m_levelDefs[i].m_levelName, m_levelStatus = i == c.m_levelDefs.Length - 1 ? SaveGameData.LevelStatus.Hidden : SaveGameData.LevelStatus.Locked });
+				hidden.AddRange(c.m_levelDefs[i].m_vehiclesToUnhideOnCompletion);
 			}
 		}
 		save.m_levels = levels.ToArray();
 		save.m_vehicles = Array.ConvertAll(ls.m_vehicleDefinitions, v => new SaveGameData.VehicleDef { m_vehicleName = v.m_vehicleName,
-			m_purchaseStatus = "PickupTruck" == v.m_vehicleName ? SaveGameData.PurchaseStatus.Unlocked : "4WD" == v.m_vehicleName ? SaveGameData.PurchaseStatus.Locked : SaveGameData.PurchaseStatus.Hidden });
+			m_purchaseStatus = "PickupTruck" == v.m_vehicleName ? SaveGameData.PurchaseStatus.Unlocked : hidden.Contains(v.m_vehicleName) ? SaveGameData.PurchaseStatus.Hidden : SaveGameData.PurchaseStatus.Locked });
 		save.m_upgrades = Array.ConvertAll(s_upgrades, u => new SaveGameData.UpgradeDef { m_upgradeName = u, m_purchaseStatus = "DanceMoves" == u ? SaveGameData.PurchaseStatus.Hidden : SaveGameData.PurchaseStatus.Locked });
 		save.m_achievements = Array.ConvertAll(s_achievements, a => new SaveGameData.Achievement { m_id = a });
 		save.m_leaderboards = Array.ConvertAll(s_leaderboards, b => new SaveGameData.Leaderboard { m_id = b });
@@ -205,7 +224,8 @@ public static class Prefabs
 		LevelSelectScreen select = Part<LevelSelectScreen>(gui, "LevelSelectScreen", false);
 		select.m_quitScreen = quit;
 		select.m_offScreenCameraGO = offScreenCam;
-		select.m_chapterButtons = new[] { Part<ChapterButton>(select.gameObject, "Chapter1"), Part<ChapterButton>(select.gameObject, "Chapter2") };
+		select.m_chapterButtons = new[] { Part<ChapterButton>(select.gameObject, "Chapter1"), Part<ChapterButton>(select.gameObject, "Chapter2"), Part<ChapterButton>(select.gameObject, "Chapter3"),
+			Part<ChapterButton>(select.gameObject, "Chapter4") };
 		select.m_leaderboardsScreen = Part<LeaderboardsScreen>(select.gameObject, "LeaderboardsScreen", false);
 		select.m_leaderboardsScreen.m_leaderboardsList = Part<LeaderboardsList>(select.m_leaderboardsScreen.gameObject, "LeaderboardsList", false);
 		LeaderboardsList boards = select.m_leaderboardsScreen.m_leaderboardsList;
@@ -218,7 +238,7 @@ public static class Prefabs
 		Fill(select.m_leaderboardsScreen.m_leaderboardsList, select.m_leaderboardsScreen.m_leaderboardsList.gameObject);
 		Fill(select.m_leaderboardsScreen, select.m_leaderboardsScreen.gameObject);
 		select.m_leaderboardScreen = Part<LeaderboardScreen>(select.gameObject, "LeaderboardScreen", false);
-		select.m_leaderboardScreen.m_leaderboardTitleKeys = new[] { "LB_TOTAL", "LB_CHAPTER_FARM", "LB_CHAPTER_STADIUM" };
+		select.m_leaderboardScreen.m_leaderboardTitleKeys = Array.ConvertAll(s_leaderboards, b => "LB_" + b.Substring(4).ToUpper());
 		Fill(select.m_leaderboardScreen, select.m_leaderboardScreen.gameObject);
 		Part<TextMesh>(select.m_leaderboardScreen.m_friendsButton.gameObject, "Label");
 		Part<TextMesh>(select.m_leaderboardScreen.m_allTimeButton.gameObject, "Label");

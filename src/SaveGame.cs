@@ -97,6 +97,7 @@ public class SaveGame : MonoBehaviour
 			Language.SwitchLanguage((LanguageCode)System.Enum.Parse(typeof(LanguageCode), language));
 		}
 		SoundSystem.m_singleton.SetMute(!m_saveGameData.GetSoundOn());
+		LoadingScreen.m_singleton.UpdateUnlockBonus();
 	}
 
 	public void TriggerSave(bool force, string lastLevelLoaded)

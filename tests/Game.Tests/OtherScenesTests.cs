@@ -28,7 +28,8 @@ public class OtherScenesTests
 	}
 
 	// A take in a stadium level: its crowd ambience and the wind play, the pause silences the listener but
-	// not the menu sounds, and a gold win plays the win music, the tally's beep and the fireworks' bangs.
+	// not the menu sounds, and a gold win plays the win music, the tally's beep and the fireworks' bangs;
+	// then a desert level plays its hawks and a Mars level its moonscape.
 	[Fact]
 	public void AStadiumTakePlaysItsAmbienceSilencesThePauseAndAGoldWinPlaysMusicTallyAndFireworks()
 	{
@@ -42,6 +43,12 @@ public class OtherScenesTests
 		StartTests.Run("frames 375");
 		Assert.False(AudioListener.pause);
 		Assert.True(Source(0, "Music01").isPlaying && Source(3, "Counter_Beep").isPlaying && Source(3, "Firework_bang").isPlaying);
+		foreach (string[] level in new[] { new[] { "DesertLevel1", "Hawk_Desert" }, new[] { "ReShootsLevel1", "Moonscape" } })
+		{
+			Application.LoadLevel(level[0]);
+			EngineHost.Frame();
+			Assert.True(UnitySoundSystem.m_singleton.m_soundEvents.First(e => level[1] == e.m_eventName).m_ambienceCollections[0].IsPlaying());
+		}
 	}
 
 	[Fact]

@@ -47,6 +47,7 @@ public class SaveAndSocialTests : IDisposable
 	{
 		GameController gc = Start();
 		Win(gc, 1500);
+		Save.PostScore("StadiumLevel15", 1500, out bool _, out int _);
 		Save.StoreMPH(false);
 		SaveGame.m_singleton.TriggerSave(false, Application.loadedLevelName);
 		Program.Run("frames 10");
@@ -57,6 +58,9 @@ public class SaveAndSocialTests : IDisposable
 		Assert.Equal(SaveGameData.LevelStatus.Unlocked, Save.GetLevelStatus(Prefabs.LevelNames[1]));
 		Assert.Equal(credits, Save.GetCredits());
 		Assert.False(Save.GetMPH());
+		Assert.Equal(SaveGameData.LevelStatus.Unlocked, Save.GetLevelStatus("ReShootsLevel1"));   // StadiumLevel15 done: the reshoots open
+		Assert.Equal(SaveGameData.LevelStatus.Unlocked, Save.GetLevelStatus("ReShootsLevelFarmHills"));
+		Assert.Equal(SaveGameData.PurchaseStatus.Locked, Save.GetVehiclePurchaseStatus("Ambo"));
 	}
 
 	[Fact]
@@ -105,8 +109,15 @@ public class SaveAndSocialTests : IDisposable
 		string[] shown = select.m_achievementsScreen.GetComponentsInChildren<AchievementListItem>().Select(i => i.name).ToArray();
 		int all = AchievementManager.m_singleton.m_achievements.Length;
 		Assert.Equal(all - 1, shown.Length);
-		SocialManager.m_singleton.ReportCompleted("grp.DoneItAll", "PickupTruck");
+		// Every level that a take can score done (the cutscene posts none), every vehicle and upgrade owned: the next first win earns the hidden one.
+		Save.DebugUnlockAll();
+		foreach (LevelDefinition l in LoadingScreen.m_singleton.m_chapterDefinitions.SelectMany(c => c.m_levelDefs).Where(l => !l.m_cutsceneLevel && Scenes.FirstLevel != l.m_levelName))
+		{
+			Save.PostScore(l.m_levelName, 100, out bool _, out int _);
+		}
+		Win(gc, 100);
 		Program.Run("frames 5");
+		Assert.True(Save.HaveAchievement("grp.DoneItAll"));
 		select.m_achievementsScreen.Show();
 		Program.Run("frames 5");
 		Assert.Equal(all, select.m_achievementsScreen.GetComponentsInChildren<AchievementListItem>().Length);

@@ -174,7 +174,7 @@ public class TakeTests
 
 		StartGame(Prefabs.CutsceneLevel);
 		Run("frames 905");
-		Assert.Equal("FarmLevel4", Application.loadedLevelName);
+		Assert.Equal("StadiumLevel1", Application.loadedLevelName);
 	}
 
 	[Fact]
@@ -187,7 +187,7 @@ public class TakeTests
 		bool high;
 		int best, next;
 		string bonus = null;
-		foreach (string level in new[] { "FarmLevel1", Prefabs.TutorialLevel, "FarmLevel2", "FarmLevel3", Prefabs.CutsceneLevel, "FarmLevel4", "FarmLevel5", "FarmLevel6" })
+		foreach (string level in new[] { "FarmLevel1", Prefabs.TutorialLevel, "FarmLevel2", "FarmLevel3", "FarmLevel4", "FarmLevel5", "FarmLevel6" })
 		{
 			Assert.Equal(string.Empty, bonus ?? string.Empty);
 			Application.LoadLevel(level);
