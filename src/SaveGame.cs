@@ -99,6 +99,7 @@ public class SaveGame : MonoBehaviour
 				speech.Relocalize();
 		}
 		SoundSystem.m_singleton.SetMute(!m_saveGameData.GetSoundOn());
+		LoadingScreen.m_singleton.UpdateUnlockBonus();
 	}
 
 	public void TriggerSave(bool force, string lastLevelLoaded)
