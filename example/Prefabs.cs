@@ -187,6 +187,11 @@ public static class Prefabs
 		GameObject offScreenCam = Child(gui, "OffScreenCamera", 0, -1000);
 		offScreenCam.layer = 0;
 		offScreenCam.AddComponent<Camera>().orthographic = true;
+		// The menu area that the off-screen camera shows, clipped to the GUI camera's view.
+		OffScreenWindow window = Part<OffScreenWindow>(gui, "OffScreenWindow", false);
+		window.gameObject.AddComponent<BoxCollider>().size = new Vector3(1.2f, 1, 0.1f);
+		window.m_GUICameraGO = s_cam;
+		window.m_offScreenCameraGO = offScreenCam;
 		QuitScreen quit = Part<QuitScreen>(gui, "QuitScreen");
 		AppPausedScreen paused = Part<AppPausedScreen>(gui, "AppPausedScreen", false);
 		paused.m_quitScreen = quit;

@@ -180,10 +180,10 @@ public class OtherScenesTests
 			EngineHost.Log = System.Console.WriteLine;
 		}
 		Assert.NotNull(GameObject.Find("HighPolyMesh(Clone)"));
-		StartTests.Run("call LoadingScreen.StartGamebot 1", "frames 600");
-		Assert.Equal("StadiumLevel2", Application.loadedLevelName);
-		StartTests.Run("frames 600");
-		Assert.Equal("StadiumLevel3", Application.loadedLevelName);
+		StartTests.Run("call LoadingScreen.StartGamebot 3", "frames 600");
+		Assert.Equal("ReShootsLevel2", Application.loadedLevelName);
+		StartTests.Run("frames 3000");
+		Assert.Equal("ReShootsLevelFarmHills", Application.loadedLevelName);
 		Assert.False(LoadingScreen.m_singleton.IsGamebotActive());
 	}
 
