@@ -411,17 +411,14 @@ public static class Level
 		barrel.GetComponent<ObstacleExplodeOnTouch>().m_pushPosition = Obj(barrel, "Push Position", new Vector3(0, 0, 40)).transform;
 		Obj(root, "Gas Tank", new Vector3(0, 0.5f, 42), typeof(Rigidbody), typeof(BoxCollider), typeof(MeshRenderer), typeof(AudioSource), typeof(ObstacleExplosive));
 
-		ObstacleSwapOnTouch fence = Add<ObstacleSwapOnTouch>(root, "Fence Trigger", new Vector3(0, 0.5f, 44));
-		fence.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		ObstacleSwapOnTouch fence = Trigger<ObstacleSwapOnTouch>(root, "Fence Trigger", new Vector3(0, 0.5f, 44));
 		fence.m_original = Obj(root, "Fence", new Vector3(0, 0.5f, 44), typeof(BoxCollider), typeof(tk2dAnimatedSprite));
 		fence.m_swapped = Obj(root, "Broken Fence", new Vector3(0, 0.5f, 44), typeof(Rigidbody), typeof(BoxCollider), typeof(tk2dAnimatedSprite));
 		fence.m_resetPhysics = true;
-		ObstacleSwapToucherOnTouch scarecrow = Add<ObstacleSwapToucherOnTouch>(root, "Scarecrow Trigger", new Vector3(0, 0.5f, 46));
-		scarecrow.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		ObstacleSwapToucherOnTouch scarecrow = Trigger<ObstacleSwapToucherOnTouch>(root, "Scarecrow Trigger", new Vector3(0, 0.5f, 46));
 		scarecrow.m_original = Obj(root, "Scarecrow", new Vector3(0, 0.5f, 46), typeof(BoxCollider), typeof(ObstacleRigidbody), typeof(Rigidbody));
 		scarecrow.m_swapped = Obj(root, "Fallen Scarecrow", new Vector3(0, 0.5f, 46), typeof(BoxCollider), typeof(tk2dAnimatedSprite));
-		ObstacleSpawnOnTouch hay = Add<ObstacleSpawnOnTouch>(root, "Hay Trigger", new Vector3(0, 0.5f, 48));
-		hay.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		ObstacleSpawnOnTouch hay = Trigger<ObstacleSpawnOnTouch>(root, "Hay Trigger", new Vector3(0, 0.5f, 48));
 		hay.m_prefab = Prefab("Hay Bale", p => p.AddComponent<ObstaclePiece>(), typeof(Rigidbody), typeof(BoxCollider));
 		hay.m_spawnLocator = Obj(hay.gameObject, "Spawn Locator", new Vector3(0, 3, 48)).transform;
 		Obj(root, "Crate", new Vector3(0, 0.5f, 50), typeof(Rigidbody), typeof(BoxCollider), typeof(ObstaclePiece), typeof(ObstacleRigidbody));
