@@ -10,6 +10,9 @@ public static class Level
 {
 	const int GUILayer = 12;
 	const float CamX = 20.0f, GuiY = 1000.0f;
+	// The windy level: its wind reaches the flag pole's extreme wind and WindSounds' fast wind (40 by default).
+	public const string WindyLevel = "DesertLevel3";
+	const float Wind = 40.0f;
 	static readonly Dictionary<string, GameObject> s_prefabs = new Dictionary<string, GameObject>();
 	static GameObject s_guiCamera;
 
@@ -67,6 +70,7 @@ public static class Level
 		gc.m_hintGOs = new GameObject[0];
 		gc.m_bailOutLocator = Obj(gcGO, "Bail Out Locator", new Vector3(0, 30, 40)).transform;
 		gc.m_bailoutAvailable = ramps;
+		gc.m_windSpeed = WindyLevel == levelName ? Wind : 0.0f;
 		gcGO.GetComponent<BonusObjectives>().m_upright = ramps;
 		gcGO.GetComponent<DirectorSpeech>().m_textKey = tutorial ? "DIRECTOR_TUTORIAL" : cutscene ? "DIRECTOR_CUTSCENE" : "DIRECTOR_RAMPS";
 		if (cutscene)
@@ -452,6 +456,7 @@ public static class Level
 		flag.AddClip(Clip("FlagPoleSway", 2.0f), "FlagPoleSway");
 		flag.AddClip(Clip("FlagExtremeWind", 1.0f), "FlagExtremeWind");
 		flag["FlagPoleSway"].wrapMode = flag["FlagExtremeWind"].wrapMode = WrapMode.Loop;
+		flag.GetComponent<FlagPole>().m_extremeWind = Wind;
 		Trigger<ZoomTrigger>(root, "Zoom Zone", new Vector3(0, 5, 90)).m_zoomToSize = 12;
 		Trigger<SwapRoadNoiseTrigger>(root, "Metal Track", new Vector3(0, 0.5f, 110));
 		RoadTrigger road = Trigger<RoadTrigger>(root, "Road", new Vector3(0, 0.5f, 130));

@@ -51,7 +51,8 @@ public static class OtherScenes
 		drGO.GetComponent<VehicleUpgrades>().m_vehicleParachute = true;
 		DragRaceController dr = drGO.AddComponent<DragRaceController>();
 		dr.m_waitTime = 3;
-		dr.m_vehicleDefs = new[] { new DragRaceController.VehicleDef { m_vehiclePrefab = DragCar() } };
+		GameObject dragCar = DragCar();
+		dr.m_vehicleDefs = new[] { new DragRaceController.VehicleDef { m_vehiclePrefab = dragCar }, new DragRaceController.VehicleDef { m_vehiclePrefab = dragCar, m_gravity = new Vector3(0, -3.71f, 0) } };
 		dr.m_wideCameraGO = Obj(root, "Wide Camera", new Vector3(-100, 5, 200), typeof(Camera));
 		dr.m_followCameraGO = Obj(root, "Follow Camera", new Vector3(-20, 1, 0), typeof(Camera), typeof(FollowCamera));
 		dr.m_timingUIGO = Obj(root, "TimingUI", Vector3.zero, typeof(GUIText), typeof(DragRaceTimingUI));

@@ -118,6 +118,9 @@ public class OtherScenesTests
 		Assert.True(Source(4, "Explode").isPlaying);
 		StartTests.Run("axis \"Next Vehicle\" 1 1", "axis \"Next Camera\" 1 2");
 		Assert.NotNull(dr.GetVehicle());
+		Assert.Equal(dr.m_vehicleDefs[1].m_gravity, Physics.gravity);
+		StartTests.Run("axis \"Next Vehicle\" 1 1");
+		Assert.Equal(dr.m_vehicleDefs[0].m_gravity, Physics.gravity);
 		Assert.True(dr.m_wideCameraGO.activeSelf);
 	}
 

@@ -144,10 +144,11 @@ public class TakeTests
 		Assert.True(GameObject.Find("BuyIAPUpgradeScreen"));
 	}
 
+	// On the windy level: the flag flaps hard and the ambience blows fast until the Bailout upgrade clamps the wind.
 	[Fact]
 	public void ObstaclesReactToTouchesAndAreRestoredOnRestart()
 	{
-		GameController gc = Go();
+		GameController gc = Go(Level.WindyLevel);
 		Vector3 busPos = GameObject.Find("Bus").transform.position;
 		Run("trigger " + Body + " \"Fence Trigger\"", "trigger Scarecrow \"Scarecrow Trigger\"", "trigger " + Body + " \"Hay Trigger\"",
 			"collide Crate Helicopter/Sprite 10", "collide Crate \"Gas Tank\" 10", "move Bus 0 1.5 57", "velocity Bus 0 0 5", "frames 20");
@@ -160,11 +161,10 @@ public class TakeTests
 		Assert.Null(gc.GetCar());
 		Assert.Equal("Failed", gc.GetState());
 		Animation flag = Get<Animation>("Flag Pole"), traffic = Get<Animation>("Traffic");
-		Assert.True(flag.IsPlaying("FlagPoleSway") && traffic.isPlaying && OtherScenes.Sounds().Contains("2Road"));
+		Assert.True(flag.IsPlaying("FlagExtremeWind") && traffic.isPlaying && OtherScenes.Sounds().Contains("2Road"));
 		Run("trigger StuntManEject(Clone) Road");
 		Assert.False(traffic.isPlaying || traffic.collider.enabled || GameObject.Find("Turn Around 1") || OtherScenes.Sounds().Contains("2Road"));
 
-		gc.m_windSpeed = 100; // a windy level: Retry picks the flag's clip again
 		Run("tap Retry", "frames 5");
 		Assert.True(flag.IsPlaying("FlagExtremeWind") && traffic.isPlaying && GameObject.Find("Turn Around 1") && OtherScenes.Sounds().Contains("2Road"));
 		Assert.True(GameObject.Find("Fence") && GameObject.Find("Scarecrow") && GameObject.Find("Exploding Barrel"));
@@ -172,6 +172,13 @@ public class TakeTests
 		Assert.False(Get<HelicopterHovering>("Helicopter").IsBroken());
 		Assert.Equal(busPos, GameObject.Find("Bus").transform.position);
 		Assert.Equal(Vector3.zero, GameObject.Find("Bus").rigidbody.velocity);
+		Assert.True(1.5f <= Get<AudioSource>("0Atmos").pitch); // fast-wind intensity
+		GoogleIAB.TestSetPaid(true);
+		Run("frames 60", "wheels " + Car + " 0 Ground", "tap Go", "frames 60", "trigger " + Body + " \"Fail Zone\"", "frames 5", "tap Bailout", "frames 60", "tap BuyIAPUpgradeScreen/BuyButton", "frames 20");
+		GoogleIAB.TestSetPaid(false);
+		Run("tap PlayButton", "frames 60");
+		Assert.Equal(16.0f, gc.GetWindSpeed());
+		Assert.True(flag.IsPlaying("FlagPoleSway") && Get<AudioSource>("0Atmos").pitch < 1.5f);
 	}
 
 	[Fact]
