@@ -127,6 +127,8 @@ public class BuyUpgradeScreen : GUIScreen
       return;
     }
 
+    m_countGO.SetActive(true);
+
     int count = SaveGame.m_singleton.m_saveGameData.GetUpgradeCount(upgradeDef.m_upgradeName);
 
     // A count of 1500 displays as x999.
