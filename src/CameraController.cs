@@ -271,8 +271,7 @@ public class CameraController : MonoBehaviour {
 	
 	/// Returns the currently used camera.
 	public Camera GetCamera() {
-		// Falling has no case, so while falling this returns Camera.main rather than the falling
-		// camera.
+		// States without a case fall back to Camera.main.
 		switch (m_state) {
 			case State.WaitingForLoadingScreen:
 			case State.WaitingForLoadoutScreen:
@@ -284,6 +283,9 @@ public class CameraController : MonoBehaviour {
 
 			case State.Running:
 				return m_runningCameraComponent.camera;
+
+			case State.Falling:
+				return m_fallingCameraComponent.camera;
 
 			case State.Disconnected:
 				return m_disconnectCameraComponent.camera;
