@@ -533,7 +533,7 @@ public class Car : MonoBehaviour
 			if(m_gameController)
 				m_gameController.ExplodeVehicle(m_damagedExplosionForce, m_rigidbody.position, m_damagedExplosionRadius);
 		}
-		else if(m_maxHealth != m_health && m_maxHealth == prevHealth)
+		else if(prevHealth != m_health && m_maxHealth * m_vehicleUpgrades.GetHealthMultiplier() == prevHealth)
 		{
 			m_spriteGO.SetActive(false);
 			m_damagedSpriteGO.SetActive(true);
@@ -552,7 +552,7 @@ public class Car : MonoBehaviour
 	{
 		// Compares floats exactly. Health starts as m_maxHealth times the upgrade multiplier, so a
 		// multiplier other than 1 reports the car as damaged before any hit. ApplyDamage's swap
-		// test has the same dependence.
+		// test compares against the scaled starting health instead.
 		return !(m_maxHealth == m_health);
 	}
 	
@@ -571,11 +571,11 @@ public class Car : MonoBehaviour
 		if(soundOn)
 		{
 			Vector3 carPos = m_transform.position;
-			this.m_activeRoadNoise.Start(carPos);
+			this.m_activeRoadNoise.Update(true, carPos);
 		}
 		
-		// The health multiplier scales the starting health, while m_maxHealth stays the reference
-		// for the damage checks.
+		// The health multiplier scales the starting health, which ApplyDamage uses as the
+		// reference for its sprite swap, while IsDamaged still compares against m_maxHealth.
 		m_health = m_maxHealth * vehicleUpgrades.GetHealthMultiplier();
 		
 		m_engine = GetComponent<Engine>();
