@@ -29,10 +29,14 @@ public class LanguageSelect : GUIScreen
 		Hide();
 	}
 	/// <summary>
-	/// Each enable claims the singleton again, so the instance enabled last wins.
+	/// Each enable of an initialised instance claims the singleton again.
 	/// </summary>
 	private void OnEnable()
 	{
+		if ( m_gameObject == null )
+		{
+			return;
+		}
 		DontDestroyOnLoad( gameObject );
 		m_singleton = this;
 	}
