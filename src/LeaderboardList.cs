@@ -201,9 +201,8 @@ public class LeaderboardList : GUIListScreen
         if ( ( null == m_friendsList ) || ( 0 == m_friendsList.Count ) )
         {
             m_state = State.LoadingFriends;
-            m_showTop = false;
             m_loadingText.SetActive( true );
-            Scoreoid.m_singleton.GetFriendScores( m_idx, m_showTop, ReceievedFriendScores );
+            Scoreoid.m_singleton.GetFriendScores( m_idx, false, ReceievedFriendScores );
         }
         else
         {
@@ -263,7 +262,7 @@ public class LeaderboardList : GUIListScreen
     /// </summary>
     private void ReceievedFriendScores( int idx, bool showTop, System.Collections.ArrayList friendScores )
     {
-        if ( ( m_idx != idx ) || ( m_showTop != showTop ) )
+        if ( ( m_idx != idx ) || ( false != showTop ) )
         {
             return;
         }
