@@ -140,10 +140,9 @@ public class LevelButtons : GUIListScreen
 			m_levelButtonGOs[i].SetActive(true);
 			m_levelButtons[i].Set(singleton.GetLevelCompletion(chapter, i), singleton.GetLevelDisplayName(chapter, i), singleton.GetLevelIcon(chapter, i));
 		}
-		// The index is used only when the highlighted level is in this chapter; it must be below
-		// the button count.
+		// The index is used only when the highlighted level is in this chapter and has a button.
 		int levelIdx = singleton.GetLevelIdx(levelToHighlight);
-		bool flag = singleton.GetLevelChapterIdx(levelToHighlight) == chapter;
+		bool flag = singleton.GetLevelChapterIdx(levelToHighlight) == chapter && levelIdx < num;
 		if (flag)
 		{
 			m_levelHighlightInstance.SetActive(true);
