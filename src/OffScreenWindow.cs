@@ -54,7 +54,7 @@ public class OffScreenWindow : MonoBehaviour {
 		float cameraHigh = m_GUICameraT.position.y + m_GUICameraSize;
 
 		//switch it on or off
-		if(menuLow >= cameraHigh) {
+		if(menuLow >= cameraHigh || menuHigh <= cameraLow) {
 			m_offScreenCamera.enabled = false;
 			return;
 		} else {
