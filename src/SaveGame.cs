@@ -214,8 +214,8 @@ public class SaveGame : MonoBehaviour
 
 		// When iCloudAvailable is false, result is not read first, so a leftover value from
 		// FileExists does no harm.
-		if( !((bool)asyncOperation.result) ||
-			!iCloudAvailable)
+		if( !iCloudAvailable ||
+			!((bool)asyncOperation.result))
 		{
 			asyncOperation = JCloudDocument.FileReadAllBytes(m_saveFile);
 			while(!asyncOperation.finished)
@@ -414,6 +414,12 @@ public class SaveGame : MonoBehaviour
 		if(0 == gameBytes.Length)
 		{
 			Debug.LogWarning("Save game file empty!");
+			return null;
+		}
+		
+		if(gameBytes.Length < 3 * sizeof(int))
+		{
+			Debug.LogWarning("Save game file too short!");
 			return null;
 		}
 		

@@ -213,6 +213,10 @@ public class SaveAndSocialTests : IDisposable
 		Assert.Equal(Language.Get("LOADING_ERROR"), AlertText);
 		Assert.Equal(1000, Save.GetCredits());
 
+		File.WriteAllBytes(SaveFile, new byte[] { 1, 0, 0, 0, 2 });   // cut off inside its header
+		Start(null, m_data);
+		Assert.Equal(Language.Get("LOADING_ERROR"), AlertText);
+
 		byte[] newer = new byte[] { 1, 0, 0, 0, 3, 0, 0, 0, 1, 0, 0, 0, 9, 9 };
 		File.WriteAllBytes(SaveFile, newer);
 		Start(null, m_data);
