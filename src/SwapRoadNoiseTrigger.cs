@@ -34,7 +34,7 @@ public class SwapRoadNoiseTrigger : Obstacle
     void OnTriggerExit(Collider other)
     {
         GameObject go = other.gameObject;
-        if (go.CompareTag("Player"))
+        if (go.CompareTag("Player") && m_touchCount > 0)
         {
             m_touchCount--;
             if (0 == m_touchCount)
