@@ -36,6 +36,7 @@ public class TWManager : MonoBehaviour
         if( m_singleton )
         {
             Debug.LogError( "TWManager.Awake called for a second time!" );
+            Destroy( gameObject );
             return;
         }
         
