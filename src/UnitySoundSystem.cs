@@ -70,7 +70,7 @@ public class UnitySoundSystem : MonoBehaviour
     void OnEnable()
     {
         // Singleton
-        m_singleton = this;
+        if (null != m_soundEventHT) m_singleton = this;
     }
 
     public System.IntPtr StartEvent(int eventGroupIdx, string eventName)
