@@ -120,7 +120,7 @@ public class VehicleParachute
 			case ParachuteState.ParachuteOpening:
 			{
 				// The ropes appear only once the bag animation has finished.
-				if (!m_parachuteBagAnim.isPlaying())
+				if (!m_parachuteBagAnim || !m_parachuteBagAnim.isPlaying())
 				{
 					m_parachuteState = ParachuteState.ParachuteActive;
 					m_parachuteRopes.Show();
