@@ -501,8 +501,8 @@ public class VehicleUpgrade : GUIListScreen
             Select(i2, true);
 
             // The free buttons cannot be bought.
-            m_buttons[i2].DisableButton();
-            m_buttons[i2+1].EnableButton();
+            m_buttons[i2].EnableButton();
+            m_buttons[i2+1].DisableButton();
         }
         else if (enabled)
         {
