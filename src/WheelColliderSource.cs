@@ -138,8 +138,8 @@ public class WheelColliderSource : MonoBehaviour
 
 		// The Center setter writes to m_dummyWheel, so the dummy must exist first.
 		m_dummyWheel = new GameObject("DummyWheel").transform;
-		m_dummyWheel.localRotation = transform.localRotation;
 		m_dummyWheel.transform.parent = transform.parent;
+		m_dummyWheel.localRotation = transform.localRotation;
 		Center = Vector3.zero;
 
 		if (m_rigidbody == null) {
@@ -270,6 +270,10 @@ public class WheelColliderSource : MonoBehaviour
 					m_suspensionCompressionPrev = m_suspensionCompression;
 					m_suspensionCompression = m_suspensionDistance - m_keepDistance;
 					m_pushOutDist = m_keepDistance;
+					
+					if (!m_isGrounded) { //just made contact, re-baseline
+						m_prevPosition = m_dummyWheel.position;
+					}
 					
 					GizmoColor = Color.white;
 					m_isGrounded = true;
