@@ -425,9 +425,9 @@ public class WinScreen : GUIScreen
 					// nothing to resume, so the trophy is left at its default pose.
 					if(0.0f < m_trophyAnimTime)
 					{
-						AnimationState animState = m_trophyAnim["TrophyDrop"];
-						animState.normalizedTime = m_trophyAnimTime;
-						animState.enabled = true;
+						AnimationState trophyAnimState = m_trophyAnim["TrophyDrop"];
+						trophyAnimState.normalizedTime = m_trophyAnimTime;
+						trophyAnimState.enabled = true;
 					}
 				}
 			}
@@ -471,11 +471,10 @@ public class WinScreen : GUIScreen
 				m_scoreScreenParent.SetActive(false);
 				m_creditsParent.SetActive(false);
 			}
-			{
+			
 			AnimationState animState = m_animation["WinScreenOn"];
 			animState.normalizedTime = m_animationTime;
 			animState.enabled = true;
-			}
 		}
 	}
 	
