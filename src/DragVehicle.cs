@@ -575,7 +575,7 @@ public class DragVehicle : MonoBehaviour
 	public void ApplyDamage(float damage)
 	{
 		// The previous value is kept to detect the hit that first moves health off exactly
-		// m_maxHealth.
+		// the starting health, m_maxHealth times the upgrade multiplier.
 		float health = m_health;
 		m_health -= damage;
 		if (0f >= m_health)
@@ -585,7 +585,7 @@ public class DragVehicle : MonoBehaviour
 				m_gameController.ExplodeVehicle(m_damagedExplosionForce, m_rigidbody.position, m_damagedExplosionRadius);
 			}
 		}
-		else if (m_maxHealth != m_health && m_maxHealth == health)
+		else if (health != m_health && m_maxHealth * m_vehicleUpgrades.GetHealthMultiplier() == health)
 		{
 			m_spriteGO.SetActive(false);
 			m_damagedSpriteGO.SetActive(true);
