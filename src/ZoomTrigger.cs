@@ -61,7 +61,7 @@ public class ZoomTrigger : Obstacle
 	{
 		GameObject otherGO = other.gameObject;
 		
-		if ((otherGO.CompareTag("Player") && !m_gameController.IsEjected()) || otherGO.CompareTag("StuntMan"))
+		if (((otherGO.CompareTag("Player") && !m_gameController.IsEjected()) || otherGO.CompareTag("StuntMan")) && m_touchCount > 0)
 		{
 			// An exit after ejection is not counted, so the count can stay above zero until
 			// ResetObstacle clears it.
