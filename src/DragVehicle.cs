@@ -151,28 +151,28 @@ public class DragVehicle : MonoBehaviour
 
 	private void Awake()
 	{
-		m_transform = base.transform;
-		m_rigidbody = base.rigidbody;
+		m_transform = transform;
+		m_rigidbody = rigidbody;
 		// Degrees to radians, then cosine. At the default 20° this gives about 0.940. The
 		// anti-wheelie and anti-nose-dive checks fire when the contact-normal·up dot is at or
 		// below this, meaning a tilt beyond the angle.
-		m_antiMonoDot = Mathf.Cos(0.0174532924f * m_antiMonoAngle);
-		m_antiEndoDot = Mathf.Cos(0.0174532924f * m_antiEndoAngle);
-		if ((bool)(Object)m_riderGO)
+		m_antiMonoDot = Mathf.Cos(Mathf.Deg2Rad * m_antiMonoAngle);
+		m_antiEndoDot = Mathf.Cos(Mathf.Deg2Rad * m_antiEndoAngle);
+		if (m_riderGO)
 		{
 			m_rider = m_riderGO.GetComponent<Rider>();
-			if ((Object)null == (Object)m_rider)
+			if (null == m_rider)
 			{
 				Debug.LogError("Missing Rider component!");
 			}
 		}
 		// The road sound starts here and runs for the object's life. OnDestroy stops it
 		// unconditionally. SoundSystem.m_singleton must already exist when Awake runs.
-		SoundSystem singleton = SoundSystem.m_singleton;
-		m_roadSoundPtr = singleton.StartEvent(m_roadSoundGroup, m_roadSoundEvent);
-		singleton.SetEvent3DAttributes(m_roadSoundPtr, m_transform.position);
-		m_speedParameter = singleton.GetEventParameter(m_roadSoundPtr, "Speed");
-		m_groundContactParameter = singleton.GetEventParameter(m_roadSoundPtr, "ground contact");
+		SoundSystem soundSystem = SoundSystem.m_singleton;
+		m_roadSoundPtr = soundSystem.StartEvent(m_roadSoundGroup, m_roadSoundEvent);
+		soundSystem.SetEvent3DAttributes(m_roadSoundPtr, m_transform.position);
+		m_speedParameter = soundSystem.GetEventParameter(m_roadSoundPtr, "Speed");
+		m_groundContactParameter = soundSystem.GetEventParameter(m_roadSoundPtr, "ground contact");
 	}
 
 	/// <summary>
@@ -186,25 +186,21 @@ public class DragVehicle : MonoBehaviour
 		m_colliders = null;
 		Object.Destroy(m_rocketFXInstance);
 		m_rocketFXInstance = null;
-		WheelDef[] freeWheels = m_freeWheels;
-		foreach (WheelDef wheelDef in freeWheels)
+		foreach (WheelDef wheelDef in m_freeWheels)
 		{
 			wheelDef.Destroy();
 		}
-		freeWheels = m_driveWheels;
-		foreach (WheelDef wheelDef2 in freeWheels)
+		foreach (WheelDef wheelDef in m_driveWheels)
 		{
-			wheelDef2.Destroy();
+			wheelDef.Destroy();
 		}
-		Wheel[] freeWheels2 = m_freeWheels2;
-		foreach (Wheel wheel in freeWheels2)
+		foreach (Wheel wheel in m_freeWheels2)
 		{
 			wheel.Destroy();
 		}
-		freeWheels2 = m_driveWheels2;
-		foreach (Wheel wheel2 in freeWheels2)
+		foreach (Wheel wheel in m_driveWheels2)
 		{
-			wheel2.Destroy();
+			wheel.Destroy();
 		}
 		SoundSystem.m_singleton.StopEvent(m_roadSoundPtr);
 		if (m_rocketState == RocketState.RocketsActive)
@@ -219,91 +215,83 @@ public class DragVehicle : MonoBehaviour
 
 	private void Update()
 	{
-		WheelDef[] freeWheels = m_freeWheels;
-		foreach (WheelDef wheelDef in freeWheels)
+		foreach (WheelDef wheelDef in m_freeWheels)
 		{
 			wheelDef.Update();
 		}
-		freeWheels = m_driveWheels;
-		foreach (WheelDef wheelDef2 in freeWheels)
+		foreach (WheelDef wheelDef in m_driveWheels)
 		{
-			wheelDef2.Update();
+			wheelDef.Update();
 		}
-		Wheel[] freeWheels2 = m_freeWheels2;
-		foreach (Wheel wheel in freeWheels2)
+		foreach (Wheel wheel in m_freeWheels2)
 		{
 			wheel.Update();
 		}
-		freeWheels2 = m_driveWheels2;
-		foreach (Wheel wheel2 in freeWheels2)
+		foreach (Wheel wheel in m_driveWheels2)
 		{
-			wheel2.Update();
+			wheel.Update();
 		}
 	}
 
 	private void LateUpdate()
 	{
-		SoundSystem singleton = SoundSystem.m_singleton;
-		float num = m_rigidbody.velocity.magnitude;
+		SoundSystem soundSystem = SoundSystem.m_singleton;
+		float speed = m_rigidbody.velocity.magnitude;
 		// Speed is scaled to 0..1 for the sound parameter and reaches 1 at about 55.6 m/s. For
 		// example, 27.8 m/s gives 0.5.
-		num = Mathf.Min(0.018f * num, 1f);
-		singleton.SetEventParameterValue(m_speedParameter, num);
-		singleton.SetEventParameterValue(m_groundContactParameter, AnyWheelGrounded() ? 1f : 0f);
+		speed = Mathf.Min(0.018f * speed, 1f);
+		soundSystem.SetEventParameterValue(m_speedParameter, speed);
+		soundSystem.SetEventParameterValue(m_groundContactParameter, AnyWheelGrounded() ? 1f : 0f);
 		Vector3 position = m_transform.position;
-		singleton.SetEvent3DAttributes(m_roadSoundPtr, position);
+		soundSystem.SetEvent3DAttributes(m_roadSoundPtr, position);
 		if (m_rocketState == RocketState.RocketsActive)
 		{
-			singleton.SetEvent3DAttributes(m_rocketSoundPtr, position);
+			soundSystem.SetEvent3DAttributes(m_rocketSoundPtr, position);
 		}
 		// The skid event starts only on the transition into skidding and stops on the transition
 		// out. This keeps exactly one event alive while any wheel skids.
-		bool flag = AnyWheelSkidding();
-		if (flag)
+		bool skidding = AnyWheelSkidding();
+		if (skidding)
 		{
 			if (!m_skidding)
 			{
-				m_skidSoundPtr = singleton.StartEvent(m_skidSoundGroup, m_skidSoundEvent);
+				m_skidSoundPtr = soundSystem.StartEvent(m_skidSoundGroup, m_skidSoundEvent);
 			}
-			singleton.SetEvent3DAttributes(m_skidSoundPtr, position);
+			soundSystem.SetEvent3DAttributes(m_skidSoundPtr, position);
 		}
 		else if (m_skidding)
 		{
 			SoundSystem.m_singleton.StopEvent(m_skidSoundPtr);
 		}
-		m_skidding = flag;
+		m_skidding = skidding;
 	}
 
 	private bool AnyWheelSkidding()
 	{
-		WheelDef[] driveWheels = m_driveWheels;
-		foreach (WheelDef wheelDef in driveWheels)
+		foreach (WheelDef wheelDef in m_driveWheels)
 		{
 			if (wheelDef.IsSkidding())
 			{
 				return true;
 			}
 		}
-		Wheel[] driveWheels2 = m_driveWheels2;
-		foreach (Wheel wheel in driveWheels2)
+		foreach (Wheel wheel in m_driveWheels2)
 		{
 			if (wheel.IsSkidding())
 			{
 				return true;
 			}
 		}
-		driveWheels = m_freeWheels;
-		foreach (WheelDef wheelDef2 in driveWheels)
+		foreach (WheelDef wheelDef in m_freeWheels)
 		{
-			if (wheelDef2.IsSkidding())
+			if (wheelDef.IsSkidding())
 			{
 				return true;
 			}
 		}
-		driveWheels2 = m_freeWheels2;
-		foreach (Wheel wheel2 in driveWheels2)
+		foreach (Wheel wheel in m_freeWheels2)
 		{
-			if (wheel2.IsSkidding())
+			if (wheel.IsSkidding())
 			{
 				return true;
 			}
@@ -314,30 +302,30 @@ public class DragVehicle : MonoBehaviour
 	private void CalcColliderNormals()
 	{
 		CalcColliderNormals(m_colliders[0]);
-		CalcColliderNormals((MeshCollider)(object)m_damagedSpriteGO.collider);
+		CalcColliderNormals((MeshCollider)m_damagedSpriteGO.collider);
 	}
 
 	private void CalcColliderNormals(MeshCollider collider)
 	{
-		Mesh sharedMesh = collider.sharedMesh;
-		Vector3[] vertices = sharedMesh.vertices;
-		int[] triangles = sharedMesh.triangles;
+		Mesh colliderMesh = collider.sharedMesh;
+		Vector3[] vertices = colliderMesh.vertices;
+		int[] triangles = colliderMesh.triangles;
 		// One normal per triangle, not per vertex. ApplyWind reads this array by triangle index
 		// i/3.
-		Vector3[] array = new Vector3[triangles.Length / 3];
+		Vector3[] normals = new Vector3[triangles.Length / 3];
 		for (int i = 0; i < triangles.Length; i += 3)
 		{
-			Vector3 vector = vertices[triangles[i]];
-			Vector3 lhs = vertices[triangles[i + 1]];
-			Vector3 rhs = vertices[triangles[i + 2]];
-			Vector3 lhs2 = vector - lhs;
-			Vector3 rhs2 = vector - rhs;
+			Vector3 p1 = vertices[triangles[i]];
+			Vector3 p2 = vertices[triangles[i + 1]];
+			Vector3 p3 = vertices[triangles[i + 2]];
+			Vector3 v1 = p1 - p2;
+			Vector3 v2 = p1 - p3;
 			// The direction follows the triangle's winding. ApplyWind negates it before use.
-			Vector3 vector2 = Vector3.Cross(lhs2, rhs2);
-			vector2.Normalize();
-			array[i / 3] = vector2;
+			Vector3 n = Vector3.Cross(v1, v2);
+			n.Normalize();
+			normals[i / 3] = n;
 		}
-		sharedMesh.normals = array;
+		colliderMesh.normals = normals;
 	}
 
 	private void ApplyWind()
@@ -345,37 +333,37 @@ public class DragVehicle : MonoBehaviour
 		Rigidbody vehicleRB = m_gameController.GetVehicleRB();
 		// Relative wind along z only: wind speed minus the controlled vehicle's z velocity. When
 		// it is zero, no force is applied.
-		float num = m_gameController.GetWindSpeed() - vehicleRB.velocity.z;
-		if (!(num == 0f))
+		float lift = m_gameController.GetWindSpeed() - vehicleRB.velocity.z;
+		if (lift != 0f)
 		{
-			Vector3 vector = new Vector3(0f, 0f, num);
-			vector.Normalize();
+			Vector3 liftVec = new Vector3(0f, 0f, lift);
+			liftVec.Normalize();
 			MeshCollider meshCollider = m_colliders[0];
-			Transform transform = ((Component)meshCollider).transform;
+			Transform colliderT = meshCollider.transform;
 			Vector3[] vertices = meshCollider.sharedMesh.vertices;
 			Vector3[] normals = meshCollider.sharedMesh.normals;
 			int[] triangles = meshCollider.sharedMesh.triangles;
 			for (int i = 0; i < triangles.Length; i += 3)
 			{
-				Vector3 vector2 = normals[i / 3];
-				vector2 = transform.TransformDirection(vector2);
+				Vector3 normal = normals[i / 3];
+				normal = colliderT.TransformDirection(normal);
 				// The negated normal is dotted with the wind direction. Only faces turned into the
 				// oncoming air pass, and they are pushed along the negated normal.
-				vector2 *= -1f;
-				if (0f < Vector3.Dot(vector, vector2))
+				normal *= -1f;
+				if (0f < Vector3.Dot(liftVec, normal))
 				{
-					Vector3 vector3 = transform.TransformPoint(vertices[triangles[i]]);
-					Vector3 vector4 = transform.TransformPoint(vertices[triangles[i + 1]]);
-					Vector3 vector5 = transform.TransformPoint(vertices[triangles[i + 2]]);
+					Vector3 v1 = colliderT.TransformPoint(vertices[triangles[i]]);
+					Vector3 v2 = colliderT.TransformPoint(vertices[triangles[i + 1]]);
+					Vector3 v3 = colliderT.TransformPoint(vertices[triangles[i + 2]]);
 					// Triangle area projected onto the x–y plane (shoelace formula); z is ignored.
 					// Because of this, the thin collider is scaled by the depth multiplier.
-					float d = 0.5f * Mathf.Abs(vector3.x * (vector4.y - vector5.y) + vector4.x * (vector5.y - vector3.y) + vector5.x * (vector3.y - vector4.y));
-					d *= m_colliderDepthMultiplier;
-					Vector3 vector6 = (vector3 + vector4 + vector5) * 0.333333343f;
+					float area = 0.5f * Mathf.Abs(v1.x * (v2.y - v3.y) + v2.x * (v3.y - v1.y) + v3.x * (v1.y - v2.y));
+					area *= m_colliderDepthMultiplier;
+					Vector3 pos = (v1 + v2 + v3) * 0.333333343f;
 					// Drag grows with the square of relative speed. For example, an area of 1 ×
 					// 12.5 depth multiplier at a relative speed of 10 gives 1 × 12.5 × 100 × 0.12
 					// = 150 N, applied at the centroid.
-					m_rigidbody.AddForceAtPosition(vector2 * d * num * num * 0.12f, vector6);
+					m_rigidbody.AddForceAtPosition(normal * area * lift * lift * 0.12f, pos);
 				}
 			}
 		}
@@ -386,33 +374,33 @@ public class DragVehicle : MonoBehaviour
 		// Cleared every fixed step. OnCollisionStay sets it again while any contact persists, and
 		// IsInAir reads it.
 		m_touchingSomething = false;
-		if ((bool)(Object)m_gameController && (bool)(Object)m_riderGO && m_riderGO.activeSelf && m_rider.NeedCheckHead())
+		if (m_gameController && m_riderGO && m_riderGO.activeSelf && m_rider.NeedCheckHead())
 		{
 			m_rider.CalcHeadPos(out var worldHeadPos, out var worldShoulderPos);
-			Vector3 vector = worldHeadPos - worldShoulderPos;
-			float magnitude = vector.magnitude;
+			Vector3 dir = worldHeadPos - worldShoulderPos;
+			float distance = dir.magnitude;
 			// Assumes head and shoulder positions differ. A zero length would divide by zero.
-			vector /= magnitude;
+			dir /= distance;
 			// 512 is bit 9. Inverting it makes the cast test every layer except layer 9.
 			int layerMask = 512;
 			layerMask = ~layerMask;
 			// A 0.4-radius sphere is swept from shoulder to head. Any hit at all counts as a head
 			// strike.
-			RaycastHit[] array = Physics.SphereCastAll(worldShoulderPos, 0.4f, vector, magnitude, layerMask);
-			if (0 < array.Length)
+			RaycastHit[] hits = Physics.SphereCastAll(worldShoulderPos, 0.4f, dir, distance, layerMask);
+			if (0 < hits.Length)
 			{
 				m_gameController.HitHead();
 			}
 		}
-		bool flag = IsInAir();
-		if (flag && (bool)(Object)m_gameController)
+		bool airborne = IsInAir();
+		if (airborne && m_gameController)
 		{
 			ApplyWind();
 		}
 		if (m_rocketState == RocketState.RocketsActive)
 		{
 			// Thrust is applied along the vehicle's forward axis every fixed step while active.
-			m_rigidbody.AddForce(base.transform.forward * m_rocketForce);
+			m_rigidbody.AddForce(transform.forward * m_rocketForce);
 			if (!m_vehicleUpgrades.m_unlimitedBoost)
 			{
 				// With unlimited boost the timer never runs down. Because DeactivateRocket leaves
@@ -428,23 +416,23 @@ public class DragVehicle : MonoBehaviour
 		}
 		// Tilt direction passed to the rider: 1 when only braking, -1 when only accelerating, 0
 		// when both or neither are held or the vehicle is not airborne.
-		int num = 0;
-		if (m_playerAccBrake && flag)
+		int tiltDirection = 0;
+		if (m_playerAccBrake && airborne)
 		{
 			if (m_braking && !m_accelerating)
 			{
-				num = 1;
+				tiltDirection = 1;
 				// Torque is scaled by mass, so the angular response does not depend on vehicle
 				// mass. For example, 2 × 500 kg × 1 gives 1000.
 				m_rigidbody.AddTorque(m_tiltMultiplier * m_rigidbody.mass * m_vehicleUpgrades.GetTiltMulitplier(), 0f, 0f);
 			}
 			if (m_accelerating && !m_braking)
 			{
-				num = -1;
-				m_rigidbody.AddTorque((0f - m_tiltMultiplier) * m_rigidbody.mass * m_vehicleUpgrades.GetTiltMulitplier(), 0f, 0f);
+				tiltDirection = -1;
+				m_rigidbody.AddTorque(-m_tiltMultiplier * m_rigidbody.mass * m_vehicleUpgrades.GetTiltMulitplier(), 0f, 0f);
 			}
 		}
-		if ((bool)(Object)m_riderGO && m_riderGO.activeSelf && m_rider.UpdateState(num))
+		if (m_riderGO && m_riderGO.activeSelf && m_rider.UpdateState(tiltDirection))
 		{
 			// Re-applied after a rider state change, because body changes can make the physics
 			// engine recompute the centre of mass.
@@ -476,32 +464,28 @@ public class DragVehicle : MonoBehaviour
 				m_engine.SetAccelerator(value: true);
 			}
 		}
-		WheelDef[] freeWheels = m_freeWheels;
-		foreach (WheelDef wheelDef in freeWheels)
+		foreach (WheelDef wheelDef in m_freeWheels)
 		{
 			wheelDef.FixedUpdate();
 		}
-		Wheel[] freeWheels2 = m_freeWheels2;
-		foreach (Wheel wheel in freeWheels2)
+		foreach (Wheel wheel in m_freeWheels2)
 		{
 			wheel.FixedUpdate();
 		}
 		// Drive wheels get no FixedUpdate or torque at all when there is no Engine component.
-		if ((bool)(Object)m_engine)
+		if (m_engine)
 		{
 			float axleTorque = m_engine.GetAxleTorque();
-			freeWheels = m_driveWheels;
-			foreach (WheelDef wheelDef2 in freeWheels)
+			foreach (WheelDef wheelDef in m_driveWheels)
 			{
-				wheelDef2.FixedUpdate();
+				wheelDef.FixedUpdate();
 				// Axle torque is divided by mass before being handed to each drive wheel.
-				wheelDef2.SetAxleTorque(axleTorque / m_rigidbody.mass);
+				wheelDef.SetAxleTorque(axleTorque / m_rigidbody.mass);
 			}
-			freeWheels2 = m_driveWheels2;
-			foreach (Wheel wheel2 in freeWheels2)
+			foreach (Wheel wheel in m_driveWheels2)
 			{
-				wheel2.SetAxleTorque(axleTorque / m_rigidbody.mass);
-				wheel2.FixedUpdate();
+				wheel.SetAxleTorque(axleTorque / m_rigidbody.mass);
+				wheel.FixedUpdate();
 			}
 			m_engine.SetInAir(AreAllDriveWheelsInAir());
 		}
@@ -511,7 +495,7 @@ public class DragVehicle : MonoBehaviour
 
 	private void OnDrawGizmos()
 	{
-		Gizmos.DrawWireSphere(((Component)base.rigidbody).transform.TransformPoint(base.rigidbody.centerOfMass), 0.2f);
+		Gizmos.DrawWireSphere(rigidbody.transform.TransformPoint(rigidbody.centerOfMass), 0.2f);
 	}
 
 	private void OnCollisionEnter(Collision collision)
@@ -531,7 +515,7 @@ public class DragVehicle : MonoBehaviour
 		{
 			// Any contact with a road vehicle explodes the vehicle outright, whatever its speed or
 			// health.
-			if (CollidedWithRoadVehicle(collision.contacts) && (bool)(Object)m_gameController)
+			if (CollidedWithRoadVehicle(collision.contacts) && m_gameController)
 			{
 				m_gameController.ExplodeVehicle(m_damagedExplosionForce, m_rigidbody.position, m_damagedExplosionRadius);
 				return;
@@ -539,19 +523,18 @@ public class DragVehicle : MonoBehaviour
 			// Impact strength is the largest normal component of relative velocity over all
 			// contacts. It starts at 0, so separating contacts never count. For example, 12
 			// against a threshold of 10 deals 12 damage.
-			float num = 0f;
-			ContactPoint[] contacts = collision.contacts;
-			foreach (ContactPoint contactPoint in contacts)
+			float largestContactDot = 0f;
+			foreach (ContactPoint contact in collision.contacts)
 			{
-				float num2 = Vector3.Dot(contactPoint.normal, collision.relativeVelocity);
-				if (num2 > num)
+				float dot = Vector3.Dot(contact.normal, collision.relativeVelocity);
+				if (dot > largestContactDot)
 				{
-					num = num2;
+					largestContactDot = dot;
 				}
 			}
-			if (m_collisionDamageThreshold <= num)
+			if (m_collisionDamageThreshold <= largestContactDot)
 			{
-				ApplyDamage(num);
+				ApplyDamage(largestContactDot);
 			}
 			else
 			{
@@ -580,7 +563,7 @@ public class DragVehicle : MonoBehaviour
 		m_health -= damage;
 		if (0f >= m_health)
 		{
-			if ((bool)(Object)m_gameController)
+			if (m_gameController)
 			{
 				m_gameController.ExplodeVehicle(m_damagedExplosionForce, m_rigidbody.position, m_damagedExplosionRadius);
 			}
@@ -591,10 +574,10 @@ public class DragVehicle : MonoBehaviour
 			m_damagedSpriteGO.SetActive(true);
 			// Slot 0 is swapped so that wind uses the damaged shape. Reset already computed that
 			// mesh's normals.
-			m_colliders[0] = (MeshCollider)(object)m_damagedSpriteGO.collider;
+			m_colliders[0] = (MeshCollider)m_damagedSpriteGO.collider;
 			// Re-applied because the active collider set just changed.
 			SetCentreOfMass(m_centreOfMass);
-			if ((bool)(Object)m_gameController)
+			if (m_gameController)
 			{
 				m_gameController.DamageVehicle();
 			}
@@ -625,50 +608,46 @@ public class DragVehicle : MonoBehaviour
 		m_health = m_maxHealth * vehicleUpgrades.GetHealthMultiplier();
 		m_engine = GetComponent<Engine>();
 		m_engine.Reset(vehicleUpgrades, soundOn);
-		m_spriteGO = Utils.FindChild(base.gameObject, "Sprite");
-		if ((Object)null == (Object)m_spriteGO)
+		m_spriteGO = Utils.FindChild(gameObject, "Sprite");
+		if (null == m_spriteGO)
 		{
 			Debug.LogError("Failed to find Sprite GameObject");
 		}
-		m_damagedSpriteGO = Utils.FindChild(base.gameObject, "DamagedSprite");
-		if ((Object)null == (Object)m_damagedSpriteGO)
+		m_damagedSpriteGO = Utils.FindChild(gameObject, "DamagedSprite");
+		if (null == m_damagedSpriteGO)
 		{
 			Debug.LogError("Failed to find DamagedSprite GameObject");
 		}
 		// The damaged sprite stays hidden until the first non-fatal damage.
 		m_damagedSpriteGO.SetActive(false);
 		float tyreFrictionMultiplier = vehicleUpgrades.GetTyreFrictionMultiplier();
-		WheelDef[] freeWheels = m_freeWheels;
-		foreach (WheelDef wheelDef in freeWheels)
+		foreach (WheelDef wheelDef in m_freeWheels)
 		{
 			wheelDef.Spawn(m_wheelSpinFXThreshold, m_wheelSkidFXThreshold, tyreFrictionMultiplier, 1f, 1f, 1f);
 		}
-		freeWheels = m_driveWheels;
-		foreach (WheelDef wheelDef2 in freeWheels)
+		foreach (WheelDef wheelDef in m_driveWheels)
 		{
-			wheelDef2.Spawn(m_wheelSpinFXThreshold, m_wheelSkidFXThreshold, tyreFrictionMultiplier, 1f, 1f, 1f);
+			wheelDef.Spawn(m_wheelSpinFXThreshold, m_wheelSkidFXThreshold, tyreFrictionMultiplier, 1f, 1f, 1f);
 		}
-		Wheel[] freeWheels2 = m_freeWheels2;
-		foreach (Wheel wheel in freeWheels2)
+		foreach (Wheel wheel in m_freeWheels2)
 		{
 			wheel.Spawn(m_wheelSpinFXThreshold, m_wheelSkidFXThreshold, tyreFrictionMultiplier);
 		}
-		freeWheels2 = m_driveWheels2;
-		foreach (Wheel wheel2 in freeWheels2)
+		foreach (Wheel wheel in m_driveWheels2)
 		{
-			wheel2.Spawn(m_wheelSpinFXThreshold, m_wheelSkidFXThreshold, tyreFrictionMultiplier);
+			wheel.Spawn(m_wheelSpinFXThreshold, m_wheelSkidFXThreshold, tyreFrictionMultiplier);
 		}
 		SetCentreOfMass(m_centreOfMass);
-		m_rocketFXLocator = Utils.FindChild(base.gameObject, "Rocket FX Locator");
-		if ((bool)(Object)m_rocketFXLocator)
+		m_rocketFXLocator = Utils.FindChild(gameObject, "Rocket FX Locator");
+		if (m_rocketFXLocator)
 		{
 			m_rocketFXInstance = Object.Instantiate(m_rocketFX, m_rocketFXLocator.transform.position, m_rocketFXLocator.transform.rotation) as GameObject;
-			if ((Object)null == (Object)m_rocketFXInstance)
+			if (null == m_rocketFXInstance)
 			{
 				Debug.LogError("Failed to create rocket fx!");
 			}
 			m_rocketFXEmitter = m_rocketFXInstance.GetComponent<ParticleEmitter>();
-			if ((Object)null == (Object)m_rocketFXEmitter)
+			if (null == m_rocketFXEmitter)
 			{
 				Debug.LogError("Failed to find rocket fx emitter!");
 			}
@@ -678,17 +657,17 @@ public class DragVehicle : MonoBehaviour
 		{
 			Debug.LogError("Missing Rocket FX locator");
 		}
-		m_explodeFXLocator = Utils.FindChild(base.gameObject, "Explode FX Locator");
-		if ((Object)null == (Object)m_explodeFXLocator)
+		m_explodeFXLocator = Utils.FindChild(gameObject, "Explode FX Locator");
+		if (null == m_explodeFXLocator)
 		{
 			Debug.LogError("Missing Explode FX locator");
 		}
-		GameObject gameObject = GameObject.Find("Game Controller");
-		if ((bool)(Object)gameObject)
+		GameObject gameControllerGO = GameObject.Find("Game Controller");
+		if (gameControllerGO)
 		{
-			m_gameController = gameObject.GetComponent<GameController>();
+			m_gameController = gameControllerGO.GetComponent<GameController>();
 		}
-		m_vehicleParachute.Reset(vehicleUpgrades.m_vehicleParachute, m_parachutePrefab, base.gameObject, m_rigidbody);
+		m_vehicleParachute.Reset(vehicleUpgrades.m_vehicleParachute, m_parachutePrefab, gameObject, m_rigidbody);
 		if (boostAvailable)
 		{
 			m_rocketState = RocketState.RocketsAvailable;
@@ -699,93 +678,93 @@ public class DragVehicle : MonoBehaviour
 		{
 			m_rocketState = RocketState.NoRockets;
 		}
-		GameObject gameObject2 = Utils.FindChild(base.gameObject, "Rocket");
-		GameObject gameObject3 = Utils.FindChild(base.gameObject, "Rocket2");
+		GameObject rocketGO = Utils.FindChild(gameObject, "Rocket");
+		GameObject rocket2GO = Utils.FindChild(gameObject, "Rocket2");
 		if (boostAvailable)
 		{
-			if ((Object)null != (Object)gameObject3)
+			if (null != rocket2GO)
 			{
 				// With unlimited boost, the Rocket2 model replaces Rocket and supplies the rocket
 				// collider. Otherwise Rocket2 is removed.
 				if (m_vehicleUpgrades.m_unlimitedBoost)
 				{
-					Object.Destroy(gameObject2);
-					gameObject2 = gameObject3;
+					Object.Destroy(rocketGO);
+					rocketGO = rocket2GO;
 				}
 				else
 				{
-					Object.Destroy(gameObject3);
+					Object.Destroy(rocket2GO);
 				}
 			}
 		}
 		else
 		{
-			Object.Destroy(gameObject2);
-			Object.Destroy(gameObject3);
+			Object.Destroy(rocketGO);
+			Object.Destroy(rocket2GO);
 		}
-		GameObject gameObject4 = Utils.FindChild(base.gameObject, "JumpSuspension");
-		if (!vehicleUpgrades.m_jumpSuspension && (Object)null != (Object)gameObject4)
+		GameObject suspensionGO = Utils.FindChild(gameObject, "JumpSuspension");
+		if (!vehicleUpgrades.m_jumpSuspension && null != suspensionGO)
 		{
-			Object.Destroy(gameObject4);
+			Object.Destroy(suspensionGO);
 		}
-		GameObject gameObject5 = Utils.FindChild(base.gameObject, "SponsorLogo");
-		if (!vehicleUpgrades.m_sponsored && (Object)null != (Object)gameObject5)
+		GameObject sponsorLogoGO = Utils.FindChild(gameObject, "SponsorLogo");
+		if (!vehicleUpgrades.m_sponsored && null != sponsorLogoGO)
 		{
-			Object.Destroy(gameObject5);
+			Object.Destroy(sponsorLogoGO);
 		}
-		GameObject gameObject6 = Utils.FindChild(base.gameObject, "Supercharger");
-		if (!vehicleUpgrades.m_superCharger && (Object)null != (Object)gameObject6)
+		GameObject superChargerGO = Utils.FindChild(gameObject, "Supercharger");
+		if (!vehicleUpgrades.m_superCharger && null != superChargerGO)
 		{
-			Object.Destroy(gameObject6);
+			Object.Destroy(superChargerGO);
 		}
 		// True only when the upgrade is owned and the Supercharger child exists. This decides
 		// whether it gets a collider slot.
-		bool flag = vehicleUpgrades.m_superCharger && (Object)null != (Object)gameObject6;
-		int num = 1;
+		bool hasSuperCharger = vehicleUpgrades.m_superCharger && null != superChargerGO;
+		int numColliders = 1;
 		if (boostAvailable)
 		{
-			num++;
+			numColliders++;
 		}
-		if (flag)
+		if (hasSuperCharger)
 		{
-			num++;
+			numColliders++;
 		}
 		// Layout: 0 is the body, then the rocket if boost is available, then the supercharger. For
 		// example, boost plus supercharger gives 3 slots.
-		m_colliders = new MeshCollider[num];
-		if ((Object)null == (Object)m_spriteGO.collider)
+		m_colliders = new MeshCollider[numColliders];
+		if (null == m_spriteGO.collider)
 		{
 			Debug.LogError("Failed to find sprite collider!");
 		}
-		if ((Object)null == (Object)m_damagedSpriteGO.collider)
+		if (null == m_damagedSpriteGO.collider)
 		{
 			Debug.LogError("Failed to find sprite collider!");
 		}
-		m_colliders[0] = (MeshCollider)(object)m_spriteGO.collider;
+		m_colliders[0] = (MeshCollider)m_spriteGO.collider;
 		// With the defaults, 2.5 / 0.2 = 12.5.
 		m_colliderDepthMultiplier = m_vehicleDepth / m_colliderDepth;
-		int num2 = 1;
+		int colArrayIndex = 1;
 		if (boostAvailable)
 		{
-			if ((Object)null == (Object)gameObject2.collider)
+			if (null == rocketGO.collider)
 			{
 				Debug.LogError("Failed to find rocket collider!");
 			}
-			m_colliders[num2] = (MeshCollider)(object)gameObject2.collider;
-			num2++;
+			m_colliders[colArrayIndex] = (MeshCollider)rocketGO.collider;
+			colArrayIndex++;
 		}
-		if (flag)
+		if (hasSuperCharger)
 		{
-			if ((Object)null == (Object)gameObject6.collider)
+			if (null == superChargerGO.collider)
 			{
 				Debug.LogError("Failed to find Supercharger collider!");
 			}
-			m_colliders[num2] = (MeshCollider)(object)gameObject6.collider;
+			m_colliders[colArrayIndex] = (MeshCollider)superChargerGO.collider;
 		}
 		// Must come after slot 0 and the damaged sprite are set, since both meshes get
 		// per-triangle normals here.
 		CalcColliderNormals();
-		if ((bool)(Object)m_rider)
+		if (m_rider)
 		{
 			m_rider.ResetHead();
 		}
@@ -798,34 +777,30 @@ public class DragVehicle : MonoBehaviour
 
 	public bool IsInAir()
 	{
-		WheelDef[] freeWheels = m_driveWheels;
-		foreach (WheelDef wheelDef in freeWheels)
+		foreach (WheelDef wheelDef in m_driveWheels)
 		{
 			if (wheelDef.IsGround())
 			{
 				return false;
 			}
 		}
-		Wheel[] freeWheels2 = m_driveWheels2;
-		foreach (Wheel wheel in freeWheels2)
+		foreach (Wheel wheel in m_driveWheels2)
 		{
 			if (wheel.IsGround())
 			{
 				return false;
 			}
 		}
-		freeWheels = m_freeWheels;
-		foreach (WheelDef wheelDef2 in freeWheels)
+		foreach (WheelDef wheelDef in m_freeWheels)
 		{
-			if (wheelDef2.IsGround())
+			if (wheelDef.IsGround())
 			{
 				return false;
 			}
 		}
-		freeWheels2 = m_freeWheels2;
-		foreach (Wheel wheel2 in freeWheels2)
+		foreach (Wheel wheel in m_freeWheels2)
 		{
-			if (wheel2.IsGround())
+			if (wheel.IsGround())
 			{
 				return false;
 			}
@@ -839,34 +814,30 @@ public class DragVehicle : MonoBehaviour
 	/// </summary>
 	public bool AllFrontWheelsOffGround()
 	{
-		WheelDef[] freeWheels = m_freeWheels;
-		foreach (WheelDef wheelDef in freeWheels)
+		foreach (WheelDef wheelDef in m_freeWheels)
 		{
 			if (wheelDef.m_frontWheel && wheelDef.IsGround())
 			{
 				return false;
 			}
 		}
-		Wheel[] freeWheels2 = m_freeWheels2;
-		foreach (Wheel wheel in freeWheels2)
+		foreach (Wheel wheel in m_freeWheels2)
 		{
 			if (wheel.m_frontWheel && wheel.IsGround())
 			{
 				return false;
 			}
 		}
-		freeWheels = m_driveWheels;
-		foreach (WheelDef wheelDef2 in freeWheels)
+		foreach (WheelDef wheelDef in m_driveWheels)
 		{
-			if (wheelDef2.m_frontWheel && wheelDef2.IsGround())
+			if (wheelDef.m_frontWheel && wheelDef.IsGround())
 			{
 				return false;
 			}
 		}
-		freeWheels2 = m_driveWheels2;
-		foreach (Wheel wheel2 in freeWheels2)
+		foreach (Wheel wheel in m_driveWheels2)
 		{
-			if (wheel2.m_frontWheel && wheel2.IsGround())
+			if (wheel.m_frontWheel && wheel.IsGround())
 			{
 				return false;
 			}
@@ -876,34 +847,30 @@ public class DragVehicle : MonoBehaviour
 
 	public bool AllBackWheelsOffGround()
 	{
-		WheelDef[] freeWheels = m_driveWheels;
-		foreach (WheelDef wheelDef in freeWheels)
+		foreach (WheelDef wheelDef in m_driveWheels)
 		{
 			if (!wheelDef.m_frontWheel && wheelDef.IsGround())
 			{
 				return false;
 			}
 		}
-		Wheel[] freeWheels2 = m_driveWheels2;
-		foreach (Wheel wheel in freeWheels2)
+		foreach (Wheel wheel in m_driveWheels2)
 		{
 			if (!wheel.m_frontWheel && wheel.IsGround())
 			{
 				return false;
 			}
 		}
-		freeWheels = m_freeWheels;
-		foreach (WheelDef wheelDef2 in freeWheels)
+		foreach (WheelDef wheelDef in m_freeWheels)
 		{
-			if (!wheelDef2.m_frontWheel && wheelDef2.IsGround())
+			if (!wheelDef.m_frontWheel && wheelDef.IsGround())
 			{
 				return false;
 			}
 		}
-		freeWheels2 = m_freeWheels2;
-		foreach (Wheel wheel2 in freeWheels2)
+		foreach (Wheel wheel in m_freeWheels2)
 		{
-			if (!wheel2.m_frontWheel && wheel2.IsGround())
+			if (!wheel.m_frontWheel && wheel.IsGround())
 			{
 				return false;
 			}
@@ -913,13 +880,12 @@ public class DragVehicle : MonoBehaviour
 
 	private bool AllWheelContacts(ContactPoint[] contactPoints)
 	{
-		ContactPoint[] array = contactPoints;
-		foreach (ContactPoint contactPoint in array)
+		foreach (ContactPoint contactPoint in contactPoints)
 		{
 			// A contact counts as a wheel contact if either collider's exact runtime type is
 			// WheelCollider or it is tagged "Wheel". One other contact makes the whole collision a
 			// non-wheel one.
-			if (typeof(WheelCollider) != ((object)contactPoint.thisCollider).GetType() && typeof(WheelCollider) != ((object)contactPoint.otherCollider).GetType() && !((Component)contactPoint.thisCollider).CompareTag("Wheel") && !((Component)contactPoint.otherCollider).CompareTag("Wheel"))
+			if (typeof(WheelCollider) != contactPoint.thisCollider.GetType() && typeof(WheelCollider) != contactPoint.otherCollider.GetType() && !contactPoint.thisCollider.CompareTag("Wheel") && !contactPoint.otherCollider.CompareTag("Wheel"))
 			{
 				return false;
 			}
@@ -929,10 +895,9 @@ public class DragVehicle : MonoBehaviour
 
 	private bool CollidedWithRoadVehicle(ContactPoint[] contactPoints)
 	{
-		ContactPoint[] array = contactPoints;
-		foreach (ContactPoint contactPoint in array)
+		foreach (ContactPoint contactPoint in contactPoints)
 		{
-			if (((Component)contactPoint.thisCollider).CompareTag("RoadVehicle") || ((Component)contactPoint.otherCollider).CompareTag("RoadVehicle"))
+			if (contactPoint.thisCollider.CompareTag("RoadVehicle") || contactPoint.otherCollider.CompareTag("RoadVehicle"))
 			{
 				return true;
 			}
@@ -942,12 +907,11 @@ public class DragVehicle : MonoBehaviour
 
 	private bool CollisionNotWithMoveableObstacle(ContactPoint[] contactPoints)
 	{
-		ContactPoint[] array = contactPoints;
-		foreach (ContactPoint contactPoint in array)
+		foreach (ContactPoint contactPoint in contactPoints)
 		{
 			// Returns true as soon as one contact has no MoveableObstacle on either side. An empty
 			// array gives false.
-			if (!((Component)contactPoint.thisCollider).CompareTag("MoveableObstacle") && !((Component)contactPoint.otherCollider).CompareTag("MoveableObstacle"))
+			if (!contactPoint.thisCollider.CompareTag("MoveableObstacle") && !contactPoint.otherCollider.CompareTag("MoveableObstacle"))
 			{
 				return true;
 			}
@@ -993,7 +957,7 @@ public class DragVehicle : MonoBehaviour
 		// Braking always drops the throttle first. A trailer, if set, mirrors brake state.
 		ReleaseAccelerator();
 		SetBrakeTorque(m_brakeTorque);
-		if ((bool)(Object)m_trailer)
+		if (m_trailer)
 		{
 			m_trailer.ApplyBrakes();
 		}
@@ -1003,7 +967,7 @@ public class DragVehicle : MonoBehaviour
 	{
 		m_braking = false;
 		SetBrakeTorque(0f);
-		if ((bool)(Object)m_trailer)
+		if (m_trailer)
 		{
 			m_trailer.ReleaseBrakes();
 		}
@@ -1029,9 +993,9 @@ public class DragVehicle : MonoBehaviour
 		}
 		m_rocketState = RocketState.RocketsActive;
 		m_rocketFXEmitter.emit = true;
-		SoundSystem singleton = SoundSystem.m_singleton;
-		m_rocketSoundPtr = singleton.StartEvent(m_rocketSoundGroup, m_rocketSoundEvent);
-		singleton.SetEvent3DAttributes(m_rocketSoundPtr, m_transform.position);
+		SoundSystem soundSystem = SoundSystem.m_singleton;
+		m_rocketSoundPtr = soundSystem.StartEvent(m_rocketSoundGroup, m_rocketSoundEvent);
+		soundSystem.SetEvent3DAttributes(m_rocketSoundPtr, m_transform.position);
 	}
 
 	public void DeactivateRocket()
@@ -1046,19 +1010,17 @@ public class DragVehicle : MonoBehaviour
 
 	public float GetDriveWheelRPM()
 	{
-		float num = 0f;
-		WheelDef[] driveWheels = m_driveWheels;
-		foreach (WheelDef wheelDef in driveWheels)
+		float rpm = 0f;
+		foreach (WheelDef wheelDef in m_driveWheels)
 		{
-			num += wheelDef.GetRPM();
+			rpm += wheelDef.GetRPM();
 		}
-		Wheel[] driveWheels2 = m_driveWheels2;
-		foreach (Wheel wheel in driveWheels2)
+		foreach (Wheel wheel in m_driveWheels2)
 		{
-			num += wheel.GetRPM();
+			rpm += wheel.GetRPM();
 		}
 		// Averages over both drive-wheel arrays. With no drive wheels this is 0/0, giving NaN.
-		return num / (float)(m_driveWheels.Length + m_driveWheels2.Length);
+		return rpm / (m_driveWheels.Length + m_driveWheels2.Length);
 	}
 
 	public float GetDriveWheelRadius()
@@ -1073,34 +1035,30 @@ public class DragVehicle : MonoBehaviour
 
 	public bool AnyWheelGrounded()
 	{
-		WheelDef[] freeWheels = m_freeWheels;
-		foreach (WheelDef wheelDef in freeWheels)
+		foreach (WheelDef wheelDef in m_freeWheels)
 		{
 			if (wheelDef.IsGround())
 			{
 				return true;
 			}
 		}
-		Wheel[] freeWheels2 = m_freeWheels2;
-		foreach (Wheel wheel in freeWheels2)
+		foreach (Wheel wheel in m_freeWheels2)
 		{
 			if (wheel.IsGround())
 			{
 				return true;
 			}
 		}
-		freeWheels = m_driveWheels;
-		foreach (WheelDef wheelDef2 in freeWheels)
+		foreach (WheelDef wheelDef in m_driveWheels)
 		{
-			if (wheelDef2.IsGround())
+			if (wheelDef.IsGround())
 			{
 				return true;
 			}
 		}
-		freeWheels2 = m_driveWheels2;
-		foreach (Wheel wheel2 in freeWheels2)
+		foreach (Wheel wheel in m_driveWheels2)
 		{
-			if (wheel2.IsGround())
+			if (wheel.IsGround())
 			{
 				return true;
 			}
@@ -1110,16 +1068,14 @@ public class DragVehicle : MonoBehaviour
 
 	public bool AreAllDriveWheelsInAir()
 	{
-		WheelDef[] freeWheels = m_driveWheels;
-		foreach (WheelDef wheelDef in freeWheels)
+		foreach (WheelDef wheelDef in m_driveWheels)
 		{
 			if (wheelDef.IsGround())
 			{
 				return false;
 			}
 		}
-		Wheel[] freeWheels2 = m_driveWheels2;
-		foreach (Wheel wheel in freeWheels2)
+		foreach (Wheel wheel in m_driveWheels2)
 		{
 			if (wheel.IsGround())
 			{
@@ -1131,16 +1087,14 @@ public class DragVehicle : MonoBehaviour
 
 	public bool AreAllDriveWheelsGrounded()
 	{
-		WheelDef[] freeWheels = m_driveWheels;
-		foreach (WheelDef wheelDef in freeWheels)
+		foreach (WheelDef wheelDef in m_driveWheels)
 		{
 			if (!wheelDef.IsGround())
 			{
 				return false;
 			}
 		}
-		Wheel[] freeWheels2 = m_driveWheels2;
-		foreach (Wheel wheel in freeWheels2)
+		foreach (Wheel wheel in m_driveWheels2)
 		{
 			if (!wheel.IsGround())
 			{
@@ -1168,25 +1122,21 @@ public class DragVehicle : MonoBehaviour
 
 	private void SetBrakeTorque(float brakeTorque)
 	{
-		WheelDef[] freeWheels = m_freeWheels;
-		foreach (WheelDef wheelDef in freeWheels)
+		foreach (WheelDef wheelDef in m_freeWheels)
 		{
 			wheelDef.SetBrakeTorque(brakeTorque);
 		}
-		freeWheels = m_driveWheels;
-		foreach (WheelDef wheelDef2 in freeWheels)
+		foreach (WheelDef wheelDef in m_driveWheels)
 		{
-			wheelDef2.SetBrakeTorque(brakeTorque);
+			wheelDef.SetBrakeTorque(brakeTorque);
 		}
-		Wheel[] freeWheels2 = m_freeWheels2;
-		foreach (Wheel wheel in freeWheels2)
+		foreach (Wheel wheel in m_freeWheels2)
 		{
 			wheel.SetBrakeTorque(brakeTorque);
 		}
-		freeWheels2 = m_driveWheels2;
-		foreach (Wheel wheel2 in freeWheels2)
+		foreach (Wheel wheel in m_driveWheels2)
 		{
-			wheel2.SetBrakeTorque(brakeTorque);
+			wheel.SetBrakeTorque(brakeTorque);
 		}
 	}
 
@@ -1201,34 +1151,30 @@ public class DragVehicle : MonoBehaviour
 	/// </summary>
 	private bool GetFrontWheelContactNormal(out Vector3 normal)
 	{
-		WheelDef[] freeWheels = m_freeWheels;
-		foreach (WheelDef wheelDef in freeWheels)
+		foreach (WheelDef wheelDef in m_freeWheels)
 		{
 			if (wheelDef.m_frontWheel && wheelDef.GetContactNormal(out normal))
 			{
 				return true;
 			}
 		}
-		freeWheels = m_driveWheels;
-		foreach (WheelDef wheelDef2 in freeWheels)
+		foreach (WheelDef wheelDef in m_driveWheels)
 		{
-			if (wheelDef2.m_frontWheel && wheelDef2.GetContactNormal(out normal))
+			if (wheelDef.m_frontWheel && wheelDef.GetContactNormal(out normal))
 			{
 				return true;
 			}
 		}
-		Wheel[] freeWheels2 = m_freeWheels2;
-		foreach (Wheel wheel in freeWheels2)
+		foreach (Wheel wheel in m_freeWheels2)
 		{
 			if (wheel.m_frontWheel && wheel.GetContactNormal(out normal))
 			{
 				return true;
 			}
 		}
-		freeWheels2 = m_driveWheels2;
-		foreach (Wheel wheel2 in freeWheels2)
+		foreach (Wheel wheel in m_driveWheels2)
 		{
-			if (wheel2.m_frontWheel && wheel2.GetContactNormal(out normal))
+			if (wheel.m_frontWheel && wheel.GetContactNormal(out normal))
 			{
 				return true;
 			}
@@ -1239,34 +1185,30 @@ public class DragVehicle : MonoBehaviour
 
 	private bool GetRearWheelContactNormal(out Vector3 normal)
 	{
-		WheelDef[] freeWheels = m_freeWheels;
-		foreach (WheelDef wheelDef in freeWheels)
+		foreach (WheelDef wheelDef in m_freeWheels)
 		{
 			if (!wheelDef.m_frontWheel && wheelDef.GetContactNormal(out normal))
 			{
 				return true;
 			}
 		}
-		freeWheels = m_driveWheels;
-		foreach (WheelDef wheelDef2 in freeWheels)
+		foreach (WheelDef wheelDef in m_driveWheels)
 		{
-			if (!wheelDef2.m_frontWheel && wheelDef2.GetContactNormal(out normal))
+			if (!wheelDef.m_frontWheel && wheelDef.GetContactNormal(out normal))
 			{
 				return true;
 			}
 		}
-		Wheel[] freeWheels2 = m_freeWheels2;
-		foreach (Wheel wheel in freeWheels2)
+		foreach (Wheel wheel in m_freeWheels2)
 		{
 			if (!wheel.m_frontWheel && wheel.GetContactNormal(out normal))
 			{
 				return true;
 			}
 		}
-		freeWheels2 = m_driveWheels2;
-		foreach (Wheel wheel2 in freeWheels2)
+		foreach (Wheel wheel in m_driveWheels2)
 		{
-			if (!wheel2.m_frontWheel && wheel2.GetContactNormal(out normal))
+			if (!wheel.m_frontWheel && wheel.GetContactNormal(out normal))
 			{
 				return true;
 			}
@@ -1287,12 +1229,12 @@ public class DragVehicle : MonoBehaviour
 		}
 		// Only a contact normal leaning forward qualifies. At the default 20°, a 30° tilt gives a
 		// dot of 0.866, which is at or below 0.940, so anti-wheelie engages.
-		if (0f > Vector3.Dot(normal, ((Component)m_rigidbody).transform.forward))
+		if (0f > Vector3.Dot(normal, m_rigidbody.transform.forward))
 		{
 			return false;
 		}
-		float num = Vector3.Dot(normal, ((Component)m_rigidbody).transform.up);
-		return m_antiMonoDot >= num;
+		float normalUpDot = Vector3.Dot(normal, m_rigidbody.transform.up);
+		return m_antiMonoDot >= normalUpDot;
 	}
 
 	public bool IsAntiMonoActive()
@@ -1312,12 +1254,12 @@ public class DragVehicle : MonoBehaviour
 		}
 		// Mirror of the anti-wheelie test, using the front-wheel contact normal and the backward
 		// direction.
-		if (0f > Vector3.Dot(normal, ((Component)m_rigidbody).transform.forward * -1f))
+		if (0f > Vector3.Dot(normal, m_rigidbody.transform.forward * -1f))
 		{
 			return false;
 		}
-		float num = Vector3.Dot(normal, ((Component)m_rigidbody).transform.up);
-		return m_antiEndoDot >= num;
+		float normalUpDot = Vector3.Dot(normal, m_rigidbody.transform.up);
+		return m_antiEndoDot >= normalUpDot;
 	}
 
 	public bool IsAntiEndoActive()
@@ -1327,7 +1269,7 @@ public class DragVehicle : MonoBehaviour
 
 	private void DisableRider()
 	{
-		if ((bool)(Object)m_riderGO)
+		if (m_riderGO)
 		{
 			m_riderGO.SetActive(false);
 			// Re-applied because deactivating the rider changes the body's collider set.
