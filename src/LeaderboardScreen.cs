@@ -104,7 +104,7 @@ public class LeaderboardScreen : GUIScreen
 				m_friendText.color = Color.white;
 				m_leaderboardList.ShowFriends();
 				m_doubleClick.Reset();
-				SoundSystem.m_singleton.StartEvent(global::SoundEvent.Common, "Select");
+				SoundSystem.m_singleton.StartEvent(SoundEvent.Common, "Select");
 			}
 			else if (m_allTimeButton.IsJustPressed())
 			{
@@ -112,7 +112,7 @@ public class LeaderboardScreen : GUIScreen
 				m_allTimeText.color = Color.white;
 				m_leaderboardList.ShowAllTime();
 				m_doubleClick.Reset();
-				SoundSystem.m_singleton.StartEvent(global::SoundEvent.Common, "Select");
+				SoundSystem.m_singleton.StartEvent(SoundEvent.Common, "Select");
 			}
 			else if (m_leaderboardList.IsShowingAllTime() && m_doubleClick.Update())
 			{
