@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs 8, 9, 10 and 17: the loadout, level select and options screens reached by the pause button,
+// The loadout, level select and options screens reached by the pause button,
 // the alerts, popups and the app-paused overlay, all driven by the example's tap and key commands.
 public class MenuTests
 {
@@ -24,7 +24,7 @@ public class MenuTests
 
 	static SaveGameData Save => SaveGame.m_singleton.m_saveGameData;
 
-	// Job 8: a credits pack goes to the billing stand-in, which answers unpaid: the game's failure
+	// A credits pack goes to the billing stand-in, which answers unpaid: the game's failure
 	// alert shows and no credits are given; a vehicle dearer than the credits opens the credits shop.
 	[Fact]
 	public void LoadoutRefusesUnpaidAndUnaffordablePurchases()
@@ -50,7 +50,7 @@ public class MenuTests
 		Assert.Equal(1000, Save.GetCredits());
 	}
 
-	// Job 9: Back from the loadout opens level select; a locked level takes no tap, an unlocked one loads
+	// Back from the loadout opens level select; a locked level takes no tap, an unlocked one loads
 	// (the loading screen marks it played).
 	[Fact]
 	public void LevelSelectLoadsOnlyUnlockedLevels()
@@ -69,7 +69,7 @@ public class MenuTests
 		Assert.Equal(SaveGameData.LevelStatus.Played, Save.GetLevelStatus(Prefabs.LevelNames[0]));
 	}
 
-	// Job 10: the sound toggle mutes the sound system; rate-us pays its reward once only.
+	// The sound toggle mutes the sound system; rate-us pays its reward once only.
 	[Fact]
 	public void OptionsMuteAndRewardRateUsOnce()
 	{
@@ -94,7 +94,7 @@ public class MenuTests
 		Assert.Equal(3500, Save.GetCredits());
 	}
 
-	// Job 17: the host pausing the app during the director's speech shows the overlay; Resume hides it.
+	// The host pausing the app during the director's speech shows the overlay; Resume hides it.
 	[Fact]
 	public void AppPauseShowsTheOverlayUntilResumed()
 	{
@@ -109,7 +109,7 @@ public class MenuTests
 		Assert.True(Shown("DirectorSpeechBubble"));
 	}
 
-	// Job 10: a language picked from the options screen relabels its LocalizedTextMesh when the screen
+	// A language picked from the options screen relabels its LocalizedTextMesh when the screen
 	// comes back; the speed toggle switches the speedo from miles per hour to km/h once the take runs.
 	[Fact]
 	public void OptionsSwitchLanguageAndSpeedoUnits()
@@ -128,7 +128,7 @@ public class MenuTests
 		Assert.True(Shown("Speedo KPH"));
 	}
 
-	// Job 9: the level select exit button asks first; cancel keeps the game, confirm quits.
+	// The level select exit button asks first; cancel keeps the game, confirm quits.
 	[Fact]
 	public void LevelSelectExitAsksBeforeQuitting()
 	{
@@ -147,7 +147,7 @@ public class MenuTests
 		Assert.False(Shown("QuitScreen"));
 	}
 
-	// Job 8: buying an upgrade pack adds its count and ticks it; a tap unticks it; the help screen closes
+	// Buying an upgrade pack adds its count and ticks it; a tap unticks it; the help screen closes
 	// on a tap; Play with upgrades changed restarts the take with a new car.
 	[Fact]
 	public void LoadoutTicksUpgradesShowsHelpAndPlays()

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 16 and 18-22: sound, the credits roll, the drag race, the vehicle test, the stunt demo and the
+// Sound, the credits roll, the drag race, the vehicle test, the stunt demo and the
 // debug scripts, run through the example's scenes and commands; then the gearbox rules.
 public class OtherScenesTests
 {

@@ -7,7 +7,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Jobs 11-15: save and reload, leaderboards, achievements, sharing, ads and analytics; then the rules
+// Save and reload, leaderboards, achievements, sharing, ads and analytics; then the rules
 // they rest on: every older save format upgrades, checksum and device checks, rank and count parsing.
 public class SaveAndSocialTests : IDisposable
 {
@@ -43,7 +43,7 @@ public class SaveAndSocialTests : IDisposable
 	}
 
 	[Fact]
-	public void Job11_ProgressIsSavedAndReadBackOnTheNextStart()
+	public void ProgressIsSavedAndReadBackOnTheNextStart()
 	{
 		GameController gc = Start();
 		Win(gc, 1500);
@@ -64,7 +64,7 @@ public class SaveAndSocialTests : IDisposable
 	}
 
 	[Fact]
-	public void Job12_AFinishedLevelPostsItsScoreAndTheBoardsShowRanksAndScores()
+	public void AFinishedLevelPostsItsScoreAndTheBoardsShowRanksAndScores()
 	{
 		GameController gc = Start("FarmLevel3");
 		Program.Run("tap " + AlertScreen.m_singleton.m_leftButton.name);   // the Facebook-permission alert: yes
@@ -95,7 +95,7 @@ public class SaveAndSocialTests : IDisposable
 	}
 
 	[Fact]
-	public void Job13_AchievementsReachTheSaveAndTheScreenShowsHiddenOnesOnlyOnceEarned()
+	public void AchievementsReachTheSaveAndTheScreenShowsHiddenOnesOnlyOnceEarned()
 	{
 		GameController gc = Start();
 		SocialManager.m_singleton.AddProgress("grp.TrickExplode", 50f, "PickupTruck");
@@ -124,7 +124,7 @@ public class SaveAndSocialTests : IDisposable
 	}
 
 	[Fact]
-	public void Job14_TheWinScreenSharesByEmailTweetAndFacebook()
+	public void TheWinScreenSharesByEmailTweetAndFacebook()
 	{
 		GameController gc = Start();
 		WinScreen win = Field<WinScreen>(gc, "m_winScreen");
@@ -153,7 +153,7 @@ public class SaveAndSocialTests : IDisposable
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
-	public void Job15_AfterAWinAnAdIsCachedAndShownOnlyWithoutPurchasesAndEventsReachFlurryAndTestFlight(bool purchased)
+	public void AfterAWinAnAdIsCachedAndShownOnlyWithoutPurchasesAndEventsReachFlurryAndTestFlight(bool purchased)
 	{
 		Start();
 		Save.PostScore("FarmLevel6", 100, out bool _, out int _);

@@ -5,7 +5,7 @@ using Xunit;
 // The engine stand-in is one world of static state, so tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Job 1: the first level loads through the start, the singletons come up, the save is read and the
+// The first level loads through the start, the singletons come up, the save is read and the
 // level goes through the director's speech and the intro cameras to ramp placement.
 public class StartTests
 {
@@ -62,7 +62,7 @@ public class StartTests
 		Assert.Single(Object.FindObjectsOfType(typeof(GameScripts)));
 	}
 
-	// Job 10: the options chosen in one run (German, km/h, sound off) are what the next start on the same
+	// The options chosen in one run (German, km/h, sound off) are what the next start on the same
 	// data folder switches to, once the save has been read, the first speech too.
 	[Fact]
 	public void ASecondStartKeepsTheLanguageUnitsAndSoundChosenInOptions()

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 using static StartTests;
 
-// Jobs 2-7 through the example's commands: place ramps and go, drive, win, fail, obstacles, the
+// Through the example's commands: place ramps and go, drive, win, fail, obstacles, the
 // tutorial and cutscene levels, the sponsor's bonus; then the unlocks a completed level gives.
 public class TakeTests
 {
