@@ -150,7 +150,7 @@ public class LoadingScreen : MonoBehaviour
 
 	private void Awake()
 	{
-		if ((bool)m_singleton)
+		if (m_singleton)
 		{
 			return;
 		}
@@ -277,9 +277,9 @@ public class LoadingScreen : MonoBehaviour
 		LevelDefinition[] levelDefs = chapterDef.m_levelDefs;
 		int currentLevelIdx = GetCurrentLevelIdx();
 		string[] freeUpgrades = levelDefs[currentLevelIdx].m_freeUpgrades;
-		foreach (string text in freeUpgrades)
+		foreach (string freeUpgrade in freeUpgrades)
 		{
-			if (text == upgradeName)
+			if (freeUpgrade == upgradeName)
 			{
 				return true;
 			}
@@ -290,10 +290,10 @@ public class LoadingScreen : MonoBehaviour
 	private void UpdateUnlockBonus(ChapterDef chapterDef, int chapterIdx, string vehicleName, out string bonusLevelUnlocked)
 	{
 		bonusLevelUnlocked = string.Empty;
-		int num = chapterDef.m_levelDefs.Length;
+		int numLevels = chapterDef.m_levelDefs.Length;
 		// The last level of every chapter is treated as its bonus level. It stays Hidden until
 		// each non-cutscene level before it has Gold.
-		LevelDefinition levelDefinition = chapterDef.m_levelDefs[num - 1];
+		LevelDefinition levelDefinition = chapterDef.m_levelDefs[numLevels - 1];
 		SaveGameData saveGameData = SaveGame.m_singleton.m_saveGameData;
 		// Returns at once if the bonus level is already Locked or Unlocked. This way the unlock
 		// and the achievement report happen only once per chapter.
@@ -301,9 +301,9 @@ public class LoadingScreen : MonoBehaviour
 		{
 			return;
 		}
-		// The loop stops at num - 1 so the bonus level's own trophy never counts. A chapter with
+		// The loop stops at numLevels - 1 so the bonus level's own trophy never counts. A chapter with
 		// one level has no normal levels and unlocks its bonus level right away.
-		for (int i = 0; i < num - 1; i++)
+		for (int i = 0; i < numLevels - 1; i++)
 		{
 			if (!chapterDef.m_levelDefs[i].m_cutsceneLevel && GetLevelCompletion(chapterDef, i) != LevelCompletion.Gold)
 			{
@@ -322,10 +322,10 @@ public class LoadingScreen : MonoBehaviour
 
 	private bool GotGoldInAllNormalLevels(ChapterDef chapterDef)
 	{
-		int num = chapterDef.m_levelDefs.Length;
+		int numLevels = chapterDef.m_levelDefs.Length;
 		// Same rule as the private UpdateUnlockBonus overload. Cutscene levels are skipped and the
 		// final bonus level is excluded.
-		for (int i = 0; i < num - 1; i++)
+		for (int i = 0; i < numLevels - 1; i++)
 		{
 			if (!chapterDef.m_levelDefs[i].m_cutsceneLevel && GetLevelCompletion(chapterDef, i) != LevelCompletion.Gold)
 			{
@@ -347,8 +347,8 @@ public class LoadingScreen : MonoBehaviour
 		for (int i = 0; i < m_chapterDefinitions.Length; i++)
 		{
 			ChapterDef chapterDef = m_chapterDefinitions[i];
-			int num = chapterDef.m_levelDefs.Length;
-			LevelDefinition levelDefinition = chapterDef.m_levelDefs[num - 1];
+			int numLevels = chapterDef.m_levelDefs.Length;
+			LevelDefinition levelDefinition = chapterDef.m_levelDefs[numLevels - 1];
 			if (SaveGameData.LevelStatus.Hidden == saveGameData.GetLevelStatus(levelDefinition.m_levelName) && GotGoldInAllNormalLevels(chapterDef))
 			{
 				result = levelDefinition.m_levelName;
@@ -406,40 +406,40 @@ public class LoadingScreen : MonoBehaviour
 	public void CompletedLevel(int score, int levelTime, int takeNum, float timeLeft, string vehicleName, VehicleUpgrades vehicleUpgrades, bool vehicleParachuteUsed, bool stuntManParachuteUsed, Vector3 winPos, out LevelCompletion levelCompletion, out bool newHighScore, out int highscore, out int nextTrophyScore, out string bonusLevelUnlocked)
 	{
 		bonusLevelUnlocked = string.Empty;
-		string text = Application.loadedLevelName;
+		string levelName = Application.loadedLevelName;
 		SaveGameData saveGameData = SaveGame.m_singleton.m_saveGameData;
 		// A highscore of -1 means the level had never been completed before this run. This must be
 		// read before PostScore overwrites it. The first-completion reports further down depend on
 		// it.
-		bool flag = -1 == saveGameData.GetLevelHighscore(text);
+		bool firstTimeCompleted = -1 == saveGameData.GetLevelHighscore(levelName);
 		VehicleDef vehicleDef = GetVehicleDef(vehicleName);
 		// vehicleDef is dereferenced without a null check, so vehicleName must match a definition
 		// in m_vehicleDefinitions. Only vehicles with m_unlockedWithChpt > 0 count toward the
 		// every-vehicle achievement.
 		if (saveGameData.FinishedLevelWithVehicle(vehicleName) && 0 < vehicleDef.m_unlockedWithChpt)
 		{
-			bool flag2 = true;
+			bool usedEveryVehicle = true;
 			VehicleDef[] vehicleDefinitions = m_vehicleDefinitions;
-			foreach (VehicleDef vehicleDef2 in vehicleDefinitions)
+			foreach (VehicleDef vehicleDefinition in vehicleDefinitions)
 			{
-				if (0 < vehicleDef2.m_unlockedWithChpt && !saveGameData.HasVehicleFinishedALevel(vehicleDef2.m_vehicleName))
+				if (0 < vehicleDefinition.m_unlockedWithChpt && !saveGameData.HasVehicleFinishedALevel(vehicleDefinition.m_vehicleName))
 				{
-					flag2 = false;
+					usedEveryVehicle = false;
 					break;
 				}
 			}
-			if (flag2)
+			if (usedEveryVehicle)
 			{
 				SocialManager.m_singleton.ReportCompleted("grp.UsedEveryVehicle", vehicleName);
 			}
 		}
-		saveGameData.PostScore(text, score, out newHighScore, out highscore);
+		saveGameData.PostScore(levelName, score, out newHighScore, out highscore);
 		// -1 means no next trophy to aim for. This applies to Gold, and to any completion outside
 		// Unlocked, Bronze or Silver.
 		nextTrophyScore = -1;
-		if (flag)
+		if (firstTimeCompleted)
 		{
-			CheckFinishedReshootLevels(text, vehicleName);
+			CheckFinishedReshootLevels(levelName, vehicleName);
 		}
 		for (int j = 0; j < m_chapterDefinitions.Length; j++)
 		{
@@ -447,7 +447,7 @@ public class LoadingScreen : MonoBehaviour
 			LevelDefinition[] levelDefs = chapterDef.m_levelDefs;
 			foreach (LevelDefinition levelDefinition in levelDefs)
 			{
-				if (!(text == levelDefinition.m_levelName))
+				if (levelName != levelDefinition.m_levelName)
 				{
 					continue;
 				}
@@ -489,11 +489,11 @@ public class LoadingScreen : MonoBehaviour
 				saveGameData.UnhideVehicles(levelDefinition.m_vehiclesToUnhideOnCompletion);
 				// The upgrades unlocked by a level are granted with an amount of 10.
 				saveGameData.UnlockUpgrades(levelDefinition.m_upgradeToUnlockOnCompletion, 10);
-				Analytics.LevelCompleted(text, levelTime, flag, score, takeNum, timeLeft, vehicleName, vehicleUpgrades, vehicleParachuteUsed, stuntManParachuteUsed, levelCompletion);
+				Analytics.LevelCompleted(levelName, levelTime, firstTimeCompleted, score, takeNum, timeLeft, vehicleName, vehicleUpgrades, vehicleParachuteUsed, stuntManParachuteUsed, levelCompletion);
 				ReportChapterTotalScores();
-				if (flag)
+				if (firstTimeCompleted)
 				{
-					SocialManager.m_singleton.LevelCompleted(text, vehicleName);
+					SocialManager.m_singleton.LevelCompleted(levelName, vehicleName);
 					UpdateAllDoneAchievement(vehicleName);
 				}
 				// Returns after the first matching definition. Level names are assumed to be
@@ -514,13 +514,13 @@ public class LoadingScreen : MonoBehaviour
 			return;
 		}
 		LevelDefinition[] levelDefs = m_chapterDefinitions[levelChapterIdx].m_levelDefs;
-		int num = levelDefs.Length - 1;
-		if (GetLevelIdx(levelName) == num)
+		int bonusLevelIdx = levelDefs.Length - 1;
+		if (GetLevelIdx(levelName) == bonusLevelIdx)
 		{
 			return;
 		}
 		SaveGameData saveGameData = SaveGame.m_singleton.m_saveGameData;
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < bonusLevelIdx; i++)
 		{
 			if (!saveGameData.HasLevelBeenCompleted(levelDefs[i].m_levelName))
 			{
@@ -533,11 +533,11 @@ public class LoadingScreen : MonoBehaviour
 	private void ReportChapterTotalScores()
 	{
 		SaveGameData saveGameData = SaveGame.m_singleton.m_saveGameData;
-		int num = 0;
+		int totalScore = 0;
 		ChapterDef[] chapterDefinitions = m_chapterDefinitions;
 		foreach (ChapterDef chapterDef in chapterDefinitions)
 		{
-			int num2 = 0;
+			int chapterScore = 0;
 			LevelDefinition[] levelDefs = chapterDef.m_levelDefs;
 			foreach (LevelDefinition levelDefinition in levelDefs)
 			{
@@ -551,21 +551,21 @@ public class LoadingScreen : MonoBehaviour
 				}
 				if (0 < levelHighscore)
 				{
-					num2 += levelHighscore;
-					string text = levelDefinition.m_levelDisplayName;
-					text = text.TrimStart();
+					chapterScore += levelHighscore;
+					string levelDisplayName = levelDefinition.m_levelDisplayName;
+					levelDisplayName = levelDisplayName.TrimStart();
 					// Per-level leaderboard scores are reported only for the level whose trimmed
 					// display name is exactly "B".
-					if ("B" == text)
+					if ("B" == levelDisplayName)
 					{
-						SocialManager.m_singleton.ReportLevelScore(chapterDef.m_chapterName, text, levelHighscore);
+						SocialManager.m_singleton.ReportLevelScore(chapterDef.m_chapterName, levelDisplayName, levelHighscore);
 					}
 				}
 			}
-			SocialManager.m_singleton.ReportScore("Chapter_" + chapterDef.m_chapterName, num2);
-			num += num2;
+			SocialManager.m_singleton.ReportScore("Chapter_" + chapterDef.m_chapterName, chapterScore);
+			totalScore += chapterScore;
 		}
-		SocialManager.m_singleton.ReportScore("Total", num);
+		SocialManager.m_singleton.ReportScore("Total", totalScore);
 	}
 
 	public void NextLevel()
@@ -586,7 +586,7 @@ public class LoadingScreen : MonoBehaviour
 			LevelDefinition[] levelDefs = m_chapterDefinitions[i].m_levelDefs;
 			foreach (LevelDefinition levelDefinition in levelDefs)
 			{
-				if (!(Application.loadedLevelName == levelDefinition.m_levelName))
+				if (Application.loadedLevelName != levelDefinition.m_levelName)
 				{
 					continue;
 				}
@@ -614,7 +614,7 @@ public class LoadingScreen : MonoBehaviour
 				else
 				{
 					LevelDefinition nextLevel = levelDefinition.m_nextLevel;
-					if ((bool)nextLevel)
+					if (nextLevel)
 					{
 						LoadLevel(nextLevel.m_levelName, backgroundColor, displayLoadingScreen: true, fromBoot: false, LevelTime.m_singleton.GetLevelTime());
 					}
@@ -855,26 +855,26 @@ public class LoadingScreen : MonoBehaviour
 	public VehicleDef GetRandomOwnedVehicle()
 	{
 		VehicleDef vehicleDef = GetVehicleDef("PickupTruck");
-		int num = 0;
+		int ownedCount = 0;
 		for (int i = 0; i < m_vehicleDefinitions.Length; i++)
 		{
 			if (SaveGame.m_singleton.m_saveGameData.IsVehicleOwned(m_vehicleDefinitions[i].m_vehicleName))
 			{
-				num++;
+				ownedCount++;
 			}
 		}
-		int num2 = UnityEngine.Random.Range(0, num);
-		num = 0;
+		int randomIdx = UnityEngine.Random.Range(0, ownedCount);
+		ownedCount = 0;
 		VehicleDef[] vehicleDefinitions = m_vehicleDefinitions;
-		foreach (VehicleDef vehicleDef2 in vehicleDefinitions)
+		foreach (VehicleDef vehicleDefinition in vehicleDefinitions)
 		{
-			if (SaveGame.m_singleton.m_saveGameData.IsVehicleOwned(vehicleDef2.m_vehicleName))
+			if (SaveGame.m_singleton.m_saveGameData.IsVehicleOwned(vehicleDefinition.m_vehicleName))
 			{
-				if (num == num2)
+				if (ownedCount == randomIdx)
 				{
-					return vehicleDef2;
+					return vehicleDefinition;
 				}
-				num++;
+				ownedCount++;
 			}
 		}
 		return vehicleDef;
@@ -930,7 +930,7 @@ public class LoadingScreen : MonoBehaviour
 	public bool IsStadiumLevel()
 	{
 		LevelDefinition currentLevelDef = GetCurrentLevelDef();
-		if ((bool)currentLevelDef)
+		if (currentLevelDef)
 		{
 			return currentLevelDef.IsStadiumLevel();
 		}
@@ -940,7 +940,7 @@ public class LoadingScreen : MonoBehaviour
 	public bool IsDesertLevel()
 	{
 		LevelDefinition currentLevelDef = GetCurrentLevelDef();
-		if ((bool)currentLevelDef)
+		if (currentLevelDef)
 		{
 			return currentLevelDef.IsDesertLevel();
 		}
@@ -950,7 +950,7 @@ public class LoadingScreen : MonoBehaviour
 	public bool IsMarsLevel()
 	{
 		LevelDefinition currentLevelDef = GetCurrentLevelDef();
-		if ((bool)currentLevelDef)
+		if (currentLevelDef)
 		{
 			return currentLevelDef.IsMarsLevel();
 		}
@@ -988,9 +988,9 @@ public class LoadingScreen : MonoBehaviour
 		{
 			return string.Empty;
 		}
-		string text = currentLevelDef.m_levelDisplayName;
-		text = text.TrimStart();
-		return text;
+		string levelDisplayName = currentLevelDef.m_levelDisplayName;
+		levelDisplayName = levelDisplayName.TrimStart();
+		return levelDisplayName;
 	}
 
 	public int GetLevelChapterIdx(string levelName)
@@ -1161,13 +1161,13 @@ public class LoadingScreen : MonoBehaviour
 			return;
 		}
 		string[] vehiclesToUnhideOnCompletion = currentLevelDef.m_vehiclesToUnhideOnCompletion;
-		int num = vehiclesToUnhideOnCompletion.Length;
-		if (num != 0)
+		int numVehicles = vehiclesToUnhideOnCompletion.Length;
+		if (numVehicles != 0)
 		{
 			// Entries are null for names that do not match a vehicle definition. The array stays
 			// null when the level unhides nothing.
-			vehicleDefs = new VehicleDef[num];
-			for (int i = 0; i < num; i++)
+			vehicleDefs = new VehicleDef[numVehicles];
+			for (int i = 0; i < numVehicles; i++)
 			{
 				vehicleDefs[i] = GetVehicleDef(vehiclesToUnhideOnCompletion[i]);
 			}
@@ -1187,11 +1187,11 @@ public class LoadingScreen : MonoBehaviour
 			return;
 		}
 		string[] upgradeToUnlockOnCompletion = currentLevelDef.m_upgradeToUnlockOnCompletion;
-		int num = upgradeToUnlockOnCompletion.Length;
-		if (num != 0)
+		int numUpgrades = upgradeToUnlockOnCompletion.Length;
+		if (numUpgrades != 0)
 		{
-			upgradeDefs = new UpgradeDef[num];
-			for (int i = 0; i < num; i++)
+			upgradeDefs = new UpgradeDef[numUpgrades];
+			for (int i = 0; i < numUpgrades; i++)
 			{
 				upgradeDefs[i] = GetUpgradeDef(upgradeToUnlockOnCompletion[i]);
 			}
@@ -1205,7 +1205,7 @@ public class LoadingScreen : MonoBehaviour
 		message = string.Empty;
 		bubbleSize = DirectorBubbles.Size.Small;
 		LevelDefinition levelDef = GetLevelDef(levelName);
-		if (!(null == levelDef))
+		if (null != levelDef)
 		{
 			message = levelDef.m_unlockedMessage;
 			bubbleSize = levelDef.m_unlockedMessageBubbleSize;
