@@ -44,7 +44,7 @@ public class LevelButtons : GUIListScreen
 		}
 		m_levelHighlightT = m_levelHighlightInstance.transform;
 		// Parented to the list so it scrolls with it until SetChapter moves it onto a button.
-		m_levelHighlightT.parent = base.transform;
+		m_levelHighlightT.parent = transform;
 		m_levelHighlightInstance.SetActive(false);
 		Vector3 position = m_buttonPosition.position;
 		m_levelButtonGOs = new GameObject[m_maxLevels];
@@ -52,35 +52,35 @@ public class LevelButtons : GUIListScreen
 		m_buttons = new GUIButton[m_maxLevels];
 		for (int i = 0; i < m_maxLevels; i++)
 		{
-			GameObject gameObject = Object.Instantiate(m_levelButtonPrefab) as GameObject;
-			if (null == gameObject)
+			GameObject levelButtonGO = Object.Instantiate(m_levelButtonPrefab) as GameObject;
+			if (null == levelButtonGO)
 			{
 				Debug.LogError("Failed to create " + m_levelButtonPrefab.name);
 			}
-			Transform transform = gameObject.transform;
-			transform.parent = m_transform;
-			transform.position = position;
-			transform.rotation = m_buttonPosition.rotation;
-			BoxCollider componentInChildren = gameObject.GetComponentInChildren<BoxCollider>();
+			Transform levelButtonT = levelButtonGO.transform;
+			levelButtonT.parent = m_transform;
+			levelButtonT.position = position;
+			levelButtonT.rotation = m_buttonPosition.rotation;
+			BoxCollider boxCollider = levelButtonGO.GetComponentInChildren<BoxCollider>();
 			// Six buttons per row: after every sixth, z returns to the row start and y drops one
 			// button height plus spacing.
 			if ((i + 1) % 6 == 0)
 			{
 				position.z = m_buttonPosition.position.z;
-				position.y -= componentInChildren.size.y + m_buttonSpacing;
+				position.y -= boxCollider.size.y + m_buttonSpacing;
 			}
 			else
 			{
-				position.z += componentInChildren.size.x + m_buttonSpacingX;
+				position.z += boxCollider.size.x + m_buttonSpacingX;
 			}
-			LevelButton component = gameObject.GetComponent<LevelButton>();
-			if (null == component)
+			LevelButton levelButton = levelButtonGO.GetComponent<LevelButton>();
+			if (null == levelButton)
 			{
 				Debug.LogError("Missing LevelButton component!");
 			}
-			m_levelButtons[i] = component;
-			m_buttons[i] = component;
-			m_levelButtonGOs[i] = gameObject;
+			m_levelButtons[i] = levelButton;
+			m_buttons[i] = levelButton;
+			m_levelButtonGOs[i] = levelButtonGO;
 		}
 		// The range covers all 30 buttons here; SetChapter recalculates it after hiding unused
 		// ones.
@@ -134,16 +134,16 @@ public class LevelButtons : GUIListScreen
 		}
 		m_currentChapter = chapter;
 		LoadingScreen singleton = LoadingScreen.m_singleton;
-		int num = Mathf.Min(singleton.GetNumberLevels(chapter), m_maxLevels);
-		for (int i = 0; i < num; i++)
+		int numLevels = Mathf.Min(singleton.GetNumberLevels(chapter), m_maxLevels);
+		for (int i = 0; i < numLevels; i++)
 		{
 			m_levelButtonGOs[i].SetActive(true);
 			m_levelButtons[i].Set(singleton.GetLevelCompletion(chapter, i), singleton.GetLevelDisplayName(chapter, i), singleton.GetLevelIcon(chapter, i));
 		}
 		// The index is used only when the highlighted level is in this chapter and has a button.
 		int levelIdx = singleton.GetLevelIdx(levelToHighlight);
-		bool flag = singleton.GetLevelChapterIdx(levelToHighlight) == chapter && levelIdx < num;
-		if (flag)
+		bool showHighlight = singleton.GetLevelChapterIdx(levelToHighlight) == chapter && levelIdx < numLevels;
+		if (showHighlight)
 		{
 			m_levelHighlightInstance.SetActive(true);
 			m_levelHighlightT.parent = m_levelButtonGOs[levelIdx].transform;
@@ -154,10 +154,10 @@ public class LevelButtons : GUIListScreen
 		{
 			m_levelHighlightInstance.SetActive(false);
 		}
-		if (num < m_maxLevels)
+		if (numLevels < m_maxLevels)
 		{
 			// Unused pooled buttons are hidden so they neither show nor take scroll range.
-			for (int j = num; j < m_maxLevels; j++)
+			for (int j = numLevels; j < m_maxLevels; j++)
 			{
 				m_levelButtonGOs[j].SetActive(false);
 			}
@@ -169,9 +169,9 @@ public class LevelButtons : GUIListScreen
 		// With six per row, level 12 starts row three and 18 row four. Up to 24 levels (four
 		// rows), 12 or more scrolls to the bottom; for more levels, 18 or more scrolls to the
 		// bottom and 12 to 17 to the midpoint.
-		if (flag)
+		if (showHighlight)
 		{
-			if (24 >= num)
+			if (24 >= numLevels)
 			{
 				if (12 <= levelIdx)
 				{
@@ -182,15 +182,15 @@ public class LevelButtons : GUIListScreen
 			}
 			else if (18 <= levelIdx)
 			{
-				Vector3 localPosition2 = m_transform.localPosition;
-				localPosition2.y = GetMaxY();
-				m_transform.localPosition = localPosition2;
+				Vector3 localPosition = m_transform.localPosition;
+				localPosition.y = GetMaxY();
+				m_transform.localPosition = localPosition;
 			}
 			else if (12 <= levelIdx)
 			{
-				Vector3 localPosition3 = m_transform.localPosition;
-				localPosition3.y = 0.5f * (GetMaxY() + GetMinY());
-				m_transform.localPosition = localPosition3;
+				Vector3 localPosition = m_transform.localPosition;
+				localPosition.y = 0.5f * (GetMaxY() + GetMinY());
+				m_transform.localPosition = localPosition;
 			}
 		}
 	}
