@@ -30,7 +30,7 @@ public class LevelButton : GUIButton
 	protected override void Awake()
 	{
 		base.Awake();
-		m_transform = base.transform;
+		m_transform = transform;
 		m_boxSprite = m_box.GetComponent<tk2dSprite>();
 		if (null == m_boxSprite)
 		{
@@ -40,7 +40,7 @@ public class LevelButton : GUIButton
 
 	private void OnDestroy()
 	{
-		if ((bool)m_iconInstance)
+		if (m_iconInstance)
 		{
 			Object.Destroy(m_iconInstance);
 			m_iconInstance = null;
@@ -91,9 +91,9 @@ public class LevelButton : GUIButton
 			break;
 		}
 		// An icon replaces the text label; any earlier icon is destroyed first.
-		if ((bool)iconPrefab)
+		if (iconPrefab)
 		{
-			if ((bool)m_iconInstance)
+			if (m_iconInstance)
 			{
 				Object.Destroy(m_iconInstance);
 			}
@@ -104,12 +104,12 @@ public class LevelButton : GUIButton
 				Debug.LogError("Failed to create Icon Prefab!");
 			}
 			// Dereferenced even after the logged failure, so a failed instance throws here.
-			Transform transform = m_iconInstance.transform;
-			transform.parent = m_transform;
-			transform.localPosition = Vector3.zero;
-			transform.localRotation = Quaternion.identity;
+			Transform iconT = m_iconInstance.transform;
+			iconT.parent = m_transform;
+			iconT.localPosition = Vector3.zero;
+			iconT.localRotation = Quaternion.identity;
 		}
-		else if ((bool)m_iconInstance)
+		else if (m_iconInstance)
 		{
 			// Hidden rather than destroyed when there is no icon, so OnDestroy still removes it.
 			m_iconInstance.SetActive(false);
