@@ -66,17 +66,17 @@ public class LeaderboardsList : GUIListScreen
 	protected override void Awake()
 	{
 		base.Awake();
-		int num = m_leaderboardsList.Length;
-		m_buttons = new GUIButton[num];
-		for (int i = 0; i < num; i++)
+		int numLeaderboards = m_leaderboardsList.Length;
+		m_buttons = new GUIButton[numLeaderboards];
+		for (int i = 0; i < numLeaderboards; i++)
 		{
 			m_buttons[i] = m_leaderboardsList[i];
 		}
 		// Scroll range is the distance from the list origin to the last button; an empty list
-		// makes num - 1 index out of range.
-		SetMaxY(m_transform.localPosition.y - m_buttons[num - 1].transform.localPosition.y);
-		m_ranks = new LeaderboardRank[num];
-		for (int j = 0; j < num; j++)
+		// makes numLeaderboards - 1 index out of range.
+		SetMaxY(m_transform.localPosition.y - m_buttons[numLeaderboards - 1].transform.localPosition.y);
+		m_ranks = new LeaderboardRank[numLeaderboards];
+		for (int j = 0; j < numLeaderboards; j++)
 		{
 			m_ranks[j] = new LeaderboardRank();
 		}
