@@ -357,90 +357,61 @@ public class SaveGame_1_2_15770
 	/// </summary>
 	private string CalcHashStringInput()
 	{
-		string text = string.Empty;
-		string text2 = text;
-		text = text2 + "v" + m_releaseVersion + "." + m_majorVersion + "." + m_minorVersion + "\n";
-		text2 = text;
-		text = text2 + "Num levels = " + m_levels.Length + "\n";
+		string hashString = string.Empty;
+		hashString += "v" + m_releaseVersion + "." + m_majorVersion + "." + m_minorVersion + "\n";
+		hashString += "Num levels = " + m_levels.Length + "\n";
 		LevelDef[] levels = m_levels;
 		foreach (LevelDef levelDef in levels)
 		{
-			text2 = text;
-			text = text2 + levelDef.m_levelName + " " + levelDef.m_levelStatus + " " + levelDef.m_highscore + "\n";
+			hashString += levelDef.m_levelName + " " + levelDef.m_levelStatus + " " + levelDef.m_highscore + "\n";
 		}
-		text2 = text;
-		text = text2 + "Num vehicles = " + m_vehicles.Length + "\n";
+		hashString += "Num vehicles = " + m_vehicles.Length + "\n";
 		VehicleDef[] vehicles = m_vehicles;
 		foreach (VehicleDef vehicleDef in vehicles)
 		{
-			text2 = text;
-			text = text2 + vehicleDef.m_vehicleName + " " + vehicleDef.m_purchaseStatus + " " + vehicleDef.m_costWhenBought + "\n";
+			hashString += vehicleDef.m_vehicleName + " " + vehicleDef.m_purchaseStatus + " " + vehicleDef.m_costWhenBought + "\n";
 		}
-		text2 = text;
-		text = text2 + "Num upgrades = " + m_upgrades.Length + "\n";
+		hashString += "Num upgrades = " + m_upgrades.Length + "\n";
 		UpgradeDef[] upgrades = m_upgrades;
 		foreach (UpgradeDef upgradeDef in upgrades)
 		{
-			text2 = text;
-			text = text2 + upgradeDef.m_upgradeName + " " + upgradeDef.m_purchaseStatus + " Purchased: " + upgradeDef.m_purchasedCount + " Total purchase cost: " + upgradeDef.m_totalPurchaseCost + " Used: " + upgradeDef.m_usedCount + "\n";
+			hashString += upgradeDef.m_upgradeName + " " + upgradeDef.m_purchaseStatus + " Purchased: " + upgradeDef.m_purchasedCount + " Total purchase cost: " + upgradeDef.m_totalPurchaseCost + " Used: " + upgradeDef.m_usedCount + "\n";
 		}
-		text2 = text;
-		text = text2 + "Num achievements = " + m_achievements.Length + "\n";
+		hashString += "Num achievements = " + m_achievements.Length + "\n";
 		Achievement[] achievements = m_achievements;
 		foreach (Achievement achievement in achievements)
 		{
-			text2 = text;
-			text = text2 + achievement.m_id + " " + achievement.m_received + "\n";
+			hashString += achievement.m_id + " " + achievement.m_received + "\n";
 		}
-		text2 = text;
-		text = text2 + "Num leaderboards = " + m_leaderboards.Length + "\n";
+		hashString += "Num leaderboards = " + m_leaderboards.Length + "\n";
 		Leaderboard[] leaderboards = m_leaderboards;
 		foreach (Leaderboard leaderboard in leaderboards)
 		{
-			text2 = text;
-			text = text2 + leaderboard.m_id + " " + leaderboard.m_score + "\n";
+			hashString += leaderboard.m_id + " " + leaderboard.m_score + "\n";
 		}
-		text2 = text;
-		text = text2 + "Total credits = $" + m_totalCredits + "\n";
-		text = text + "Last level loaded = " + m_lastLevelLoaded + "\n";
-		text = text + "Last vehicle used = " + m_lastVehicleUsed + "\n";
-		text = text + "Language = " + m_language + "\n";
-		text2 = text;
-		text = text2 + "MPH = " + m_mph + "\n";
-		text2 = text;
-		text = text2 + "SoundOn = " + m_soundOn + "\n";
-		text2 = text;
-		text = text2 + "SwitchedAccBrakePos = " + m_switchedAccBrakePos + "\n";
-		text2 = text;
-		text = text2 + "Help Screen Viewed = " + m_helpScreenViewed + "\n";
-		text2 = text;
-		text = text2 + "Credits Viewed = " + m_creditsViewed + "\n";
-		text2 = text;
-		text = text2 + "Achievements Viewed = " + m_achievementsViewed + "\n";
-		text2 = text;
-		text = text2 + "Leaderboards Viewed = " + m_leaderboardsViewed + "\n";
-		text2 = text;
-		text = text2 + "OBDELIAWebPage Viewed = " + m_OBDELIAWebPageViewed + "\n";
-		text2 = text;
-		text = text2 + "Twitter Viewed = " + m_twitterViewed + "\n";
-		text2 = text;
-		text = text2 + "FB Viewed = " + m_FBViewed + "\n";
-		text2 = text;
-		text = text2 + "Ad View Count = " + m_adViewCount + "\n";
-		text2 = text;
-		text = text2 + "Rate Us Tapped = " + m_rateUsTapped + "\n";
-		text2 = text;
-		text = text2 + "Feedback Tapped = " + m_feedbackTapped + "\n";
-		text2 = text;
-		text = text2 + "Director Tapped = " + m_directorTapped + "\n";
-		text2 = text;
-		text = text2 + "Free Credits Tapped = " + m_freeCreditsTapped + "\n";
-		text2 = text;
-		text = text2 + "Made IAP = " + m_madeIAP + "\n";
-		text2 = text;
-		text = text2 + "Game Time = " + m_gameTime + "\n";
-		text = text + "Device ID = " + SystemInfo.deviceUniqueIdentifier + "\n";
-		return text;
+		hashString += "Total credits = $" + m_totalCredits + "\n";
+		hashString += "Last level loaded = " + m_lastLevelLoaded + "\n";
+		hashString += "Last vehicle used = " + m_lastVehicleUsed + "\n";
+		hashString += "Language = " + m_language + "\n";
+		hashString += "MPH = " + m_mph + "\n";
+		hashString += "SoundOn = " + m_soundOn + "\n";
+		hashString += "SwitchedAccBrakePos = " + m_switchedAccBrakePos + "\n";
+		hashString += "Help Screen Viewed = " + m_helpScreenViewed + "\n";
+		hashString += "Credits Viewed = " + m_creditsViewed + "\n";
+		hashString += "Achievements Viewed = " + m_achievementsViewed + "\n";
+		hashString += "Leaderboards Viewed = " + m_leaderboardsViewed + "\n";
+		hashString += "OBDELIAWebPage Viewed = " + m_OBDELIAWebPageViewed + "\n";
+		hashString += "Twitter Viewed = " + m_twitterViewed + "\n";
+		hashString += "FB Viewed = " + m_FBViewed + "\n";
+		hashString += "Ad View Count = " + m_adViewCount + "\n";
+		hashString += "Rate Us Tapped = " + m_rateUsTapped + "\n";
+		hashString += "Feedback Tapped = " + m_feedbackTapped + "\n";
+		hashString += "Director Tapped = " + m_directorTapped + "\n";
+		hashString += "Free Credits Tapped = " + m_freeCreditsTapped + "\n";
+		hashString += "Made IAP = " + m_madeIAP + "\n";
+		hashString += "Game Time = " + m_gameTime + "\n";
+		hashString += "Device ID = " + SystemInfo.deviceUniqueIdentifier + "\n";
+		return hashString;
 	}
 
 	/// <summary>
@@ -451,15 +422,15 @@ public class SaveGame_1_2_15770
 	/// </summary>
 	public static SaveGame_1_2_15770 Load(BinaryReader reader)
 	{
-		SaveGame_1_2_15770 saveGame_1_2_ = new SaveGame_1_2_15770();
-		int num = reader.ReadInt32();
-		if (0 >= num)
+		SaveGame_1_2_15770 saveGame = new SaveGame_1_2_15770();
+		int numLevels = reader.ReadInt32();
+		if (0 >= numLevels)
 		{
 			Debug.LogError("Invalid number of levels found when loading save game!");
 			return null;
 		}
-		saveGame_1_2_.m_levels = new LevelDef[num];
-		for (int i = 0; i < num; i++)
+		saveGame.m_levels = new LevelDef[numLevels];
+		for (int i = 0; i < numLevels; i++)
 		{
 			LevelDef levelDef = new LevelDef();
 			levelDef.m_levelName = reader.ReadString();
@@ -481,16 +452,16 @@ public class SaveGame_1_2_15770
 				Debug.LogError("Highscore less than -1!");
 				return null;
 			}
-			saveGame_1_2_.m_levels[i] = levelDef;
+			saveGame.m_levels[i] = levelDef;
 		}
-		int num2 = reader.ReadInt32();
-		if (0 >= num2)
+		int numVehicles = reader.ReadInt32();
+		if (0 >= numVehicles)
 		{
 			Debug.LogError("Invalid number of vehicles found when loading save game!");
 			return null;
 		}
-		saveGame_1_2_.m_vehicles = new VehicleDef[num2];
-		for (int j = 0; j < num2; j++)
+		saveGame.m_vehicles = new VehicleDef[numVehicles];
+		for (int j = 0; j < numVehicles; j++)
 		{
 			VehicleDef vehicleDef = new VehicleDef();
 			vehicleDef.m_vehicleName = reader.ReadString();
@@ -507,16 +478,16 @@ public class SaveGame_1_2_15770
 				break;
 			}
 			vehicleDef.m_costWhenBought = reader.ReadInt32();
-			saveGame_1_2_.m_vehicles[j] = vehicleDef;
+			saveGame.m_vehicles[j] = vehicleDef;
 		}
-		int num3 = reader.ReadInt32();
-		if (0 >= num3)
+		int numUpgrades = reader.ReadInt32();
+		if (0 >= numUpgrades)
 		{
 			Debug.LogError("Invalid number of upgrades found when loading save game!");
 			return null;
 		}
-		saveGame_1_2_.m_upgrades = new UpgradeDef[num3];
-		for (int k = 0; k < num3; k++)
+		saveGame.m_upgrades = new UpgradeDef[numUpgrades];
+		for (int k = 0; k < numUpgrades; k++)
 		{
 			UpgradeDef upgradeDef = new UpgradeDef();
 			upgradeDef.m_upgradeName = reader.ReadString();
@@ -536,16 +507,16 @@ public class SaveGame_1_2_15770
 			upgradeDef.m_purchasedCount = reader.ReadInt32();
 			upgradeDef.m_totalPurchaseCost = reader.ReadInt32();
 			upgradeDef.m_usedCount = reader.ReadInt32();
-			saveGame_1_2_.m_upgrades[k] = upgradeDef;
+			saveGame.m_upgrades[k] = upgradeDef;
 		}
-		int num4 = reader.ReadInt32();
-		if (0 >= num4)
+		int numAchievements = reader.ReadInt32();
+		if (0 >= numAchievements)
 		{
 			Debug.LogError("Invalid number of achievements found when loading save game!");
 			return null;
 		}
-		saveGame_1_2_.m_achievements = new Achievement[num4];
-		for (int l = 0; l < num4; l++)
+		saveGame.m_achievements = new Achievement[numAchievements];
+		for (int l = 0; l < numAchievements; l++)
 		{
 			Achievement achievement = new Achievement();
 			achievement.m_id = reader.ReadString();
@@ -557,16 +528,16 @@ public class SaveGame_1_2_15770
 				return null;
 			}
 			achievement.m_received = reader.ReadBoolean();
-			saveGame_1_2_.m_achievements[l] = achievement;
+			saveGame.m_achievements[l] = achievement;
 		}
-		int num5 = reader.ReadInt32();
-		if (0 >= num5)
+		int numLeaderboards = reader.ReadInt32();
+		if (0 >= numLeaderboards)
 		{
 			Debug.LogError("Invalid number of leaderboards found when loading save game!");
 			return null;
 		}
-		saveGame_1_2_.m_leaderboards = new Leaderboard[num5];
-		for (int m = 0; m < num5; m++)
+		saveGame.m_leaderboards = new Leaderboard[numLeaderboards];
+		for (int m = 0; m < numLeaderboards; m++)
 		{
 			Leaderboard leaderboard = new Leaderboard();
 			leaderboard.m_id = reader.ReadString();
@@ -581,43 +552,43 @@ public class SaveGame_1_2_15770
 				Debug.LogError("Invalid number of leaderboard score found when loading save game!");
 				return null;
 			}
-			saveGame_1_2_.m_leaderboards[m] = leaderboard;
+			saveGame.m_leaderboards[m] = leaderboard;
 		}
-		int num6 = reader.ReadInt32();
-		if (0 > num6)
+		int totalCredits = reader.ReadInt32();
+		if (0 > totalCredits)
 		{
 			Debug.LogError("Credits less than 0!");
 			return null;
 		}
-		saveGame_1_2_.m_totalCredits = num6;
-		saveGame_1_2_.m_lastLevelLoaded = reader.ReadString();
-		saveGame_1_2_.m_lastVehicleUsed = reader.ReadString();
+		saveGame.m_totalCredits = totalCredits;
+		saveGame.m_lastLevelLoaded = reader.ReadString();
+		saveGame.m_lastVehicleUsed = reader.ReadString();
 		// The last vehicle used must be an owned vehicle from the list just read, so vehicles have
 		// to be read before this check.
-		if (!saveGame_1_2_.IsVehicleOwned(saveGame_1_2_.m_lastVehicleUsed))
+		if (!saveGame.IsVehicleOwned(saveGame.m_lastVehicleUsed))
 		{
-			Debug.LogError("Invalid m_lastVehicleUsed " + saveGame_1_2_.m_lastVehicleUsed + " found when loading save game!");
+			Debug.LogError("Invalid m_lastVehicleUsed " + saveGame.m_lastVehicleUsed + " found when loading save game!");
 			return null;
 		}
-		saveGame_1_2_.m_language = reader.ReadString();
-		saveGame_1_2_.m_mph = reader.ReadBoolean();
-		saveGame_1_2_.m_soundOn = reader.ReadBoolean();
-		saveGame_1_2_.m_switchedAccBrakePos = reader.ReadBoolean();
-		saveGame_1_2_.m_helpScreenViewed = reader.ReadBoolean();
-		saveGame_1_2_.m_creditsViewed = reader.ReadBoolean();
-		saveGame_1_2_.m_achievementsViewed = reader.ReadBoolean();
-		saveGame_1_2_.m_leaderboardsViewed = reader.ReadBoolean();
-		saveGame_1_2_.m_OBDELIAWebPageViewed = reader.ReadBoolean();
-		saveGame_1_2_.m_twitterViewed = reader.ReadBoolean();
-		saveGame_1_2_.m_FBViewed = reader.ReadBoolean();
-		saveGame_1_2_.m_adViewCount = reader.ReadInt32();
-		saveGame_1_2_.m_rateUsTapped = reader.ReadBoolean();
-		saveGame_1_2_.m_feedbackTapped = reader.ReadBoolean();
-		saveGame_1_2_.m_directorTapped = reader.ReadBoolean();
-		saveGame_1_2_.m_freeCreditsTapped = reader.ReadBoolean();
-		saveGame_1_2_.m_madeIAP = reader.ReadBoolean();
-		saveGame_1_2_.m_gameTime = reader.ReadSingle();
-		return saveGame_1_2_;
+		saveGame.m_language = reader.ReadString();
+		saveGame.m_mph = reader.ReadBoolean();
+		saveGame.m_soundOn = reader.ReadBoolean();
+		saveGame.m_switchedAccBrakePos = reader.ReadBoolean();
+		saveGame.m_helpScreenViewed = reader.ReadBoolean();
+		saveGame.m_creditsViewed = reader.ReadBoolean();
+		saveGame.m_achievementsViewed = reader.ReadBoolean();
+		saveGame.m_leaderboardsViewed = reader.ReadBoolean();
+		saveGame.m_OBDELIAWebPageViewed = reader.ReadBoolean();
+		saveGame.m_twitterViewed = reader.ReadBoolean();
+		saveGame.m_FBViewed = reader.ReadBoolean();
+		saveGame.m_adViewCount = reader.ReadInt32();
+		saveGame.m_rateUsTapped = reader.ReadBoolean();
+		saveGame.m_feedbackTapped = reader.ReadBoolean();
+		saveGame.m_directorTapped = reader.ReadBoolean();
+		saveGame.m_freeCreditsTapped = reader.ReadBoolean();
+		saveGame.m_madeIAP = reader.ReadBoolean();
+		saveGame.m_gameTime = reader.ReadSingle();
+		return saveGame;
 	}
 
 	/// <summary>
@@ -636,14 +607,14 @@ public class SaveGame_1_2_15770
 		m_lastLevelLoaded = oldSaveGame.m_lastLevelLoaded;
 		m_lastVehicleUsed = oldSaveGame.m_lastVehicleUsed;
 		m_language = oldSaveGame.m_language;
-		int num = oldSaveGame.m_levels.Length;
-		m_levels = new LevelDef[num];
-		for (int i = 0; i < num; i++)
+		int numLevels = oldSaveGame.m_levels.Length;
+		m_levels = new LevelDef[numLevels];
+		for (int i = 0; i < numLevels; i++)
 		{
 			LevelDef levelDef = new LevelDef();
-			SaveGame_1_1_15589.LevelDef levelDef2 = oldSaveGame.m_levels[i];
-			levelDef.m_levelName = levelDef2.m_levelName;
-			levelDef.m_levelStatus = (LevelStatus)levelDef2.m_levelStatus;
+			SaveGame_1_1_15589.LevelDef oldLevelDef = oldSaveGame.m_levels[i];
+			levelDef.m_levelName = oldLevelDef.m_levelName;
+			levelDef.m_levelStatus = (LevelStatus)oldLevelDef.m_levelStatus;
 			switch (levelDef.m_levelStatus)
 			{
 			default:
@@ -655,7 +626,7 @@ public class SaveGame_1_2_15770
 			case LevelStatus.Played:
 				break;
 			}
-			levelDef.m_highscore = levelDef2.m_highscore;
+			levelDef.m_highscore = oldLevelDef.m_highscore;
 			if (-1 > levelDef.m_highscore)
 			{
 				Debug.LogError("Highscore less than -1!");
@@ -663,15 +634,15 @@ public class SaveGame_1_2_15770
 			}
 			m_levels[i] = levelDef;
 		}
-		int num2 = oldSaveGame.m_vehicles.Length;
-		m_vehicles = new VehicleDef[num2];
-		for (int j = 0; j < num2; j++)
+		int numVehicles = oldSaveGame.m_vehicles.Length;
+		m_vehicles = new VehicleDef[numVehicles];
+		for (int j = 0; j < numVehicles; j++)
 		{
 			VehicleDef vehicleDef = new VehicleDef();
-			SaveGame_1_1_15589.VehicleDef vehicleDef2 = oldSaveGame.m_vehicles[j];
-			string vehicleName = vehicleDef2.m_vehicleName;
+			SaveGame_1_1_15589.VehicleDef oldVehicleDef = oldSaveGame.m_vehicles[j];
+			string vehicleName = oldVehicleDef.m_vehicleName;
 			vehicleDef.m_vehicleName = vehicleName;
-			vehicleDef.m_purchaseStatus = (PurchaseStatus)vehicleDef2.m_purchaseStatus;
+			vehicleDef.m_purchaseStatus = (PurchaseStatus)oldVehicleDef.m_purchaseStatus;
 			switch (vehicleDef.m_purchaseStatus)
 			{
 			default:
@@ -683,17 +654,17 @@ public class SaveGame_1_2_15770
 			case PurchaseStatus.FinishedLevel:
 				break;
 			}
-			vehicleDef.m_costWhenBought = vehicleDef2.m_costWhenBought;
+			vehicleDef.m_costWhenBought = oldVehicleDef.m_costWhenBought;
 			m_vehicles[j] = vehicleDef;
 		}
-		int num3 = oldSaveGame.m_upgrades.Length;
-		m_upgrades = new UpgradeDef[num3];
-		for (int k = 0; k < num3; k++)
+		int numUpgrades = oldSaveGame.m_upgrades.Length;
+		m_upgrades = new UpgradeDef[numUpgrades];
+		for (int k = 0; k < numUpgrades; k++)
 		{
 			UpgradeDef upgradeDef = new UpgradeDef();
-			SaveGame_1_1_15589.UpgradeDef upgradeDef2 = oldSaveGame.m_upgrades[k];
-			upgradeDef.m_upgradeName = upgradeDef2.m_upgradeName;
-			upgradeDef.m_purchaseStatus = (PurchaseStatus)upgradeDef2.m_purchaseStatus;
+			SaveGame_1_1_15589.UpgradeDef oldUpgradeDef = oldSaveGame.m_upgrades[k];
+			upgradeDef.m_upgradeName = oldUpgradeDef.m_upgradeName;
+			upgradeDef.m_purchaseStatus = (PurchaseStatus)oldUpgradeDef.m_purchaseStatus;
 			switch (upgradeDef.m_purchaseStatus)
 			{
 			default:
@@ -704,9 +675,9 @@ public class SaveGame_1_2_15770
 			case PurchaseStatus.Unlocked:
 				break;
 			}
-			upgradeDef.m_purchasedCount = upgradeDef2.m_purchasedCount;
-			upgradeDef.m_totalPurchaseCost = upgradeDef2.m_totalPurchaseCost;
-			upgradeDef.m_usedCount = upgradeDef2.m_usedCount;
+			upgradeDef.m_purchasedCount = oldUpgradeDef.m_purchasedCount;
+			upgradeDef.m_totalPurchaseCost = oldUpgradeDef.m_totalPurchaseCost;
+			upgradeDef.m_usedCount = oldUpgradeDef.m_usedCount;
 			m_upgrades[k] = upgradeDef;
 		}
 		m_mph = oldSaveGame.GetMPH();
@@ -1032,16 +1003,16 @@ public class SaveGame_1_2_15770
 
 	public int GetNumberNonHiddenVehicles()
 	{
-		int num = 0;
+		int count = 0;
 		VehicleDef[] vehicles = m_vehicles;
 		foreach (VehicleDef vehicleDef in vehicles)
 		{
 			if (PurchaseStatus.Hidden != vehicleDef.m_purchaseStatus)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public bool IsVehicleHidden(string vehicleName)
