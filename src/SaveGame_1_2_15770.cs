@@ -203,12 +203,12 @@ public class SaveGame_1_2_15770
 			{
 				return 0;
 			}
-			int num = m_purchasedCount - m_usedCount;
-			if (0 > num)
+			int count = m_purchasedCount - m_usedCount;
+			if (0 > count)
 			{
 				Debug.LogError(m_upgradeName + " count less than zero!");
 			}
-			return num;
+			return count;
 		}
 
 		/// <summary>
@@ -792,20 +792,20 @@ public class SaveGame_1_2_15770
 		LevelDef[] levels = otherSaveGame.m_levels;
 		foreach (LevelDef levelDef in levels)
 		{
-			LevelDef levelDef2 = GetLevelDef(levelDef.m_levelName);
-			if (levelDef2 == null)
+			LevelDef thisLevelDef = GetLevelDef(levelDef.m_levelName);
+			if (thisLevelDef == null)
 			{
 				Debug.LogWarning("Ignoring unknown level " + levelDef.m_levelName);
 				continue;
 			}
-			levelDef2.m_levelStatus = (LevelStatus)Mathf.Max((int)levelDef.m_levelStatus, (int)levelDef2.m_levelStatus);
-			levelDef2.m_highscore = Mathf.Max(levelDef.m_highscore, levelDef2.m_highscore);
+			thisLevelDef.m_levelStatus = (LevelStatus)Mathf.Max((int)levelDef.m_levelStatus, (int)thisLevelDef.m_levelStatus);
+			thisLevelDef.m_highscore = Mathf.Max(levelDef.m_highscore, thisLevelDef.m_highscore);
 		}
 		VehicleDef[] vehicles = otherSaveGame.m_vehicles;
 		foreach (VehicleDef vehicleDef in vehicles)
 		{
-			VehicleDef vehicleDef2 = GetVehicleDef(vehicleDef.m_vehicleName);
-			if (vehicleDef2 == null)
+			VehicleDef thisVehicleDef = GetVehicleDef(vehicleDef.m_vehicleName);
+			if (thisVehicleDef == null)
 			{
 				Debug.LogWarning("Ignoring unknown vehicle " + vehicleDef.m_vehicleName);
 				continue;
@@ -813,36 +813,36 @@ public class SaveGame_1_2_15770
 			// When the other save's vehicle is further along, its price comes with it. When both
 			// sides own the vehicle, the lower price is kept, and GetCredits then reports more
 			// spendable credits. For example, prices of 300 and 250 merge to 250.
-			if (vehicleDef.m_purchaseStatus > vehicleDef2.m_purchaseStatus)
+			if (vehicleDef.m_purchaseStatus > thisVehicleDef.m_purchaseStatus)
 			{
-				vehicleDef2.m_costWhenBought = vehicleDef.m_costWhenBought;
+				thisVehicleDef.m_costWhenBought = vehicleDef.m_costWhenBought;
 			}
-			else if (vehicleDef.IsUnlocked() && vehicleDef2.IsUnlocked())
+			else if (vehicleDef.IsUnlocked() && thisVehicleDef.IsUnlocked())
 			{
-				vehicleDef2.m_costWhenBought = Mathf.Min(vehicleDef.m_costWhenBought, vehicleDef2.m_costWhenBought);
+				thisVehicleDef.m_costWhenBought = Mathf.Min(vehicleDef.m_costWhenBought, thisVehicleDef.m_costWhenBought);
 			}
 			// The status is raised only after the cost comparison above, which needs both statuses
 			// from before the merge.
-			vehicleDef2.m_purchaseStatus = (PurchaseStatus)Mathf.Max((int)vehicleDef.m_purchaseStatus, (int)vehicleDef2.m_purchaseStatus);
+			thisVehicleDef.m_purchaseStatus = (PurchaseStatus)Mathf.Max((int)vehicleDef.m_purchaseStatus, (int)thisVehicleDef.m_purchaseStatus);
 		}
 		UpgradeDef[] upgrades = otherSaveGame.m_upgrades;
 		foreach (UpgradeDef upgradeDef in upgrades)
 		{
-			UpgradeDef upgradeDef2 = GetUpgradeDef(upgradeDef.m_upgradeName);
-			if (upgradeDef2 == null)
+			UpgradeDef thisUpgradeDef = GetUpgradeDef(upgradeDef.m_upgradeName);
+			if (thisUpgradeDef == null)
 			{
 				Debug.LogWarning("Unknown upgrade!");
 				continue;
 			}
-			upgradeDef2.m_purchaseStatus = (PurchaseStatus)Mathf.Max((int)upgradeDef.m_purchaseStatus, (int)upgradeDef2.m_purchaseStatus);
+			thisUpgradeDef.m_purchaseStatus = (PurchaseStatus)Mathf.Max((int)upgradeDef.m_purchaseStatus, (int)thisUpgradeDef.m_purchaseStatus);
 			// The purchase count and its total cost are taken together from the same side, so the
 			// cost always matches the count. The used count is merged on its own with Max.
-			if (upgradeDef.m_purchasedCount > upgradeDef2.m_purchasedCount)
+			if (upgradeDef.m_purchasedCount > thisUpgradeDef.m_purchasedCount)
 			{
-				upgradeDef2.m_purchasedCount = upgradeDef.m_purchasedCount;
-				upgradeDef2.m_totalPurchaseCost = upgradeDef.m_totalPurchaseCost;
+				thisUpgradeDef.m_purchasedCount = upgradeDef.m_purchasedCount;
+				thisUpgradeDef.m_totalPurchaseCost = upgradeDef.m_totalPurchaseCost;
 			}
-			upgradeDef2.m_usedCount = Mathf.Max(upgradeDef.m_usedCount, upgradeDef2.m_usedCount);
+			thisUpgradeDef.m_usedCount = Mathf.Max(upgradeDef.m_usedCount, thisUpgradeDef.m_usedCount);
 		}
 		// These arrays are checked for null, unlike levels, vehicles and upgrades, which are
 		// assumed present.
@@ -851,13 +851,13 @@ public class SaveGame_1_2_15770
 			Achievement[] achievements = otherSaveGame.m_achievements;
 			foreach (Achievement achievement in achievements)
 			{
-				Achievement achievement2 = GetAchievement(achievement.m_id);
-				if (achievement2 == null)
+				Achievement thisAchievement = GetAchievement(achievement.m_id);
+				if (thisAchievement == null)
 				{
 					Debug.LogWarning("Unknown achievement!");
 					continue;
 				}
-				achievement2.m_received = achievement2.m_received || achievement.m_received;
+				thisAchievement.m_received = thisAchievement.m_received || achievement.m_received;
 			}
 		}
 		if (otherSaveGame.m_leaderboards != null)
@@ -865,13 +865,13 @@ public class SaveGame_1_2_15770
 			Leaderboard[] leaderboards = otherSaveGame.m_leaderboards;
 			foreach (Leaderboard leaderboard in leaderboards)
 			{
-				Leaderboard leaderboard2 = GetLeaderboard(leaderboard.m_id);
-				if (leaderboard2 == null)
+				Leaderboard thisLeaderboard = GetLeaderboard(leaderboard.m_id);
+				if (thisLeaderboard == null)
 				{
 					Debug.LogWarning("Unknown leaderboard!");
 					continue;
 				}
-				leaderboard2.m_score = Mathf.Max(leaderboard2.m_score, leaderboard.m_score);
+				thisLeaderboard.m_score = Mathf.Max(thisLeaderboard.m_score, leaderboard.m_score);
 			}
 		}
 		// The other save's last level and vehicle win, but they fall back to the defaults if this
@@ -1150,21 +1150,21 @@ public class SaveGame_1_2_15770
 	/// </summary>
 	public int GetCredits()
 	{
-		int num = m_totalCredits;
+		int credits = m_totalCredits;
 		VehicleDef[] vehicles = m_vehicles;
 		foreach (VehicleDef vehicleDef in vehicles)
 		{
 			if (vehicleDef.IsUnlocked())
 			{
-				num -= vehicleDef.m_costWhenBought;
+				credits -= vehicleDef.m_costWhenBought;
 			}
 		}
 		UpgradeDef[] upgrades = m_upgrades;
 		foreach (UpgradeDef upgradeDef in upgrades)
 		{
-			num -= upgradeDef.m_totalPurchaseCost;
+			credits -= upgradeDef.m_totalPurchaseCost;
 		}
-		return num;
+		return credits;
 	}
 
 	public bool GetMPH()
