@@ -419,8 +419,7 @@ public class LoadingScreen : MonoBehaviour
 		if (saveGameData.FinishedLevelWithVehicle(vehicleName) && 0 < vehicleDef.m_unlockedWithChpt)
 		{
 			bool usedEveryVehicle = true;
-			VehicleDef[] vehicleDefinitions = m_vehicleDefinitions;
-			foreach (VehicleDef vehicleDefinition in vehicleDefinitions)
+			foreach (VehicleDef vehicleDefinition in m_vehicleDefinitions)
 			{
 				if (0 < vehicleDefinition.m_unlockedWithChpt && !saveGameData.HasVehicleFinishedALevel(vehicleDefinition.m_vehicleName))
 				{
@@ -444,8 +443,7 @@ public class LoadingScreen : MonoBehaviour
 		for (int j = 0; j < m_chapterDefinitions.Length; j++)
 		{
 			ChapterDef chapterDef = m_chapterDefinitions[j];
-			LevelDefinition[] levelDefs = chapterDef.m_levelDefs;
-			foreach (LevelDefinition levelDefinition in levelDefs)
+			foreach (LevelDefinition levelDefinition in chapterDef.m_levelDefs)
 			{
 				if (levelName != levelDefinition.m_levelName)
 				{
@@ -534,12 +532,10 @@ public class LoadingScreen : MonoBehaviour
 	{
 		SaveGameData saveGameData = SaveGame.m_singleton.m_saveGameData;
 		int totalScore = 0;
-		ChapterDef[] chapterDefinitions = m_chapterDefinitions;
-		foreach (ChapterDef chapterDef in chapterDefinitions)
+		foreach (ChapterDef chapterDef in m_chapterDefinitions)
 		{
 			int chapterScore = 0;
-			LevelDefinition[] levelDefs = chapterDef.m_levelDefs;
-			foreach (LevelDefinition levelDefinition in levelDefs)
+			foreach (LevelDefinition levelDefinition in chapterDef.m_levelDefs)
 			{
 				int levelHighscore = saveGameData.GetLevelHighscore(levelDefinition.m_levelName);
 				// If any single highscore is above 9000, the method returns before reporting
@@ -800,8 +796,7 @@ public class LoadingScreen : MonoBehaviour
 		saveGameData.DebugLockUpgrade("DanceMoves");
 		saveGameData.DebugLockUpgrade("Bailout");
 		saveGameData.DebugLockUpgrade("Sponsored");
-		ChapterDef[] chapterDefinitions = m_chapterDefinitions;
-		foreach (ChapterDef chapterDef in chapterDefinitions)
+		foreach (ChapterDef chapterDef in m_chapterDefinitions)
 		{
 			saveGameData.DebugHideLevel(chapterDef.m_levelDefs[chapterDef.m_levelDefs.Length - 1].m_levelName);
 		}
@@ -865,8 +860,7 @@ public class LoadingScreen : MonoBehaviour
 		}
 		int randomIdx = UnityEngine.Random.Range(0, ownedCount);
 		ownedCount = 0;
-		VehicleDef[] vehicleDefinitions = m_vehicleDefinitions;
-		foreach (VehicleDef vehicleDefinition in vehicleDefinitions)
+		foreach (VehicleDef vehicleDefinition in m_vehicleDefinitions)
 		{
 			if (SaveGame.m_singleton.m_saveGameData.IsVehicleOwned(vehicleDefinition.m_vehicleName))
 			{
@@ -882,8 +876,7 @@ public class LoadingScreen : MonoBehaviour
 
 	public VehicleDef GetVehicleDef(string vehicleName)
 	{
-		VehicleDef[] vehicleDefinitions = m_vehicleDefinitions;
-		foreach (VehicleDef vehicleDef in vehicleDefinitions)
+		foreach (VehicleDef vehicleDef in m_vehicleDefinitions)
 		{
 			if (vehicleName == vehicleDef.m_vehicleName)
 			{
@@ -895,8 +888,7 @@ public class LoadingScreen : MonoBehaviour
 
 	public UpgradeDef GetUpgradeDef(string upgradeName)
 	{
-		UpgradeDef[] upgradeDefinitions = m_upgradeDefinitions;
-		foreach (UpgradeDef upgradeDef in upgradeDefinitions)
+		foreach (UpgradeDef upgradeDef in m_upgradeDefinitions)
 		{
 			if (upgradeName == upgradeDef.m_upgradeName)
 			{
