@@ -360,32 +360,27 @@ public class SaveGame_1_2_15770
 		string hashString = string.Empty;
 		hashString += "v" + m_releaseVersion + "." + m_majorVersion + "." + m_minorVersion + "\n";
 		hashString += "Num levels = " + m_levels.Length + "\n";
-		LevelDef[] levels = m_levels;
-		foreach (LevelDef levelDef in levels)
+		foreach (LevelDef levelDef in m_levels)
 		{
 			hashString += levelDef.m_levelName + " " + levelDef.m_levelStatus + " " + levelDef.m_highscore + "\n";
 		}
 		hashString += "Num vehicles = " + m_vehicles.Length + "\n";
-		VehicleDef[] vehicles = m_vehicles;
-		foreach (VehicleDef vehicleDef in vehicles)
+		foreach (VehicleDef vehicleDef in m_vehicles)
 		{
 			hashString += vehicleDef.m_vehicleName + " " + vehicleDef.m_purchaseStatus + " " + vehicleDef.m_costWhenBought + "\n";
 		}
 		hashString += "Num upgrades = " + m_upgrades.Length + "\n";
-		UpgradeDef[] upgrades = m_upgrades;
-		foreach (UpgradeDef upgradeDef in upgrades)
+		foreach (UpgradeDef upgradeDef in m_upgrades)
 		{
 			hashString += upgradeDef.m_upgradeName + " " + upgradeDef.m_purchaseStatus + " Purchased: " + upgradeDef.m_purchasedCount + " Total purchase cost: " + upgradeDef.m_totalPurchaseCost + " Used: " + upgradeDef.m_usedCount + "\n";
 		}
 		hashString += "Num achievements = " + m_achievements.Length + "\n";
-		Achievement[] achievements = m_achievements;
-		foreach (Achievement achievement in achievements)
+		foreach (Achievement achievement in m_achievements)
 		{
 			hashString += achievement.m_id + " " + achievement.m_received + "\n";
 		}
 		hashString += "Num leaderboards = " + m_leaderboards.Length + "\n";
-		Leaderboard[] leaderboards = m_leaderboards;
-		foreach (Leaderboard leaderboard in leaderboards)
+		foreach (Leaderboard leaderboard in m_leaderboards)
 		{
 			hashString += leaderboard.m_id + " " + leaderboard.m_score + "\n";
 		}
@@ -708,24 +703,21 @@ public class SaveGame_1_2_15770
 		writer.Write(m_majorVersion);
 		writer.Write(m_minorVersion);
 		writer.Write(m_levels.Length);
-		LevelDef[] levels = m_levels;
-		foreach (LevelDef levelDef in levels)
+		foreach (LevelDef levelDef in m_levels)
 		{
 			writer.Write(levelDef.m_levelName);
 			writer.Write((int)levelDef.m_levelStatus);
 			writer.Write(levelDef.m_highscore);
 		}
 		writer.Write(m_vehicles.Length);
-		VehicleDef[] vehicles = m_vehicles;
-		foreach (VehicleDef vehicleDef in vehicles)
+		foreach (VehicleDef vehicleDef in m_vehicles)
 		{
 			writer.Write(vehicleDef.m_vehicleName);
 			writer.Write((int)vehicleDef.m_purchaseStatus);
 			writer.Write(vehicleDef.m_costWhenBought);
 		}
 		writer.Write(m_upgrades.Length);
-		UpgradeDef[] upgrades = m_upgrades;
-		foreach (UpgradeDef upgradeDef in upgrades)
+		foreach (UpgradeDef upgradeDef in m_upgrades)
 		{
 			writer.Write(upgradeDef.m_upgradeName);
 			writer.Write((int)upgradeDef.m_purchaseStatus);
@@ -734,15 +726,13 @@ public class SaveGame_1_2_15770
 			writer.Write(upgradeDef.m_usedCount);
 		}
 		writer.Write(m_achievements.Length);
-		Achievement[] achievements = m_achievements;
-		foreach (Achievement achievement in achievements)
+		foreach (Achievement achievement in m_achievements)
 		{
 			writer.Write(achievement.m_id);
 			writer.Write(achievement.m_received);
 		}
 		writer.Write(m_leaderboards.Length);
-		Leaderboard[] leaderboards = m_leaderboards;
-		foreach (Leaderboard leaderboard in leaderboards)
+		foreach (Leaderboard leaderboard in m_leaderboards)
 		{
 			writer.Write(leaderboard.m_id);
 			writer.Write(leaderboard.m_score);
@@ -789,8 +779,7 @@ public class SaveGame_1_2_15770
 		// Merging marks this save dirty even when nothing changes.
 		m_totalCredits = Mathf.Max(otherSaveGame.m_totalCredits, m_totalCredits);
 		m_dirty = true;
-		LevelDef[] levels = otherSaveGame.m_levels;
-		foreach (LevelDef levelDef in levels)
+		foreach (LevelDef levelDef in otherSaveGame.m_levels)
 		{
 			LevelDef thisLevelDef = GetLevelDef(levelDef.m_levelName);
 			if (thisLevelDef == null)
@@ -801,8 +790,7 @@ public class SaveGame_1_2_15770
 			thisLevelDef.m_levelStatus = (LevelStatus)Mathf.Max((int)levelDef.m_levelStatus, (int)thisLevelDef.m_levelStatus);
 			thisLevelDef.m_highscore = Mathf.Max(levelDef.m_highscore, thisLevelDef.m_highscore);
 		}
-		VehicleDef[] vehicles = otherSaveGame.m_vehicles;
-		foreach (VehicleDef vehicleDef in vehicles)
+		foreach (VehicleDef vehicleDef in otherSaveGame.m_vehicles)
 		{
 			VehicleDef thisVehicleDef = GetVehicleDef(vehicleDef.m_vehicleName);
 			if (thisVehicleDef == null)
@@ -825,8 +813,7 @@ public class SaveGame_1_2_15770
 			// from before the merge.
 			thisVehicleDef.m_purchaseStatus = (PurchaseStatus)Mathf.Max((int)vehicleDef.m_purchaseStatus, (int)thisVehicleDef.m_purchaseStatus);
 		}
-		UpgradeDef[] upgrades = otherSaveGame.m_upgrades;
-		foreach (UpgradeDef upgradeDef in upgrades)
+		foreach (UpgradeDef upgradeDef in otherSaveGame.m_upgrades)
 		{
 			UpgradeDef thisUpgradeDef = GetUpgradeDef(upgradeDef.m_upgradeName);
 			if (thisUpgradeDef == null)
@@ -848,8 +835,7 @@ public class SaveGame_1_2_15770
 		// assumed present.
 		if (otherSaveGame.m_achievements != null)
 		{
-			Achievement[] achievements = otherSaveGame.m_achievements;
-			foreach (Achievement achievement in achievements)
+			foreach (Achievement achievement in otherSaveGame.m_achievements)
 			{
 				Achievement thisAchievement = GetAchievement(achievement.m_id);
 				if (thisAchievement == null)
@@ -862,8 +848,7 @@ public class SaveGame_1_2_15770
 		}
 		if (otherSaveGame.m_leaderboards != null)
 		{
-			Leaderboard[] leaderboards = otherSaveGame.m_leaderboards;
-			foreach (Leaderboard leaderboard in leaderboards)
+			foreach (Leaderboard leaderboard in otherSaveGame.m_leaderboards)
 			{
 				Leaderboard thisLeaderboard = GetLeaderboard(leaderboard.m_id);
 				if (thisLeaderboard == null)
@@ -941,8 +926,7 @@ public class SaveGame_1_2_15770
 
 	public LevelStatus GetLevelStatus(string levelName)
 	{
-		LevelDef[] levels = m_levels;
-		foreach (LevelDef levelDef in levels)
+		foreach (LevelDef levelDef in m_levels)
 		{
 			if (levelName == levelDef.m_levelName)
 			{
@@ -977,8 +961,7 @@ public class SaveGame_1_2_15770
 
 	public bool HasEveryLevelBeenCompleted()
 	{
-		LevelDef[] levels = m_levels;
-		foreach (LevelDef levelDef in levels)
+		foreach (LevelDef levelDef in m_levels)
 		{
 			if (levelDef.m_highscore == -1)
 			{
@@ -990,8 +973,7 @@ public class SaveGame_1_2_15770
 
 	public int GetLevelHighscore(string levelName)
 	{
-		LevelDef[] levels = m_levels;
-		foreach (LevelDef levelDef in levels)
+		foreach (LevelDef levelDef in m_levels)
 		{
 			if (levelName == levelDef.m_levelName)
 			{
@@ -1004,8 +986,7 @@ public class SaveGame_1_2_15770
 	public int GetNumberNonHiddenVehicles()
 	{
 		int count = 0;
-		VehicleDef[] vehicles = m_vehicles;
-		foreach (VehicleDef vehicleDef in vehicles)
+		foreach (VehicleDef vehicleDef in m_vehicles)
 		{
 			if (PurchaseStatus.Hidden != vehicleDef.m_purchaseStatus)
 			{
@@ -1017,8 +998,7 @@ public class SaveGame_1_2_15770
 
 	public bool IsVehicleHidden(string vehicleName)
 	{
-		VehicleDef[] vehicles = m_vehicles;
-		foreach (VehicleDef vehicleDef in vehicles)
+		foreach (VehicleDef vehicleDef in m_vehicles)
 		{
 			if (vehicleDef.m_vehicleName == vehicleName)
 			{
@@ -1030,8 +1010,7 @@ public class SaveGame_1_2_15770
 
 	public bool IsVehicleOwned(string vehicleName)
 	{
-		VehicleDef[] vehicles = m_vehicles;
-		foreach (VehicleDef vehicleDef in vehicles)
+		foreach (VehicleDef vehicleDef in m_vehicles)
 		{
 			if (vehicleDef.m_vehicleName == vehicleName)
 			{
@@ -1043,8 +1022,7 @@ public class SaveGame_1_2_15770
 
 	public bool IsEveryVehicleOwned()
 	{
-		VehicleDef[] vehicles = m_vehicles;
-		foreach (VehicleDef vehicleDef in vehicles)
+		foreach (VehicleDef vehicleDef in m_vehicles)
 		{
 			if (!vehicleDef.IsUnlocked())
 			{
@@ -1059,8 +1037,7 @@ public class SaveGame_1_2_15770
 	/// </summary>
 	public bool IsEveryUpgradeUnlocked()
 	{
-		UpgradeDef[] upgrades = m_upgrades;
-		foreach (UpgradeDef upgradeDef in upgrades)
+		foreach (UpgradeDef upgradeDef in m_upgrades)
 		{
 			if (upgradeDef.m_purchaseStatus != PurchaseStatus.Unlocked)
 			{
@@ -1072,8 +1049,7 @@ public class SaveGame_1_2_15770
 
 	public PurchaseStatus GetVehiclePurchaseStatus(string vehicleName)
 	{
-		VehicleDef[] vehicles = m_vehicles;
-		foreach (VehicleDef vehicleDef in vehicles)
+		foreach (VehicleDef vehicleDef in m_vehicles)
 		{
 			if (vehicleName == vehicleDef.m_vehicleName)
 			{
@@ -1086,8 +1062,7 @@ public class SaveGame_1_2_15770
 
 	public bool IsUpgradeHidden(string upgradeName)
 	{
-		UpgradeDef[] upgrades = m_upgrades;
-		foreach (UpgradeDef upgradeDef in upgrades)
+		foreach (UpgradeDef upgradeDef in m_upgrades)
 		{
 			if (upgradeName == upgradeDef.m_upgradeName)
 			{
@@ -1102,8 +1077,7 @@ public class SaveGame_1_2_15770
 
 	public bool IsUpgradeLocked(string upgradeName)
 	{
-		UpgradeDef[] upgrades = m_upgrades;
-		foreach (UpgradeDef upgradeDef in upgrades)
+		foreach (UpgradeDef upgradeDef in m_upgrades)
 		{
 			if (upgradeName == upgradeDef.m_upgradeName)
 			{
@@ -1116,8 +1090,7 @@ public class SaveGame_1_2_15770
 
 	public bool IsUpgradeUnlocked(string upgradeName)
 	{
-		UpgradeDef[] upgrades = m_upgrades;
-		foreach (UpgradeDef upgradeDef in upgrades)
+		foreach (UpgradeDef upgradeDef in m_upgrades)
 		{
 			if (upgradeName == upgradeDef.m_upgradeName)
 			{
@@ -1130,8 +1103,7 @@ public class SaveGame_1_2_15770
 
 	public int GetUpgradeCount(string upgradeName)
 	{
-		UpgradeDef[] upgrades = m_upgrades;
-		foreach (UpgradeDef upgradeDef in upgrades)
+		foreach (UpgradeDef upgradeDef in m_upgrades)
 		{
 			if (upgradeName == upgradeDef.m_upgradeName)
 			{
@@ -1151,16 +1123,14 @@ public class SaveGame_1_2_15770
 	public int GetCredits()
 	{
 		int credits = m_totalCredits;
-		VehicleDef[] vehicles = m_vehicles;
-		foreach (VehicleDef vehicleDef in vehicles)
+		foreach (VehicleDef vehicleDef in m_vehicles)
 		{
 			if (vehicleDef.IsUnlocked())
 			{
 				credits -= vehicleDef.m_costWhenBought;
 			}
 		}
-		UpgradeDef[] upgrades = m_upgrades;
-		foreach (UpgradeDef upgradeDef in upgrades)
+		foreach (UpgradeDef upgradeDef in m_upgrades)
 		{
 			credits -= upgradeDef.m_totalPurchaseCost;
 		}
@@ -1267,8 +1237,7 @@ public class SaveGame_1_2_15770
 
 	public bool HasVehicleFinishedALevel(string vehicleName)
 	{
-		VehicleDef[] vehicles = m_vehicles;
-		foreach (VehicleDef vehicleDef in vehicles)
+		foreach (VehicleDef vehicleDef in m_vehicles)
 		{
 			if (vehicleName == vehicleDef.m_vehicleName)
 			{
@@ -1285,8 +1254,7 @@ public class SaveGame_1_2_15770
 	/// </summary>
 	public bool FinishedLevelWithVehicle(string vehicleName)
 	{
-		VehicleDef[] vehicles = m_vehicles;
-		foreach (VehicleDef vehicleDef in vehicles)
+		foreach (VehicleDef vehicleDef in m_vehicles)
 		{
 			if (vehicleName == vehicleDef.m_vehicleName)
 			{
@@ -1311,8 +1279,7 @@ public class SaveGame_1_2_15770
 	{
 		newHighScore = false;
 		highscore = 0;
-		LevelDef[] levels = m_levels;
-		foreach (LevelDef levelDef in levels)
+		foreach (LevelDef levelDef in m_levels)
 		{
 			if (levelName == levelDef.m_levelName)
 			{
@@ -1327,8 +1294,7 @@ public class SaveGame_1_2_15770
 
 	public void UnlockLevel(string levelName)
 	{
-		LevelDef[] levels = m_levels;
-		foreach (LevelDef levelDef in levels)
+		foreach (LevelDef levelDef in m_levels)
 		{
 			if (levelName == levelDef.m_levelName)
 			{
@@ -1340,8 +1306,7 @@ public class SaveGame_1_2_15770
 
 	public void PlayedLevel(string levelName)
 	{
-		LevelDef[] levels = m_levels;
-		foreach (LevelDef levelDef in levels)
+		foreach (LevelDef levelDef in m_levels)
 		{
 			if (levelName == levelDef.m_levelName)
 			{
@@ -1356,8 +1321,7 @@ public class SaveGame_1_2_15770
 	/// </summary>
 	public void UnhideVehicles(string[] vehicleNames)
 	{
-		string[] array = vehicleNames;
-		foreach (string vehicleName in array)
+		foreach (string vehicleName in vehicleNames)
 		{
 			UnhideVehicle(vehicleName);
 		}
@@ -1365,8 +1329,7 @@ public class SaveGame_1_2_15770
 
 	public void UnlockVehicle(string vehicleName, int cost)
 	{
-		VehicleDef[] vehicles = m_vehicles;
-		foreach (VehicleDef vehicleDef in vehicles)
+		foreach (VehicleDef vehicleDef in m_vehicles)
 		{
 			if (vehicleName == vehicleDef.m_vehicleName)
 			{
@@ -1382,8 +1345,7 @@ public class SaveGame_1_2_15770
 
 	public void UnhideVehicle(string vehicleName)
 	{
-		VehicleDef[] vehicles = m_vehicles;
-		foreach (VehicleDef vehicleDef in vehicles)
+		foreach (VehicleDef vehicleDef in m_vehicles)
 		{
 			if (vehicleName == vehicleDef.m_vehicleName)
 			{
@@ -1401,8 +1363,7 @@ public class SaveGame_1_2_15770
 	/// </summary>
 	public void UnlockUpgrades(string[] upgrades, int amount)
 	{
-		string[] array = upgrades;
-		foreach (string upgradeName in array)
+		foreach (string upgradeName in upgrades)
 		{
 			if (IsUpgradeLocked(upgradeName) || IsUpgradeHidden(upgradeName))
 			{
@@ -1413,8 +1374,7 @@ public class SaveGame_1_2_15770
 
 	public void BuyUpgrade(string upgradeName, int amount, int cost)
 	{
-		UpgradeDef[] upgrades = m_upgrades;
-		foreach (UpgradeDef upgradeDef in upgrades)
+		foreach (UpgradeDef upgradeDef in m_upgrades)
 		{
 			if (upgradeName == upgradeDef.m_upgradeName)
 			{
@@ -1429,8 +1389,7 @@ public class SaveGame_1_2_15770
 
 	public void Consume(string upgradeName)
 	{
-		UpgradeDef[] upgrades = m_upgrades;
-		foreach (UpgradeDef upgradeDef in upgrades)
+		foreach (UpgradeDef upgradeDef in m_upgrades)
 		{
 			if (upgradeName == upgradeDef.m_upgradeName)
 			{
@@ -1737,18 +1696,15 @@ public class SaveGame_1_2_15770
 	public void DebugLockAll()
 	{
 		m_totalCredits = 0;
-		LevelDef[] levels = m_levels;
-		foreach (LevelDef levelDef in levels)
+		foreach (LevelDef levelDef in m_levels)
 		{
 			levelDef.DebugLockLevel();
 		}
-		VehicleDef[] vehicles = m_vehicles;
-		foreach (VehicleDef vehicleDef in vehicles)
+		foreach (VehicleDef vehicleDef in m_vehicles)
 		{
 			vehicleDef.DebugLock();
 		}
-		UpgradeDef[] upgrades = m_upgrades;
-		foreach (UpgradeDef upgradeDef in upgrades)
+		foreach (UpgradeDef upgradeDef in m_upgrades)
 		{
 			upgradeDef.DebugHide();
 		}
@@ -1763,19 +1719,16 @@ public class SaveGame_1_2_15770
 
 	public void DebugUnlockAll()
 	{
-		LevelDef[] levels = m_levels;
-		foreach (LevelDef levelDef in levels)
+		foreach (LevelDef levelDef in m_levels)
 		{
 			levelDef.DebugUnlockLevel();
 		}
-		VehicleDef[] vehicles = m_vehicles;
-		foreach (VehicleDef vehicleDef in vehicles)
+		foreach (VehicleDef vehicleDef in m_vehicles)
 		{
 			// Bought at cost 0 so that GetCredits is unchanged.
 			vehicleDef.Buy(0);
 		}
-		UpgradeDef[] upgrades = m_upgrades;
-		foreach (UpgradeDef upgradeDef in upgrades)
+		foreach (UpgradeDef upgradeDef in m_upgrades)
 		{
 			upgradeDef.DebugUnlock();
 		}
@@ -1784,8 +1737,7 @@ public class SaveGame_1_2_15770
 
 	public void DebugUnlockAllLevels()
 	{
-		LevelDef[] levels = m_levels;
-		foreach (LevelDef levelDef in levels)
+		foreach (LevelDef levelDef in m_levels)
 		{
 			levelDef.DebugUnlockLevel();
 		}
@@ -1794,8 +1746,7 @@ public class SaveGame_1_2_15770
 
 	public void DebugGiveHugeScore(string levelName)
 	{
-		LevelDef[] levels = m_levels;
-		foreach (LevelDef levelDef in levels)
+		foreach (LevelDef levelDef in m_levels)
 		{
 			if (levelName == levelDef.m_levelName)
 			{
@@ -1808,8 +1759,7 @@ public class SaveGame_1_2_15770
 
 	public void DebugHideLevel(string levelName)
 	{
-		LevelDef[] levels = m_levels;
-		foreach (LevelDef levelDef in levels)
+		foreach (LevelDef levelDef in m_levels)
 		{
 			if (levelName == levelDef.m_levelName)
 			{
@@ -1835,8 +1785,7 @@ public class SaveGame_1_2_15770
 
 	public void DebugHideVehicle(string vehicleName)
 	{
-		VehicleDef[] vehicles = m_vehicles;
-		foreach (VehicleDef vehicleDef in vehicles)
+		foreach (VehicleDef vehicleDef in m_vehicles)
 		{
 			if (vehicleName == vehicleDef.m_vehicleName)
 			{
@@ -1850,8 +1799,7 @@ public class SaveGame_1_2_15770
 
 	public void DebugHideAllVehicles()
 	{
-		VehicleDef[] vehicles = m_vehicles;
-		foreach (VehicleDef vehicleDef in vehicles)
+		foreach (VehicleDef vehicleDef in m_vehicles)
 		{
 			vehicleDef.DebugHide();
 		}
@@ -1860,8 +1808,7 @@ public class SaveGame_1_2_15770
 
 	private LevelDef GetLevelDef(string levelName)
 	{
-		LevelDef[] levels = m_levels;
-		foreach (LevelDef levelDef in levels)
+		foreach (LevelDef levelDef in m_levels)
 		{
 			if (levelName == levelDef.m_levelName)
 			{
@@ -1873,8 +1820,7 @@ public class SaveGame_1_2_15770
 
 	private VehicleDef GetVehicleDef(string vehicleName)
 	{
-		VehicleDef[] vehicles = m_vehicles;
-		foreach (VehicleDef vehicleDef in vehicles)
+		foreach (VehicleDef vehicleDef in m_vehicles)
 		{
 			if (vehicleName == vehicleDef.m_vehicleName)
 			{
@@ -1886,8 +1832,7 @@ public class SaveGame_1_2_15770
 
 	private UpgradeDef GetUpgradeDef(string upgradeName)
 	{
-		UpgradeDef[] upgrades = m_upgrades;
-		foreach (UpgradeDef upgradeDef in upgrades)
+		foreach (UpgradeDef upgradeDef in m_upgrades)
 		{
 			if (upgradeName == upgradeDef.m_upgradeName)
 			{
@@ -1914,8 +1859,7 @@ public class SaveGame_1_2_15770
 
 	private Achievement GetAchievement(string id)
 	{
-		Achievement[] achievements = m_achievements;
-		foreach (Achievement achievement in achievements)
+		foreach (Achievement achievement in m_achievements)
 		{
 			if (achievement.m_id == id)
 			{
@@ -1955,8 +1899,7 @@ public class SaveGame_1_2_15770
 
 	public void GiveAchievements(string[] ids)
 	{
-		string[] array = ids;
-		foreach (string id in array)
+		foreach (string id in ids)
 		{
 			GiveAchievement(id);
 		}
@@ -1964,8 +1907,7 @@ public class SaveGame_1_2_15770
 
 	public void DebugAllAchievements()
 	{
-		Achievement[] achievements = m_achievements;
-		foreach (Achievement achievement in achievements)
+		foreach (Achievement achievement in m_achievements)
 		{
 			achievement.m_received = true;
 		}
@@ -1974,8 +1916,7 @@ public class SaveGame_1_2_15770
 
 	public void DebugResetAchievements()
 	{
-		Achievement[] achievements = m_achievements;
-		foreach (Achievement achievement in achievements)
+		foreach (Achievement achievement in m_achievements)
 		{
 			achievement.m_received = false;
 		}
@@ -1985,8 +1926,7 @@ public class SaveGame_1_2_15770
 	public ArrayList GetAchievementsReceived()
 	{
 		ArrayList arrayList = new ArrayList();
-		Achievement[] achievements = m_achievements;
-		foreach (Achievement achievement in achievements)
+		foreach (Achievement achievement in m_achievements)
 		{
 			if (achievement.m_received)
 			{
@@ -1998,8 +1938,7 @@ public class SaveGame_1_2_15770
 
 	private Leaderboard GetLeaderboard(string id)
 	{
-		Leaderboard[] leaderboards = m_leaderboards;
-		foreach (Leaderboard leaderboard in leaderboards)
+		foreach (Leaderboard leaderboard in m_leaderboards)
 		{
 			if (leaderboard.m_id == id)
 			{
@@ -2015,8 +1954,7 @@ public class SaveGame_1_2_15770
 	/// </summary>
 	public int ReportScore(string id, int score)
 	{
-		Leaderboard[] leaderboards = m_leaderboards;
-		foreach (Leaderboard leaderboard in leaderboards)
+		foreach (Leaderboard leaderboard in m_leaderboards)
 		{
 			if (id == leaderboard.m_id)
 			{
