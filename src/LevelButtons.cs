@@ -116,7 +116,7 @@ public class LevelButtons : GUIListScreen
 
 	public override bool Select(int index)
 	{
-		SoundSystem.m_singleton.StartEvent(global::SoundEvent.Common, "Confirm");
+		SoundSystem.m_singleton.StartEvent(SoundEvent.Common, "Confirm");
 		if (m_showAd)
 		{
 			// The ad call comes before the level load is started.
