@@ -133,16 +133,16 @@ public class LevelButtons : GUIListScreen
 			Debug.LogError("Error! LevelButtons.SetChapter " + chapter);
 		}
 		m_currentChapter = chapter;
-		LoadingScreen singleton = LoadingScreen.m_singleton;
-		int numLevels = Mathf.Min(singleton.GetNumberLevels(chapter), m_maxLevels);
+		LoadingScreen loadingScreen = LoadingScreen.m_singleton;
+		int numLevels = Mathf.Min(loadingScreen.GetNumberLevels(chapter), m_maxLevels);
 		for (int i = 0; i < numLevels; i++)
 		{
 			m_levelButtonGOs[i].SetActive(true);
-			m_levelButtons[i].Set(singleton.GetLevelCompletion(chapter, i), singleton.GetLevelDisplayName(chapter, i), singleton.GetLevelIcon(chapter, i));
+			m_levelButtons[i].Set(loadingScreen.GetLevelCompletion(chapter, i), loadingScreen.GetLevelDisplayName(chapter, i), loadingScreen.GetLevelIcon(chapter, i));
 		}
 		// The index is used only when the highlighted level is in this chapter and has a button.
-		int levelIdx = singleton.GetLevelIdx(levelToHighlight);
-		bool showHighlight = singleton.GetLevelChapterIdx(levelToHighlight) == chapter && levelIdx < numLevels;
+		int levelIdx = loadingScreen.GetLevelIdx(levelToHighlight);
+		bool showHighlight = loadingScreen.GetLevelChapterIdx(levelToHighlight) == chapter && levelIdx < numLevels;
 		if (showHighlight)
 		{
 			m_levelHighlightInstance.SetActive(true);
