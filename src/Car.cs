@@ -550,10 +550,9 @@ public class Car : MonoBehaviour
 	
 	public bool IsDamaged()
 	{
-		// Compares floats exactly. Health starts as m_maxHealth times the upgrade multiplier, so a
-		// multiplier other than 1 reports the car as damaged before any hit. ApplyDamage's swap
-		// test compares against the scaled starting health instead.
-		return !(m_maxHealth == m_health);
+		// Compares floats exactly against the starting health, m_maxHealth times the upgrade
+		// multiplier, as ApplyDamage's swap test does.
+		return !(m_maxHealth * m_vehicleUpgrades.GetHealthMultiplier() == m_health);
 	}
 	
 	public void SetCentreOfMass(Vector3 centreOfMass)
@@ -574,8 +573,8 @@ public class Car : MonoBehaviour
 			this.m_activeRoadNoise.Update(true, carPos);
 		}
 		
-		// The health multiplier scales the starting health, which ApplyDamage uses as the
-		// reference for its sprite swap, while IsDamaged still compares against m_maxHealth.
+		// The health multiplier scales the starting health, which ApplyDamage and IsDamaged use as
+		// the reference.
 		m_health = m_maxHealth * vehicleUpgrades.GetHealthMultiplier();
 		
 		m_engine = GetComponent<Engine>();

@@ -590,7 +590,7 @@ public class DragVehicle : MonoBehaviour
 
 	public bool IsDamaged()
 	{
-		return m_maxHealth != m_health;
+		return m_maxHealth * m_vehicleUpgrades.GetHealthMultiplier() != m_health;
 	}
 
 	public void SetCentreOfMass(Vector3 centreOfMass)

@@ -96,18 +96,22 @@ public class TakeTests
 		Assert.True(GameObject.Find("LevelSelectScreen") && GameObject.Find("LevelButton(Clone)/Gold") && GameObject.Find("LevelButton(Clone)/Locked"));
 	}
 
-	// Billing made paid by the test's own call: Sponsored bought from the credits screen adds half the take to the win tally and the credits.
+	// Billing made paid by the test's own call: Sponsored bought from the credits screen adds half the take to the win tally and the credits;
+	// Durable, bought with credits, leaves the undamaged car its no-damage score.
 	[Fact]
-	public void SponsoredBoughtThroughBillingAddsTheSponsorBonusToTheWin()
+	public void SponsoredAndDurableBoughtForTheTakeCountInTheWin()
 	{
 		GoogleIAB.TestSetPaid(true);
-		Go(null, "tap Pause", "frames 30", "tap BuyCreditsButton", "frames 3", "tap SponsorButton", "frames 5", "tap BuyIAPUpgradeScreen/BuyButton", "frames 20", "tap PlayButton", "frames 60");
+		Go(null, "tap Pause", "frames 30", "tap BuyCreditsButton", "frames 3", "tap SponsorButton", "frames 5", "tap BuyIAPUpgradeScreen/BuyButton", "frames 20",
+			"tap DurableIcon(Clone)", "frames 5", "tap BuyUpgradeScreen/Buy1", "frames 10", "tap PlayButton", "frames 60");
 		GoogleIAB.TestSetPaid(false);
 		Run(Land);
 		Run("frames 1000");
-		int total = Get<Score>("Score").GetTotalScore();
+		Score score = Get<Score>("Score");
+		int total = score.GetTotalScore();
+		Assert.Equal(1000, score.GetScore(Score.ScoreType.NoDamage));
 		Assert.StartsWith(total * 3 / 2 + " ", Get<WinScreen>("WinScreen").m_totalScore.text);
-		Assert.Equal(1000 + total * 3 / 2, SaveGame.m_singleton.m_saveGameData.GetCredits());
+		Assert.Equal(700 + total * 3 / 2, SaveGame.m_singleton.m_saveGameData.GetCredits());
 	}
 
 	[Fact]
